@@ -1,0 +1,31 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Calvitro.Gui.Wpf.Controls
+{
+    /// <summary>
+    /// A menu item that runs its own action on every Click, without a bound command.
+    /// </summary>
+    public class MenuItemSelfHandled : MenuItem
+    {
+        public static MenuItemSelfHandled Create(string header, object icon, Action command)
+        {
+            return new MenuItemSelfHandled(command) { Header = header, Icon = icon };
+        }
+
+        public MenuItemSelfHandled(Action command)
+        {
+            // This is not checked here, so a null action throws only when the item is clicked.
+            m_command = command;
+            Click += MenuItem_Click;
+        }
+
+        private readonly Action m_command;
+
+        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            m_command();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Calvitro.Gamma.SerializationData
+{
+    /// <summary>
+    /// Alle Angaben, die sich auf die Darstellung beziehen, können in dynamische <see cref="IMeasurementMode"/> umgerechnet werden.
+    /// </summary>
+    internal interface ISerialMeasurementMode
+    {
+        string Name { get; }
+    }
+}

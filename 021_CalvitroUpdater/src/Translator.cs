@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Calvitro.Updater
+  {
+  class Translator
+    {
+    internal static string Translate(string text)
+      {
+      return text;
+      }
+    }
+  }
