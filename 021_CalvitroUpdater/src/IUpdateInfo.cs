@@ -1,0 +1,8 @@
+namespace Calvitro.Updater
+  {
+  internal interface IUpdateInfo  {
+    UpdateType Type { get; }
+
+    string Filename { get; }
+    }
+  }

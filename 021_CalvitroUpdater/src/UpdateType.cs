@@ -1,0 +1,7 @@
+namespace Calvitro.Updater
+  {
+  internal enum UpdateType  {
+    NewFile,
+    RemoveFile
+    }
+  }
