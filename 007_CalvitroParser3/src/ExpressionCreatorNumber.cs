@@ -386,7 +386,7 @@ namespace Calvitro.Parser3
                                 m_cachedValue = Single.Parse(val, m_parser.Setting.FormatProvider);
                                 return true;
                             case NumberType.Double:
-                                m_cachedValue = Double.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = double.Parse(val, m_parser.Setting.FormatProvider);
                                 return true;
                             case NumberType.Decimal:
                                 m_cachedValue = Decimal.Parse(val, m_parser.Setting.FormatProvider);
@@ -410,7 +410,7 @@ namespace Calvitro.Parser3
             // An exponent or decimal separator forces Double regardless of magnitude.
             if (m_isExponent || m_hasSeperator)
             {
-                m_cachedValue = Double.Parse(val, m_parser.Setting.FormatProvider);
+                m_cachedValue = double.Parse(val, m_parser.Setting.FormatProvider);
                 return true;
             }
 

@@ -50,6 +50,11 @@ namespace Calvitro.Parser3
             get { return m_paragraphs; }
         }
 
+        public HelpDescriptor(string name, IEnumerable<string> keywords, string shortDescr)
+            : this(name, keywords, shortDescr, null)
+        {
+        }
+
         public HelpDescriptor(string name, IEnumerable<string> keywords, string shortDescr, string descr)
         {
             m_name = name;

@@ -6,6 +6,7 @@ namespace Calvitro.Parser3
 		/// No type suffix; the number creator uses this value.
 		/// </summary>
 		None,
+		NoNumber = None,
 		Byte,
 		SByte,
 		Short,

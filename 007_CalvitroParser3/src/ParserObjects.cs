@@ -92,8 +92,8 @@ namespace Calvitro.Parser3
 
             // Constants are read-only values under these names. The names are matched according to
             // the parser settings.
-            AddConstant<Double>("Pi", Math.PI, ConstantMode.Constant, "Die Kreiszahl");
-            AddConstant<Double>("E", Math.E, ConstantMode.Constant, "Die eulersche Konstante");
+            AddConstant<double>("Pi", Math.PI, ConstantMode.Constant, "Die Kreiszahl");
+            AddConstant<double>("E", Math.E, ConstantMode.Constant, "Die eulersche Konstante");
 
 
             #endregion
@@ -148,7 +148,7 @@ namespace Calvitro.Parser3
             typeFilter.Add(typeof(UInt64));
 
             typeFilter.Add(typeof(Single));
-            typeFilter.Add(typeof(Double));
+            typeFilter.Add(typeof(double));
 
 
             typeFilter.Add(typeof(String));

@@ -1,7 +1,6 @@
 using System;
 using Calvitro.Common;
 using System.Collections.Generic;
-using Calvitro.Common.Math;
 
 namespace Calvitro.Parser3
 {

@@ -2,6 +2,7 @@ using System;
 
 namespace Calvitro.Parser3.Objects
 {
+	using Double = System.Double;
 	/// <summary>
 	/// Helper class which is used to compare numeric values at runtime.
 	/// </summary>

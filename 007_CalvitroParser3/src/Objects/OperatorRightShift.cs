@@ -1,4 +1,3 @@
-using Calvitro.Parser3.Objects.Casting;
 using System;
 
 namespace Calvitro.Parser3.Objects

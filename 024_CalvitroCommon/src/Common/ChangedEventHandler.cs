@@ -1,0 +1,4 @@
+namespace Calvitro
+{
+    public delegate void ChangedEventHandler(object sender);
+}
