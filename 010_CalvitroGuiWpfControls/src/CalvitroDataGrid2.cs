@@ -2,7 +2,6 @@ using Calvitro.Collections;
 using Calvitro.Gui.Wpf.Controls;
 using Calvitro.Gui.Wpf.Controls.DatabindingFormats;
 using Calvitro.Validation;
-using Parser3.QueryObjectParser;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Calvitro.CommandStacking;
-using Calvitro.Gui.Wpf.Controls.Icons;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -350,7 +349,7 @@ namespace Calvitro.Gui.Wpf.Controls
             unitRow.Format.Alignment = System.Windows.Media.AlignmentX.Center;
           }
           string unit = string.Empty;
-          var attributes = bindingPropDescr.Current.Attributes;
+          System.Collections.IEnumerable attributes = bindingPropDescr.Current.Attributes;
           if (m_propertyTextDisplacer != null)
           {
             attributes = m_propertyTextDisplacer.GetAttributes(bindingPropDescr.Current);

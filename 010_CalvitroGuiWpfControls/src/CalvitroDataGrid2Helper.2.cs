@@ -10,7 +10,7 @@ namespace Calvitro.Gui.Wpf.Controls
   /// Extension helpers for CalvitroDataGrid2: copy-with-change borders, cell indices, merge-area
   /// geometry, scrolled positions, clipboard text and saved column widths.
   /// </summary>
-  public static class CalvitroDataGrid2Helper
+  public static partial class CalvitroDataGrid2Helper
   {
     #region border
 

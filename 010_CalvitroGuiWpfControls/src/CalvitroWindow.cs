@@ -29,6 +29,7 @@ namespace Calvitro.Gui.Wpf.Controls
     /// </summary>
     public CalvitroWindow()
     {
+      ThemeResources.Apply(this);
       this.Loaded += this_Loaded;
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Effects;
 using System.Windows;
 using System.Collections.Generic;
 using System.Windows.Controls;
@@ -160,7 +159,7 @@ namespace Calvitro.Gui.Wpf.Controls
 
             // The effect is kept in a field because ViewModel_Changed writes V into it whenever a
             // model is set.
-            hs_ellipse.Effect = m_hsvWheelEffect = new HsvWheelEffect();
+            hs_ellipse.Fill = (m_hsvWheelEffect = new HsvWheelEffect()).Brush;
             // The tiled background shows through the preview wherever alpha is below 255.
             grid_preview.Background = new DrawingBrush(ResourcesCached.TransparentBackground) { TileMode = TileMode.Tile, Viewport = new Rect(0.0, 0.0, 1.0, 1.0), ViewboxUnits = BrushMappingMode.RelativeToBoundingBox };
             // Start in the empty state: neutral gradients, preview collapsed, markers hidden.

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Common.GUI;
 using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Input;

@@ -27,6 +27,16 @@ namespace Calvitro.Gui.Wpf.Controls
             new ContextMenuCreatorHandler(element, createMenuItemsCallback);
         }
 
+        /// <summary>
+        /// The same for a context menu given to the element here: the menu gets its items when it
+        /// opens on that element.
+        /// </summary>
+        public static void CreateMenu(this ContextMenu contextMenu, FrameworkElement element, Func<IEnumerable<object>> createMenuItemsCallback)
+        {
+            element.ContextMenu = contextMenu;
+            element.CreateMenu(createMenuItemsCallback);
+        }
+
         #endregion
 
         #region Private declarations

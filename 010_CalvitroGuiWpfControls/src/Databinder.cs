@@ -19,7 +19,7 @@ namespace Calvitro.Gui.Wpf.Controls
 {
     public static class Databinder
     {
-        public static IDatabinder FromProperty(object component, string propertyName)
+        public static IDatabinder FromProperty(this object component, string propertyName)
         {
             // GetPropertyOwner is used as the target object, because a custom type descriptor can
             // expose properties that belong to another object than the component passed in.
@@ -343,7 +343,7 @@ namespace Calvitro.Gui.Wpf.Controls
                 m_innerBinder.SetValue(value);
             }
 
-            public T GetBindingService<T>()
+            public T GetBindingService<T>() where T : class
             {
                 return m_innerBinder.ServiceRegistry.GetService<T>();
             }
@@ -2243,7 +2243,7 @@ namespace Calvitro.Gui.Wpf.Controls
                 m_innerBinder.SetValue(value);
             }
 
-            public T GetBindingService<T>()
+            public T GetBindingService<T>() where T : class
             {
                 return m_innerBinder.ServiceRegistry.GetService<T>();
             }

@@ -55,7 +55,7 @@ namespace Calvitro.Gui.Wpf.Controls
             set => MdiContainer.SetIcon(this, value);
         }
 
-        public event CancelEventHandler Closing;
+        public event System.ComponentModel.CancelEventHandler Closing;
         public event EventHandler Closed;
 
         static MdiWindow()

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.ComponentModel;
 using System.Windows.Shapes;
-using CalvitroDataGrid2;
 using Calvitro.Gui.Wpf.Controls.DatabindingFormats;
 using Calvitro.Validation;
 

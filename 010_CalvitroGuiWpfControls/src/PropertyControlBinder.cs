@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using CalvitroDataGrid2;
 using Calvitro.Validation;
 using Calvitro.Gui.Wpf.Controls.DatabindingFormats;
 using Grid = System.Windows.Controls.Grid;
@@ -163,8 +162,8 @@ namespace Calvitro.Gui.Wpf.Controls
 
                 if (m_binder.IsReadOnly)
                 {
-                    m_control.m_textBox.Foreground = new FormatScheme().ReadOnlyForeground;
-                    m_control.m_textBox.Background = new FormatScheme().ReadOnlyBackground;
+                    m_control.m_textBox.Foreground = new CalvitroDataGrid2.FormatScheme().ReadOnlyForeground;
+                    m_control.m_textBox.Background = new CalvitroDataGrid2.FormatScheme().ReadOnlyBackground;
                 }
 
                 m_validationService = m_binder.ServiceRegistry.GetService<IDatabindingServiceValidation>();

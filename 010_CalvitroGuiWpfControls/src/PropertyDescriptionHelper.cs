@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Xaml;
-using Calvitro.Gui.Wpf.Controls.AttributesDatabinder;
 
 namespace Calvitro.Gui.Wpf.Controls
 {

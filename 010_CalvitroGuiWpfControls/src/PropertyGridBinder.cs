@@ -10,8 +10,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Calvitro.CommandStacking;
 using Calvitro.Collections;
-using Calvitro.Contracts;
-using Calvitro.Utilities;
 
 namespace Calvitro.Gui.Wpf.Controls
 {
@@ -257,11 +255,11 @@ namespace Calvitro.Gui.Wpf.Controls
 							//category title
 							var categoryTitle = FormatedTextHelper.GenerateFormatedTextblock(currentCategoryName);
 							categoryTitle.FontWeight = FontWeights.Bold;
-							Grid.SetColumn(categoryTitle, 1);
+							System.Windows.Controls.Grid.SetColumn(categoryTitle, 1);
 							categoryGrid.Children.Add(categoryTitle);
 						}
-						Grid.SetRow(categoryGrid, row);
-						Grid.SetColumnSpan(categoryGrid, 3);
+						System.Windows.Controls.Grid.SetRow(categoryGrid, row);
+						System.Windows.Controls.Grid.SetColumnSpan(categoryGrid, 3);
 						grid.m_propertiesGrid.Children.Add(categoryGrid);
 						row++;
 						categoryHandler = new CategoryExpandbuttonHandler(expandButton, categoryGrid, grid.m_propertiesGrid);
@@ -407,9 +405,9 @@ namespace Calvitro.Gui.Wpf.Controls
 				nameGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
 				var tb = FormatedTextHelper.GenerateFormatedTextblock(SortSuffixHelper.RemoveOrderNumber(binding.DisplayName));
 				tb.VerticalAlignment = VerticalAlignment.Center;
-				Grid.SetColumn(tb, 1);
+				System.Windows.Controls.Grid.SetColumn(tb, 1);
 				nameGrid.Children.Add(tb);
-				Grid.SetRow(nameGrid, currentRow);
+				System.Windows.Controls.Grid.SetRow(nameGrid, currentRow);
 				Grid.m_propertiesGrid.Children.Add(nameGrid);
 
 				if (!string.IsNullOrWhiteSpace(binding.UnitName))
@@ -423,7 +421,7 @@ namespace Calvitro.Gui.Wpf.Controls
 					unitText.Inlines.Add(new Run("]"));
 					unitText.VerticalAlignment = VerticalAlignment.Center;
 					unitText.Margin = new Thickness(3, 0, 3, 0);
-					Grid.SetColumn(unitText, 2);
+					System.Windows.Controls.Grid.SetColumn(unitText, 2);
 					nameGrid.Children.Add(unitText);
 				}
 
@@ -447,8 +445,8 @@ namespace Calvitro.Gui.Wpf.Controls
 					DisposeList.Add(binding.Databinder);
 
 					inputControl.VerticalAlignment = VerticalAlignment.Center;
-					Grid.SetRow(inputControl, currentRow);
-					Grid.SetColumn(inputControl, 2);
+					System.Windows.Controls.Grid.SetRow(inputControl, currentRow);
+					System.Windows.Controls.Grid.SetColumn(inputControl, 2);
 					inputControl.Margin = new Thickness(0, 1, 0, 1);
 					Grid.m_propertiesGrid.Children.Add(inputControl);
 

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using DrawingImage = System.Windows.Media.DrawingImage;
 using ImageSource = System.Windows.Media.ImageSource;
-using SVGImage.SVG;
 using Icon = System.Drawing.Icon;
 
 namespace Calvitro.Gui.Wpf.Controls
@@ -100,11 +99,8 @@ namespace Calvitro.Gui.Wpf.Controls
 
         public static Drawing CreateSvg(Stream stream)
         {
-            var render = new SVGRender();
-            render.LoadDrawing(stream);
-            // Reads the whole stream in LoadDrawing and then turns the parsed document into a WPF
-            // Drawing.
-            return render.CreateDrawing(render.SVG);
+            // Reads the whole stream and turns the parsed document into a WPF Drawing.
+            return SvgDrawingReader.Load(stream);
         }
 
         public static Drawing CreateSvg(string filename)

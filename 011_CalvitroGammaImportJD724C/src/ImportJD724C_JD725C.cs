@@ -2,9 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using Calvitro.Collections;
-using Calvitro.Gamma.Vna;
 using VnaImportHelfer;
-using Umrechnungen;
 
 namespace Calvitro.Gamma.ImportJD724C
 {
@@ -245,7 +243,7 @@ namespace Calvitro.Gamma.ImportJD724C
             {
                 dBWert *= 2.0;
             }
-            trace.GammaPoints.Add (Umrechnungen.Umrechnungen.DBnachGamma (dBWert)); 
+            trace.GammaPoints.Add (Umrechnungen.DBnachGamma (dBWert)); 
             
         }
 
@@ -297,7 +295,7 @@ namespace Calvitro.Gamma.ImportJD724C
                 }
                 // Maps the marker value to a point index using the "Data Point" count, which must
                 // already have been read above the marker lines.
-                int position = Umrechnungen.Umrechnungen.WertNachPoint(m_anzahlPoints, trace.StartFrequency, trace.StopFrequency, wert);
+                int position = Umrechnungen.WertNachPoint(m_anzahlPoints, trace.StartFrequency, trace.StopFrequency, wert);
                 marker.PositionUnChecked = position;
                 trace.Markers.Add(marker);
             }
@@ -310,7 +308,7 @@ namespace Calvitro.Gamma.ImportJD724C
                 {
                     return;
                 }
-                int position = Umrechnungen.Umrechnungen.WertNachPoint(m_anzahlPoints, trace.Start, trace.End, wert);
+                int position = Umrechnungen.WertNachPoint(m_anzahlPoints, trace.Start, trace.End, wert);
                 marker.PositionUnChecked = position;
                 trace.Markers.Add(marker);
             }

@@ -1,7 +1,6 @@
 using System;
 using Calvitro.Gamma;                  // 23.02.2012
 
-using Calvitro.Gamma.Vna;          // 08.10.2012
 
 namespace Calvitro.Gamma.ImportJD724C
 {

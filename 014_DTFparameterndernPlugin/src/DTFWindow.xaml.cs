@@ -10,7 +10,7 @@ namespace DTFparameterÄndern_Plugin
     using Calvitro.Gamma;
     using Calvitro.Gamma.Drawings;
     using Calvitro.Gui.Wpf.Controls;
-    using Zendaza.Icons;
+    using ResourcesCached = Zendaza.Icons.ResourcesCached;
     using static System.DateTime;
     using Common;
 

@@ -1,8 +1,8 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 using Calvitro.Gamma.Math2D;
-using MesproveControls;
-using ThemeDark = MesproveThemeDark.ThemeDark;
+using ZendazaControls;
+using ThemeDark = Calvitro.Gamma.ThemeDark;
 
 namespace Calvitro.Gamma.ExportBitmap
 {

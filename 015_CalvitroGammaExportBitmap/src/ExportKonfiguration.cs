@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Calvitro.Gui.Wpf.Controls;
-using MesproveControls;
 
 namespace Calvitro.Gamma.ExportBitmap
 {

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
 using Calvitro.Collections;
-using Calvitro.IO;
-using Calvitro.Math;
-using Calvitro.Gamma.Main;
 
 namespace Calvitro.Gamma.ImportJDSU 
 {
@@ -14,7 +11,7 @@ namespace Calvitro.Gamma.ImportJDSU
     /// are collected first and only the active tab's values are applied after the whole file has
     /// been read.
     /// </summary>
-    internal class ImportJDSU : Calvitro.Gamma.Main.IImport
+    internal class ImportJDSU : Calvitro.Gamma.IImport
     {
         /// <summary>
         /// Number of measured points announced by the "TraceLength" key; point reading stops once

@@ -1,8 +1,5 @@
 using System;
-using System.Windows.Forms;
-using Calvitro.Gamma.Main;
 using Calvitro.Collections;
-using Calvitro.IO;
 
 namespace Calvitro.Gamma.ImportJDSU
 {

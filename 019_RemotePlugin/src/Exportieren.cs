@@ -4,7 +4,7 @@ using Calvitro.Gamma.Misc;
 using Calvitro.Gamma.Serialization.Data;
 using Calvitro.SerializationData;
 using Calvitro.Serializer;
-using Calvitro.TranslatorService;
+using Calvitro;
 using ZendazaControls;
 using System;
 using System.IO;

@@ -6,8 +6,8 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Calvitro;
-using Mesprove.Icons;
-using MesproveControls;
+using Zendaza.Icons;
+using ZendazaControls;
 
 namespace Remote_Plugin
 {

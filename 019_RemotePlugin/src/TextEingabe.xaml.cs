@@ -4,8 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Calvitro.Gui.Wpf.Controls;
 using Calvitro.Gamma;
-using MesproveControls;
-using Mesprove.Icons;
+using ZendazaControls;
 
 using MesproveDrawings;
 

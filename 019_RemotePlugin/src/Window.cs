@@ -1,7 +1,7 @@
 using Calvitro.Gamma;
 using Calvitro.Gamma.Drawings;
 using Calvitro.Gui.Wpf.Controls;
-using Zendaza.Icons;
+using ResourcesCached = Zendaza.Icons.ResourcesCached;
 using ZendazaControls;
 using System;
 using System.Windows;

@@ -1,9 +1,5 @@
-using Common.Filesearch;
-using Calvitro.CommonSI.InputData;
 using Calvitro.Gamma;
 using Calvitro.Gamma.Serialization.Data;
-using Calvitro.Gamma.Serialization.DataProvider;
-using Calvitro.Math2;
 using System;
 
 namespace Calvitro.Gamma.DataSerialization

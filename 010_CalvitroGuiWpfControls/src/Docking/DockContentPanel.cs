@@ -16,7 +16,7 @@ using Calvitro.Collections;
 namespace Calvitro.Gui.Wpf.Controls.Docking
 {
     [ContentProperty("Children")]
-    public sealed class DockContentPanel : Control, IAddChild, IDockContentPresenter, IDisposable
+    public sealed partial class DockContentPanel : Control, IAddChild, IDockContentPresenter, IDisposable
     {
         public delegate void DockingWindowCreatedEventHandler(DockingWindow dockingWindow);
         public delegate void HeaderChangedEventHandler(DockContentPanel panel);

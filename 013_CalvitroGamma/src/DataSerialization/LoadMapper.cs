@@ -1,4 +1,3 @@
-using Calvitro.Common;
 using Calvitro.Gamma.SerializationData;
 using System;
 using System.Collections.Generic;
@@ -127,8 +126,8 @@ namespace Calvitro.Gamma.DataSerialization
                 newtrace.Brechungsindex = serialTraceOTDR.m_brechungsindex;
                 newtrace.ZeitMittelung = serialTraceOTDR.m_zeitMittelung;
                 newtrace.AnzeigenBisPosition = serialTraceOTDR.m_anzeigenBisPos;
-                // A missing value is read as false.
-                newtrace.Bsc = serialTraceOTDR.m_bsc ?? false;
+                // A missing value stays missing.
+                newtrace.Bsc = serialTraceOTDR.m_bsc;
             }
             else
             {
@@ -226,7 +225,7 @@ namespace Calvitro.Gamma.DataSerialization
                 // A missing value is read as not reflective.
                 newmarker.IsReflectiv = serialMarkerOTDRDelta.m_isRefectiv ?? false;
             }
-            else if ( loaded is SerialMarkerOTDRNonReflectionFix )
+            else if ( loaded is SerialMarkerOTDRNonReflectionFix && !( loaded is SerialMarkerOTDRNonReflectionVariabel ) )
             {
                 var serialMarkerOTDRNonReflectionFix = loaded as SerialMarkerOTDRNonReflectionFix;
                 var newmarker = new MarkerOTDRNonReflectionFix( loaded.m_name, trace as TraceOTDR, loaded.m_position, serialMarkerOTDRNonReflectionFix.m_verlust, serialMarkerOTDRNonReflectionFix.m_markertyp );

@@ -1,7 +1,4 @@
 using System;
-using Calvitro.Gamma.DataSerialization.Properties;
-using Calvitro.Gamma.SerializationData;
-using Calvitro.Common;
 
 namespace Calvitro.Gamma.DataSerialization
 {

@@ -8,7 +8,7 @@ namespace Calvitro.Gamma.SerializationData
     /// Eine flexible Konfiguration fkür die verschiedenen Winkel von Start-/End-Punke je nach Achsenpolarität
     /// </summary>
     [Flags]
-    internal enum SerialWertReferenzMarker
+    internal enum SerialAchsenPolarität
     {
         /// <summary>
         /// Es gibt keine regelwidrige Polarität

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 namespace Calvitro.Collections
 {
     /// <summary>
-    /// A sequence that knows its size and the position of an item.
+    /// A sequence that knows its size, its items by position and the position of an item.
     /// </summary>
     public interface IEnumerableCount<T> : IEnumerable<T>
     {
         int Count { get; }
+
+        T this[int index] { get; }
 
         int IndexOf(T item);
     }

@@ -6,7 +6,7 @@ namespace Calvitro.Collections
     /// <summary>
     /// A list that raises AfterChanged with the changed items after every add, insert, remove and clear.
     /// </summary>
-    public class ListWithEvents<T> : IList<T>, IEnumerableWithEvents<T>
+    public class ListWithEvents<T> : IList<T>, IEnumerableWithEvents<T>, IEnumerableCount<T>
     {
         private readonly List<T> m_items = new List<T>();
 

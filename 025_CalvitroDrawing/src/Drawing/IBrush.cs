@@ -1,0 +1,9 @@
+using System.Drawing;
+
+namespace Calvitro.Drawing
+{
+    public interface IBrush
+    {
+        Color Color { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Calvitro.Gamma
+{
+    public interface IUser
+    {
+        string LoginName { get; }
+    }
+}
