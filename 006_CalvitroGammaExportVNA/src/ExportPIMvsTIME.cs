@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using Prüfsumme;
 using Calvitro;
-using Calvitro.Instruments;
 using Calvitro.Collections;
 using System.Globalization;
-using Calvitro.Exceptions;
 
 namespace Calvitro.Gamma.ExportVNA
 {
@@ -22,14 +20,15 @@ namespace Calvitro.Gamma.ExportVNA
         public static void VNAExportPIMvsTime(Trace trace, string name)
         {
             var Locale = new CultureInfo("en-US");
-            // '/' is a directory separator for the path APIs, so it is replaced before the file is
-            // opened.
-            if (name.Contains("/"))
+            // Where '/' is no directory separator (Windows takes both), a slash is replaced before
+            // the file is opened.
+            if (Path.DirectorySeparatorChar != '/' && name.Contains("/"))
             {
                 name = name.Replace("/", "-");
             }
 
             var sw = new StreamWriter(name);
+            sw.NewLine = "\r\n";
             //Header
             sw.WriteLine("<ANRITSU>");
             sw.WriteLine(string.Empty);

@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using Prüfsumme;
 using System.IO;
-using Calvitro.Instruments;
 using Calvitro.Collections;
 using Calvitro;
 using System.Globalization;
-using Calvitro.Exceptions;
 
 namespace Calvitro.Gamma.ExportVNA
 {
@@ -25,12 +23,13 @@ namespace Calvitro.Gamma.ExportVNA
 
             var Locale = new CultureInfo("en-US");
 
-            if (name.Contains("/"))
+            if (Path.DirectorySeparatorChar != '/' && name.Contains("/"))
             {
                 name = name.Replace("/", "-");
             }
 
             var sw = new StreamWriter(name);
+            sw.NewLine = "\r\n";
             // XML-Steuerbytes;
             sw.WriteLine("<ANRITSU>");
             if (!vswr)

@@ -1,6 +1,4 @@
 using Calvitro;
-using Calvitro.Exceptions;
-using Calvitro.Instruments;
 using Prüfsumme;
 using System;
 using System.Globalization;
@@ -23,6 +21,7 @@ namespace Calvitro.Gamma.ExportVNA
         {
             var Locale = new CultureInfo("en-US");
             var sw = new StreamWriter(name);
+            sw.NewLine = "\r\n";
             //Header
             sw.WriteLine("<ANRITSU>");
             sw.WriteLine();

@@ -19,6 +19,7 @@ namespace Calvitro.Gamma.ExportVNA
             // The writer is closed only at the end. The checksum step reopens the file by name, so
             // it must run after Close has flushed everything.
             StreamWriter Aus = new StreamWriter(name);
+            Aus.NewLine = "\r\n";
 
             Aus.WriteLine("<ANRITSU>");
             Aus.WriteLine("MODEL=" + trace.Gerät);
@@ -264,6 +265,7 @@ namespace Calvitro.Gamma.ExportVNA
         {
             CultureInfo cultureInfo = new CultureInfo("en-US");
             StreamWriter Aus = new StreamWriter(name);
+            Aus.NewLine = "\r\n";
 
             Aus.WriteLine("<ANRITSU>");
             Aus.WriteLine("FILE_MODE=DTF-RL");
@@ -418,6 +420,136 @@ namespace Calvitro.Gamma.ExportVNA
 
     internal class ExportDTP
     {
+        /// <summary>Exportiert eine PIM-Sweep-Kurve (MINIPIM) über der Frequenz.</summary>
+        /// <param name="trace">Die Kurve, die exportiert werden soll.</param>
+        /// <param name="name">Der Dateipfad und Dateiname, mit dem exportiert werden soll.</param>
+        public static void VNAExportDTP(Trace trace, string name)
+        {
+            CultureInfo cultureInfo = new CultureInfo("en-US");
+            TraceSweepPIM sweep = trace as TraceSweepPIM;
+            StreamWriter Aus = new StreamWriter(name);
+            Aus.NewLine = "\r\n";
+
+            Aus.WriteLine("<ANRITSU>");
+            Aus.WriteLine(string.Empty);
+            Aus.WriteLine("MODEL=" + trace.Gerät);
+            Aus.WriteLine("SN=" + trace.SerialNumber);
+            Aus.WriteLine("TYPE=DATA");
+            Aus.WriteLine("DESCR=" + trace.Name);
+            Aus.WriteLine(HilfsMethoden.Datum(trace));
+            Aus.WriteLine(string.Empty);
+            Aus.WriteLine("APP_NAME=MINIPIM");
+            Aus.WriteLine("CHECKSUM=");
+            Aus.WriteLine(string.Empty);
+
+            Aus.WriteLine("# Begin MINIPIM Setup");
+            Aus.WriteLine("<APP_SETUP>");
+            Aus.WriteLine(string.Empty);
+            Aus.WriteLine("# Begin TRACE A Setup");
+
+            int tscale = (int)(trace.ScaleTop - trace.ScaleBottom) / 10;
+            Aus.WriteLine("SCALE=" + tscale.ToString("0.000000", cultureInfo));
+            Aus.WriteLine("REFERENCE_LEVEL=" + trace.ScaleTop.ToString("0.000000", cultureInfo));
+            Aus.WriteLine("UI_DATA_POINTS=" + trace.GammaPoints.Count.ToString("0.000000", cultureInfo));
+            Aus.WriteLine("FREQ_START=" + trace.StartFrequency.ToString("0.000000", cultureInfo));
+            Aus.WriteLine("FREQ_STOP=" + trace.StopFrequency.ToString("0.000000", cultureInfo));
+
+            if (sweep != null)
+            {
+                Aus.WriteLine("FREQ_F1=" + (sweep.FixedF1 / 1000000).ToString("0.000000", cultureInfo));
+                Aus.WriteLine("FREQ_F2=" + (sweep.FixedF2 / 1000000).ToString("0.000000", cultureInfo));
+                Aus.WriteLine("FREQ_F1_START=" + (sweep.F1Start / 1000000).ToString("0.000000", cultureInfo));
+                Aus.WriteLine("FREQ_F1_STOP=" + (sweep.F1Stop / 1000000).ToString("0.000000", cultureInfo));
+                Aus.WriteLine("FREQ_F2_START=" + (sweep.F2Start / 1000000).ToString("0.000000", cultureInfo));
+                Aus.WriteLine("FREQ_F2_STOP=" + (sweep.F2Stop / 1000000).ToString("0.000000", cultureInfo));
+
+                double ordnung = 0;
+                if (sweep.Order == PIMFrequencyOrder.Von3)
+                    ordnung = 3;
+                if (sweep.Order == PIMFrequencyOrder.Von5)
+                    ordnung = 5;
+                if (sweep.Order == PIMFrequencyOrder.Von7)
+                    ordnung = 7;
+                Aus.WriteLine("IMD_ORDER_VALUE=" + ordnung.ToString("0.000000", cultureInfo));
+            }
+
+            Aus.WriteLine("FINAL_OUTPUT_POWER=" + trace.OutputPower.ToString("0.000000", cultureInfo));
+
+            if (trace.Cal)
+            { Aus.WriteLine("FULL_CALIBRATION=1.000000"); }
+            else
+            { Aus.WriteLine("FULL_CALIBRATION=0.000000"); }
+
+            Aus.WriteLine(string.Empty);
+            Aus.WriteLine();
+            Aus.WriteLine("# Begin VNA Marker Data");
+            Aus.WriteLine("<APP_CONFIG>");
+            Aus.WriteLine("");
+
+            // Zwölf Durchgänge mit je zwei Plätzen: MKR_PIM_*0 bis 23, die ungeraden immer leer
+            // mit Flag 131072. Der Marker selbst wird nicht verändert.
+            int Zähler = 0;
+            for (int i = 0; i < 12; i++)
+            {
+                if (i < trace.Markers.Count && trace.Markers[i].IsOn)
+                {
+                    int punkt = Math.Min(trace.Markers[i].PositionUnChecked, trace.GammaPoints.Count - 1);
+                    double HF = HilfsMethoden.Markerposition_PIMSpektrumView(i, trace);
+                    Aus.WriteLine("MKR_PIM_FREQM" + Zähler + "=" + HF.ToString("0.000000", cultureInfo));
+                    Aus.WriteLine("MKR_PIM_POINT" + Zähler + "=" + punkt);
+                    Aus.WriteLine("MKR_PIM_MAGNT" + Zähler + "=" + (trace.GammaPoints[punkt] + trace.OutputPower).ToString("0.000000", cultureInfo));
+                    Aus.WriteLine("MKR_PIM_FLAGS" + Zähler + "=65545");
+                }
+                else
+                {
+                    Aus.WriteLine("MKR_PIM_FREQM" + Zähler + "=0.000000");
+                    Aus.WriteLine("MKR_PIM_POINT" + Zähler + "=0");
+                    Aus.WriteLine("MKR_PIM_MAGNT" + Zähler + "=0.000000");
+                    Aus.WriteLine("MKR_PIM_FLAGS" + Zähler + "=0");
+                }
+
+                Zähler++;
+
+                Aus.WriteLine("MKR_PIM_FREQM" + Zähler + "=0.000000");
+                Aus.WriteLine("MKR_PIM_POINT" + Zähler + "=0");
+                Aus.WriteLine("MKR_PIM_MAGNT" + Zähler + "=0.000000");
+                Aus.WriteLine("MKR_PIM_FLAGS" + Zähler + "=131072");
+
+                Zähler++;
+            }
+
+            Aus.WriteLine();
+
+            int Zähler2 = 0;
+            Aus.WriteLine("# Upper Limit0");
+            Aus.WriteLine("LIMIT_FLAG=4");
+            Aus.WriteLine("LIMIT_TYPE=4");
+            foreach (Limit Object in trace.Limits)
+            {
+                if (Object.IsOn == false) { continue; }
+                Aus.WriteLine("LIMIT_POINT" + Zähler2 + "=" + (Math.Round(Object.Start, 2) * 1000000000).ToString("0.000000", cultureInfo) + " " + (Math.Round(Object.StartHeight, 4) * 1000).ToString(cultureInfo) + " 0");
+                Zähler2++;
+                Aus.WriteLine("LIMIT_POINT" + Zähler2 + "=" + (Math.Round(Object.End, 2) * 1000000000).ToString("0.000000", cultureInfo) + " " + (Math.Round(Object.EndHeight, 4) * 1000).ToString(cultureInfo) + " 0");
+                Zähler2++;
+            }
+
+            Aus.WriteLine(string.Empty);
+            Aus.WriteLine("# Begin TRACE A Data");
+
+            // Punkt n liegt bei StartFrequency + n * Span / (Count - 1) wie in der Spektrum-Ansicht;
+            // der Wert ist dBc plus Ausgangsleistung wie beim PIM-über-Zeit-Export.
+            for (int i = 0; i < trace.GammaPoints.Count; i++)
+            {
+                double Frequenz = trace.StartFrequency;
+                if (trace.GammaPoints.Count > 1)
+                    Frequenz += i * (trace.StopFrequency - trace.StartFrequency) / (trace.GammaPoints.Count - 1);
+                double Betrag = trace.GammaPoints[i] + trace.OutputPower;
+                Aus.WriteLine("P_" + i + "=" + Betrag.ToString("0.000000", cultureInfo) + " , " + Frequenz.ToString("0.000000", cultureInfo) + " MHz");
+            }
+
+            Aus.Close();
+            Checksumme.ChecksummeInDateiErstellen(name);
+        }
     }
 
     /// <summary>Klasse Export_VNAPIM_csv.</summary>
@@ -431,13 +563,13 @@ namespace Calvitro.Gamma.ExportVNA
             // Writes the PIM spectrum view file. The trace must be a TracePIMFrequency, or else
             // the casts below yield null and throw.
             CultureInfo cultureInfo = new CultureInfo("en-US");
-            if (name.Contains("/"))
+            if (Path.DirectorySeparatorChar != '/' && name.Contains("/"))
             {
-                // Every slash in the path becomes a hyphen, so it is not treated as a directory
-                // separator.
+                // Where '/' is no directory separator, every slash becomes a hyphen.
                 name = name.Replace("/", "-");
             }
             StreamWriter Aus = new StreamWriter(name);
+            Aus.NewLine = "\r\n";
 
             Aus.WriteLine("<ANRITSU>");
             Aus.WriteLine(string.Empty);

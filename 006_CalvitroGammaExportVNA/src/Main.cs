@@ -1,13 +1,6 @@
 using System;
 using System.IO;
-using System.Windows.Forms;
 
-using Obvozo.Readout;
-using Gamma;
-using Calvitro.Gamma.LibraryPimSystem;
-using Calvitro.Readout.Formulas;
-using Calvitro.Readout.CustomerXMLData;
-using Calvitro.Gamma.Readout;
 
 namespace Calvitro.Gamma.ExportVNA
 {

@@ -16,11 +16,11 @@ namespace Calvitro.Gamma.ExportBitmap
         {
             InitializeComponent();
             this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            SettingsImArbeitsOrdnerSichern.Laden();
             Init();
 
             // Closing writes the settings file on every close, including the title-bar button.
             this.Closing += ExportKonfiguration_Closing;
-            SettingsImArbeitsOrdnerSichern.Laden();
         }
 
         private void ExportKonfiguration_Closing(object sender, CancelEventArgs e)
