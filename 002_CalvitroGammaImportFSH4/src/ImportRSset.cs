@@ -31,9 +31,8 @@ namespace Calvitro.Gamma.ImportFSH4
             if (!Directory.Exists(pfad))
                 Directory.CreateDirectory(pfad);
             var proc = new Process();
-            // The converter path is fixed; if it is absent, Process.Start throws before any file
-            // is read.
-            proc.StartInfo.FileName = Path.Combine("C:\\", "Program Files (x86)", "Rohde-Schwarz", "InstrumentView", "InstrumentView.exe");
+            // If no converter is found, Process.Start throws before any file is read.
+            proc.StartInfo.FileName = KonverterPfad();
             proc.StartInfo.Arguments = "-ConvertToCSV \"" + datei + "\" \"" + pfad2 + "\"";
             proc.StartInfo.UseShellExecute = true;
             proc.StartInfo.RedirectStandardOutput = false;
@@ -54,7 +53,7 @@ namespace Calvitro.Gamma.ImportFSH4
             // In spectrum mode this replaces trace with a new TraceAnlyzer and sets traceAnalyzer
             // to the same object.
             MessModus.Auslesen(ref trace, plotZeilen, maßeinheit, ref traceAnalyzer, datensatz);
-            // Namensfilter collects characters backwards up to the last backslash, so reversing
+            // Namensfilter collects characters backwards up to the last backslash or slash, so reversing
             // yields the file name in its correct order.
             trace.Name = StringZerlegen.Namenumdrehen(StringZerlegen.Namensfilter(datei));
             if (traceAnalyzer != null)
@@ -197,6 +196,19 @@ namespace Calvitro.Gamma.ImportFSH4
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// The installed InstrumentView; without it the converter beside the plug-in, where the build
+        /// lays its stand-in (stubs/InstrumentView).
+        /// </summary>
+        private static string KonverterPfad()
+        {
+            var installiert = Path.Combine("C:\\", "Program Files (x86)", "Rohde-Schwarz", "InstrumentView", "InstrumentView.exe");
+            var nebenPlugin = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ImportRSset).Assembly.CodeBase).LocalPath), "InstrumentView.exe");
+            if (!File.Exists(installiert) && File.Exists(nebenPlugin))
+                return nebenPlugin;
+            return installiert;
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace Calvitro.Gamma.ImportFSH4
             for (int i = name.Length - 1; i > 1; i--)
             {
                 s = name.Substring(i, 1);
-                if (s == c)
+                if (s == c || s == "/")
                     return e.ToString(); ;
                 e.Append(s);
             }

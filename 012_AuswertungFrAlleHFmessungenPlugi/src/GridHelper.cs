@@ -1,5 +1,4 @@
 using Calvitro.Gamma;
-using Calvitro.Gamma.Masken;
 using Calvitro.Gui.Wpf.Controls;
 using ZendazaControls;
 using System.Collections.Generic;

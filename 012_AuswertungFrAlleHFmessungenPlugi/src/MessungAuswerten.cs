@@ -378,7 +378,7 @@ namespace AuswertungFürAlleHFmessungen_Plugin
                                 einzelmessung.MarkerDaten.Markername.Add(Calvitro.GlobalTranslatorService.Translate("Δ") + " " + gl.ReferenceMarker.Name);
                             // With DeltaABS set on the application the sign is dropped, so a delta
                             // of -3.456 shows as "  3.46" instead of " -3.46".
-                            einzelmessung.MarkerDaten.Messwert.Add(MyToString.myToString(Math.Round(Main.Application.DeltaABS ? Math.Abs(gl.Delta.Value) :  gl.Delta.Value, 2)));
+                            einzelmessung.MarkerDaten.Messwert.Add(MyToString.myToString(Math.Round(DeltaABS() ? Math.Abs(gl.Delta.Value) :  gl.Delta.Value, 2)));
                                 einzelmessung.MarkerDaten.Position.Add(Calvitro.GlobalTranslatorService.Translate("Δ"));
                             }
                         }
@@ -466,6 +466,15 @@ namespace AuswertungFürAlleHFmessungen_Plugin
             }
 
             return einzelmessung;
+        }
+
+        /// <summary>
+        /// In a method of its own, so that Main, whose field names the WPF window, is loaded only
+        /// when a delta is shown.
+        /// </summary>
+        private static bool DeltaABS()
+        {
+            return Main.Application.DeltaABS;
         }
 
         /// <summary>

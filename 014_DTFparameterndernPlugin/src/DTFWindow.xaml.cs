@@ -12,7 +12,6 @@ namespace DTFparameterÄndern_Plugin
     using Calvitro.Gui.Wpf.Controls;
     using ResourcesCached = Zendaza.Icons.ResourcesCached;
     using static System.DateTime;
-    using Common;
 
     public partial class DTFWindow : CalvitroWindow
     {
@@ -175,6 +174,7 @@ namespace DTFparameterÄndern_Plugin
                 trace.End = KurvenParameterÄndern.VerkürzungsfaktorAuf1setzen(trace.End, trace.RelativePropagationVelocy);
                 trace.End = KurvenParameterÄndern.Verkürzungsfaktor1nachNeu(trace.End, m_verkFaktorNeu);
                 trace.RelativePropagationVelocy = m_verkFaktorNeu;
+                m_application.SetUnsaved(trace.GetDokument());
 
                 zeichenPanel.TraceZeichnen = trace;
 

@@ -5,9 +5,7 @@ using System.Globalization;
 using System.IO;
 using ZeichenKettenZerlegen;
 using VnaImportHelfer;
-using static PublicEnums;
 using static Calvitro.Gamma.Import_DAT.DatTypEnum;
-using Mesprove;
 
 namespace Calvitro.Gamma.Import_DAT
 {

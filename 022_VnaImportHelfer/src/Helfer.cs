@@ -96,7 +96,7 @@ namespace VnaImportHelfer
         /// <param name="lastPosValue"></param>
         /// <param name="trace"></param>
         /// <param name="dataPointsCount"></param>
-        public static void LimitEinlesen(string wert, string befehl, bool limitOn, Vektor2D lastPosValue, Trace trace, int dataPointsCount)
+        public static void LimitEinlesen(string wert, string befehl, ref bool limitOn, ref Vektor2D lastPosValue, Trace trace, int dataPointsCount)
         {
             Match match = System.Text.RegularExpressions.Regex.Match(befehl, @"^LIMIT_[A-Z0-9_]*FLAG$");
             if (match.Success)
@@ -133,8 +133,6 @@ namespace VnaImportHelfer
                     if (trace.MeasurementMode.EinheitY == "VSWR") //VSWR
                         posY /= 1e3;
                     pos = new Vektor2D(posX, posY);
-                    // limitOn and lastPosValue are value parameters. Changes to them do not reach
-                    // the caller, and limitOn as passed in decides whether POINT entries are read.
                     if ((pos != null) && (lastPosValue != null))
                     {
                         // A segment is created only when the X step covers at least one data

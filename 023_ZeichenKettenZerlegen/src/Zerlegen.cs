@@ -6,7 +6,7 @@ using System.Text;
 
 namespace ZeichenKettenZerlegen
 {
-    public class Zerlegen
+    public static class Zerlegen
     {
         /// <summary>
         /// Splits at line feed, carriage return, slash, double quote and comma. Separators are
@@ -78,7 +78,7 @@ namespace ZeichenKettenZerlegen
         /// <summary>
         /// nimmt einen string und wandelt ihn in ein double um
         /// </summary>
-        public static double NurZahlenMitKommaUndVorzeichen(string wertAlsString)
+        public static double NurZahlenMitKommaUndVorzeichen(this string wertAlsString)
         {
 
             StringBuilder wert = new StringBuilder();

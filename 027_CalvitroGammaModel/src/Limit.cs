@@ -16,7 +16,7 @@ namespace Calvitro.Gamma
         private bool m_useEnd;
         private double m_startHeight;
         private double m_endHeight;
-        private bool m_isOn;
+        private bool m_isOn = true;
         private bool m_isUpperLimit;
         private bool m_niemalsRot;
 

@@ -42,9 +42,9 @@ namespace Calvitro.Gamma
             Eintragen(MeasurementModes.RL, "Return Loss", "RTL", GHz, "dB", true, false, Darstellung.DB);
             Eintragen(MeasurementModes.SWR, "VSWR", "VSWR", GHz, "VSWR", true, false, Darstellung.VSWR);
             Eintragen(MeasurementModes.CableLossFrequency, "Cable Loss", "CL", GHz, "dB", true, false, Darstellung.CL);
-            Eintragen(MeasurementModes.RlDistance, "DTF Return Loss", "DTF", Meter, "dB", false, false, Darstellung.DB);
-            Eintragen(MeasurementModes.SwrDistance, "DTF VSWR", "DTF VSWR", Meter, "VSWR", false, false, Darstellung.VSWR);
-            Eintragen(MeasurementModes.MrhoDistance, "DTF mRho", "DTF mRho", Meter, "mRho", false, false, Darstellung.MRho);
+            Eintragen(MeasurementModes.RlDistance, "Distance to Fault Return Loss", "DTF", Meter, "dB", false, false, Darstellung.DB);
+            Eintragen(MeasurementModes.SwrDistance, "Distance to Fault VSWR", "DTF VSWR", Meter, "VSWR", false, false, Darstellung.VSWR);
+            Eintragen(MeasurementModes.MrhoDistance, "Distance to Fault mRho", "DTF mRho", Meter, "mRho", false, false, Darstellung.MRho);
             Eintragen(MeasurementModes.RlDistanceTime, "DTF Return Loss Time", "DTF Time", "ns", "dB", false, false, Darstellung.DB);
             Eintragen(MeasurementModes.VSWRFrequency, "VSWR Frequency", "VSWR", GHz, "VSWR", true, false, Darstellung.VSWR);
             Eintragen(MeasurementModes.CorrVSWR, "Corrected VSWR", "VSWR", GHz, "VSWR", true, false, Darstellung.VSWR);

@@ -3,7 +3,6 @@ using StatusTypen = System.Int64;
 using System;
 using System.Windows.Forms;
 using System.Globalization;
-using Mesprove.Data;
 
 namespace Calvitro.Gamma.ImportVNA
 {

@@ -62,11 +62,11 @@ namespace Calvitro.Gamma.ImportVNA
                     // setLimits runs before the current line is parsed, so it sees the befehl and
                     // stringWert of the previous key=value line. befehl and stringWert keep their
                     // last values when a line has no '='.
-                    setLimits(befehl, stringWert, traceDTF,traceRTLscal, limit, limitOnDTF, lastPosValueDTF, rtlLimit, anzahlPunkte);
+                    setLimits(befehl, stringWert, traceDTF,traceRTLscal, limit, ref limitOnDTF, ref lastPosValueDTF, rtlLimit, anzahlPunkte);
 
                     Match match = RegExAusgabe(line, ref befehl, ref stringWert, ref parameter);
 
-                    switch (befehl)
+                    switch (befehl == "LIMIT_TYPE" ? befehl + "=" + stringWert : befehl)
                     {
                         case "LIMIT_TYPE=9": // wenn Limits vom DTF-Trace
                             rtlLimit = false;
@@ -151,7 +151,7 @@ namespace Calvitro.Gamma.ImportVNA
 
                     // This runs after the switch, so dtfMarker already reflects a MKR_CHAN line on
                     // this same line.
-                    Markers(match, befehl, stringWert, traceDTF, traceRTLscal, anzahlPunkte, marker,dtfMarker, referenzMarkerZähler, markers, markerTrace, markerFlag, referenzMarker);
+                    Markers(match, befehl, stringWert, traceDTF, traceRTLscal, anzahlPunkte, ref marker,dtfMarker, ref referenzMarkerZähler, markers, ref markerTrace, ref markerFlag, ref referenzMarker);
 
 					// Called for every line, but it only acts on lines starting with "P_".
 					GammaPointsEinlesen(line, traceRTLscal, traceDTF);
@@ -223,7 +223,7 @@ namespace Calvitro.Gamma.ImportVNA
 
 
 
-        private void Markers(Match match, string befehl, string stringWert, Trace traceDTF, Trace traceRTL, int anzahlPunkte, Marker marker, bool dtfMarker,int referenzMarkerZähler, List<Marker> allMarker, int markerTrace, int markerFlag, Marker lastRefMarker)
+        private void Markers(Match match, string befehl, string stringWert, Trace traceDTF, Trace traceRTL, int anzahlPunkte, ref Marker marker, bool dtfMarker,ref int referenzMarkerZähler, List<Marker> allMarker, ref int markerTrace, ref int markerFlag, ref Marker lastRefMarker)
         {
             // Group 1 holds the prefix and group 2 the index. For example, MKR_DLT_POINT3 gives
             // "DLT_" and "3".
@@ -325,7 +325,7 @@ namespace Calvitro.Gamma.ImportVNA
 
 
 
-        private void setLimits(string befehl, string stringWert, Trace traceDTF,Trace traceRTL, Limit limit, bool limitOnDTF, PositionValue lastPosValue, bool rtlLimit, int anzahlPunkte)   //setzt die Limits in die Limitlisten der Traces
+        private void setLimits(string befehl, string stringWert, Trace traceDTF,Trace traceRTL, Limit limit, ref bool limitOnDTF, ref PositionValue lastPosValue, bool rtlLimit, int anzahlPunkte)   //setzt die Limits in die Limitlisten der Traces
         {
             // A FLAG line enables limit points when bit 4 is set, and restarts the segment chain.
             Match match = System.Text.RegularExpressions.Regex.Match(befehl, @"^LIMIT_[A-Z0-9_]*FLAG$");

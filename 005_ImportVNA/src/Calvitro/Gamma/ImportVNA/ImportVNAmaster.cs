@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Windows.Forms;
-using Mesprove.Interrupt;
-using Calvitro.Mesprove.Data;
-using Pruefsummen = Calvitro.Pruefsumme.Pruefsummen;
-using Common;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using VnaImportHelfer;
-using Mesprove.Umrechnungen;
 
 namespace Calvitro.Gamma.ImportVNA
 {  

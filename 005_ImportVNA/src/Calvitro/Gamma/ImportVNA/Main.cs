@@ -1,7 +1,6 @@
 using System;
 using Calvitro;
 using Calvitro.Gamma;
-using Calvitro.Gamma.Common;
 
 namespace Calvitro.Gamma.ImportVNA
 {
