@@ -14,6 +14,16 @@ namespace NeuronalesNetzwerk
         Sonstiges,
         DoppelterPeak,
         LoserStecker,
-        NichtsGefunden
+        NichtsGefunden,
+
+        // Namen, unter denen der Checker dieselben Klassen liest
+        Später = AVV,
+        Früher = ANT,
+        ShortCircuit = OffenesEnde,
+        Abschloss = Peak,
+        Kabeldefekt = Sonstiges,
+        LooseConnection = LoserStecker,
+        DetectNothing = NichtsGefunden,
+        nichts = NichtsGefunden
     }
 }

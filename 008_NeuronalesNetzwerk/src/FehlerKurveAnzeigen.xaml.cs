@@ -1,8 +1,6 @@
 using CheckerKonfigurator;
 using Calvitro.Gamma;
 using Calvitro.Gui.Wpf.Controls;
-using MesproveControls;
-using Mesprove.Data;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,5 @@
 using Calvitro.Gamma;
-using Calvitro.Mesprove.Common.Exceptions;
-using MesproveControls;
+using ZendazaControls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -8,9 +7,7 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Controls;
 using CheckerKonfigurator;
-using Calvitro.Mesprove.Common.Dialogs;
 using System.Media;
-using Drawing.Common;
 
 
 

@@ -15,6 +15,14 @@ namespace NeuronalesNetzwerk
             Unbenutz1 = 5,
             Unbenutzt2 = 6,
 
+            // Namen, unter denen der Checker dieselben Klassen liest
+            Normal = Antenne,
+            ant = Antenne,
+            avv = AVV,
+            AVVuplink = AVVulDef,
+            AVVdownlink = AVVdlDef,
+            KeinLimit = Kurzschluss,
+
         }
     }
 }

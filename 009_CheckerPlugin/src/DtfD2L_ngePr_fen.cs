@@ -32,7 +32,7 @@ namespace Checker_Plugin
                     letztesEvent = m.Position;
             }
 
-            double letztesEventMeter = Umrechnungen.PointNachWertUmrechner(trace, letztesEvent);
+            double letztesEventMeter = Umrechnungen.PointNachWertUmrechner(trace, (int)letztesEvent);
 
             // Vertical middle of the scale, used as the arrow height.
             y = (trace.ScaleBottom - trace.ScaleTop) / 2;

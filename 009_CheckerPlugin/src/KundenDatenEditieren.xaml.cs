@@ -6,7 +6,6 @@ using CheckerKonfigurator;
 using Calvitro;
 using Calvitro.Gamma.Drawings;
 using Calvitro.Gui.Wpf.Controls;
-using Mesprove.Icons;
 
 namespace Checker_Plugin
 {
@@ -150,7 +149,7 @@ namespace Checker_Plugin
             var kopieren = new MenuItem();
             kopieren.Header = GlobalTranslatorService.Translate("Kopieren", "", "de");
             kopieren.Click += Kopieren_Click;
-            kopieren.Icon = ResourcesHelper.ToFrameworkElement(Mesprove.Icons.ResourcesCached.Kopie,17,17);
+            kopieren.Icon = ResourcesHelper.ToFrameworkElement(Zendaza.Icons.ResourcesCached.Kopie,17,17);
             // Each menu item carries the project itself in its Tag so the handlers can find it in
             // both the panel and the list.
             kopieren.Tag = button.Tag;

@@ -4,10 +4,10 @@ using Calvitro;
 using Calvitro.Gamma;
 using Calvitro.Gui.Wpf.Controls.Logging;
 using Calvitro.Logging;
-using Mesprove.Icons;
+using Zendaza.Icons;
 using System.Windows;
 using Calvitro.Gamma.Drawings;
-using MesproveControls;
+using ZendazaControls;
 using System.Windows.Controls;
 
 namespace Checker_Plugin

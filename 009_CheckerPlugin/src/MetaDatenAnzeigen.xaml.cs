@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Calvitro.Gamma;
 using Calvitro.Gui.Wpf.Controls;
-using Mesprove.Icons;
 
 
 namespace Checker_Plugin

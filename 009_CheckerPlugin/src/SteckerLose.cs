@@ -33,7 +33,7 @@ namespace Checker_Plugin
             letzerteventMeter = 0;
             for (int i = detekteteFehler.Count - 1; i >= 0; i--)
             {
-                double ereignisPositionMeter = Umrechnungen.PointNachWertUmrechner(trace, detekteteFehler[i].EreignisPositionEnde);
+                double ereignisPositionMeter = Umrechnungen.PointNachWertUmrechner(trace, (int)detekteteFehler[i].EreignisPositionEnde);
 
                 if (ereignisPositionMeter > letzerteventMeter)
                     letzerteventMeter = ereignisPositionMeter;

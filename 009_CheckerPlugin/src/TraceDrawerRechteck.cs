@@ -19,7 +19,7 @@ namespace Checker_Plugin
 		readonly List<Fehler> m_fehlerliste;
 		readonly ITraceDrawer m_innerDrawer;
 
-		public TraceDrawerRechteck(Trace trace, List<Fehler> Fehlerliste, ITraceDrawer innerDrawer)
+		public TraceDrawerRechteck(Trace trace, List<Fehler> Fehlerliste = null, ITraceDrawer innerDrawer = null)
 		{
 			m_fehlerliste = Fehlerliste;
 			m_trace = trace;

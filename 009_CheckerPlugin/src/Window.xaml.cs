@@ -11,8 +11,7 @@ using Calvitro.Logging;
 using System.Windows.Media;
 using Calvitro.Gamma.Drawings;
 using Calvitro.Gui.Wpf.Controls;
-using Mesprove.Icons;
-using MesproveControls;
+using ZendazaControls;
 
 namespace Checker_Plugin
 {
@@ -41,7 +40,7 @@ namespace Checker_Plugin
         public Window(IApplication application)
         {
             InitializeComponent();
-            this.Icon = WpfBitMapHelper.ConvertFrameworkElementToBitmapImageIcon(ResourcesHelper.ToFrameworkElement(Mesprove.Icons.ResourcesCached.Checker,17,17));
+            this.Icon = WpfBitMapHelper.ConvertFrameworkElementToBitmapImageIcon(ResourcesHelper.ToFrameworkElement(Zendaza.Icons.ResourcesCached.Checker,17,17));
             m_application = application;
 
             // Die Fenster einstellungen

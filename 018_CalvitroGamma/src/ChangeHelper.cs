@@ -118,7 +118,7 @@ namespace Calvitro.Gamma
             var marker = te.Tag as Marker;
             ContextMenuHelfer.MarkerOnOffInvertieren(marker);
 
-            Drawing v = Zendaza.Icons.ResourcesCached.Marker;
+            System.Windows.Media.Drawing v = Zendaza.Icons.ResourcesCached.Marker;
             if (!marker.IsOn)
                 v = Zendaza.Icons.ResourcesCached.MarkerOff;
 
@@ -134,7 +134,7 @@ namespace Calvitro.Gamma
             var limit = te.Tag as Limit;
             ContextMenuHelfer.LimitOnOffInvertieren(limit);
             
-            Drawing v = Zendaza.Icons.ResourcesCached.Limit;
+            System.Windows.Media.Drawing v = Zendaza.Icons.ResourcesCached.Limit;
             if (!limit.IsOn)
                 v = Zendaza.Icons.ResourcesCached.LimitOff;
 
@@ -150,7 +150,7 @@ namespace Calvitro.Gamma
                 if (keyValuePair.Key == marker)
                 {
                     TreeViewItem te = GetNode(chapterNodeDict, keyValuePair);
-                    Drawing v = Zendaza.Icons.ResourcesCached.Marker;
+                    System.Windows.Media.Drawing v = Zendaza.Icons.ResourcesCached.Marker;
                     if (!marker.IsOn)
                         v = Zendaza.Icons.ResourcesCached.MarkerOff;
 
@@ -166,7 +166,7 @@ namespace Calvitro.Gamma
                 if (keyValuePair.Key == limit)
                 {
                     TreeViewItem te = GetNode(chapterNodeDict, keyValuePair);
-                    Drawing v = Zendaza.Icons.ResourcesCached.Limit;
+                    System.Windows.Media.Drawing v = Zendaza.Icons.ResourcesCached.Limit;
                     if (!limit.IsOn)
                         v = Zendaza.Icons.ResourcesCached.LimitOff;
                     

@@ -1,4 +1,3 @@
-using Zendaza.Drawings;
 using System.Collections.Generic;
 using System.IO;
 

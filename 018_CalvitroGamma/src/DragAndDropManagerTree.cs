@@ -1,4 +1,4 @@
-using MesproveControls;
+using ZendazaControls;
 using System;
 using System.Collections.Generic;
 using System.Linq;

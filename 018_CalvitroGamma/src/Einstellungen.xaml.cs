@@ -1,6 +1,5 @@
-using Calvitro.GlobalTranslatorService;
 using Calvitro.Gui.Wpf.Controls;
-using MesproveControls;
+using ZendazaControls;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
@@ -262,7 +261,7 @@ namespace Calvitro.Gamma
             OpenFolder fd = new OpenFolder();
             fd.PfadMitDateinameFürSettingsSpeicherung = Properties.Settings.Default.LetzterOpenSavePfad;
             fd.RootFolder = updatePfad.Text;
-            fd.Title = GlobalTranslatorService.GlobalTranslatorService.Translate("Bitte Update Pfad auswählen.", "", "de");
+            fd.Title = GlobalTranslatorService.Translate("Bitte Update Pfad auswählen.", "", "de");
             fd.ShowDialog();
             if (fd.DialogResult.Value == true)
             {

@@ -1,5 +1,5 @@
 using Calvitro.Gamma.Drawings;
-using MesproveControls;
+using ZendazaControls;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -30,7 +30,7 @@ namespace Calvitro.Gamma
             // OK stays hidden until an export is selected; see listBox_SelectionChanged.
             oK.Visibility = Visibility.Hidden;
 
-            GlobalTranslatorService.GlobalTranslatorService.Translate(this.Name);
+            GlobalTranslatorService.Translate(this.Name);
 
             foreach (IExport exp in exporte)
             {

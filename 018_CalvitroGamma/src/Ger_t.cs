@@ -100,9 +100,19 @@ namespace Calvitro.Gamma
         /// </summary>
         public static Type GetGerätetyp(MySerialPort port, ref string lesen)
         {
-            foreach (Type typ in Assembly.GetAssembly(typeof(Gerät)).GetTypes())
+            Type[] typen;
+            try
             {
-                if (typ.BaseType == typeof(Gerät))
+                typen = Assembly.GetAssembly(typeof(Gerät)).GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                // Where the assembly's WPF types can't be loaded (Mono), the other types are still listed.
+                typen = e.Types;
+            }
+            foreach (Type typ in typen)
+            {
+                if (typ != null && typ.BaseType == typeof(Gerät))
                 {
                     byte[] lesenDaten = new byte[] { 0x45 };
                     lesen = port.ReadString(lesenDaten);

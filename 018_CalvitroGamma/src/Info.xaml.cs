@@ -1,6 +1,5 @@
 namespace Calvitro.Gamma
 {
-    using Calvitro.GlobalTranslatorService;
     using Calvitro.Gui.Wpf.Controls;
     using System.Reflection;
     using System.Text;

@@ -1,4 +1,4 @@
-using MesproveControls;
+using ZendazaControls;
 using PdfSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
@@ -223,7 +223,6 @@ namespace Calvitro.Gamma
 			// permissions below apply.
 			permissions.OwnerPassword = ErzeugeZufallString(20);
 
-			permissions.PermitAccessibilityExtractContent = false;
 			permissions.PermitAnnotations = true;
 			permissions.PermitAssembleDocument = false;
 			permissions.PermitExtractContent = false;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Xml.Serialization;
 
-using Calvitro.Serialize;
 
 namespace Calvitro.Gamma
 {

@@ -1,4 +1,3 @@
-using Calvitro.Serialize;
 
 namespace Calvitro.Gamma
 {

@@ -7,7 +7,7 @@ using Calvitro.Gamma.Math2D;
 
 namespace Calvitro.Gamma
 {
-	using MesproveControls;
+	using ZendazaControls;
 	using System.Drawing.Drawing2D;
 	using System.Drawing.Imaging;
 	using System.Drawing.Text;

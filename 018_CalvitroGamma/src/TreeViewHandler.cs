@@ -1,17 +1,13 @@
 using Calvitro.Collections;
-using Calvitro.Gamma.Stackdedata;
 using Calvitro.Gui.Wpf.Controls;
-using Mesprove.Domain.Numbers;
-using Mesprove.Icons;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using MesproveControls;
+using ZendazaControls;
 using Mesprove;
-using CommandStacking;
 using Calvitro.Gamma.Drawings;
 
 namespace Calvitro.Gamma
@@ -142,7 +138,7 @@ namespace Calvitro.Gamma
             {
                 if (action == ListChange.Add)
                 {
-                    var textBoxMaker = new TreeViewItemEditNameControl(itemDokument.FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(itemDokument)), Mesprove.Icons.ResourcesCached.Document, null, 20, itemDokument.DokumentNichtGespeichert);
+                    var textBoxMaker = new TreeViewItemEditNameControl(itemDokument.FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(itemDokument)), Zendaza.Icons.ResourcesCached.Document, null, 20, itemDokument.DokumentNichtGespeichert);
                     TreeViewItem dokumentNode = new TreeViewItem
                     {
                         Header = textBoxMaker,
@@ -201,7 +197,7 @@ namespace Calvitro.Gamma
                 if (item.Key == sender as Dokument)
                 {
                     var node = ChangeHelper.GetNode(m_chapterNodeDict, item);
-                    var svgicon = Mesprove.Icons.ResourcesCached.Document;
+                    var svgicon = Zendaza.Icons.ResourcesCached.Document;
                     node.Header = new TreeViewItemEditNameControl((sender as Dokument).FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(sender as Dokument)), svgicon, null, 20, (sender as Dokument).DokumentNichtGespeichert);
                     return;
                 }
@@ -244,7 +240,7 @@ namespace Calvitro.Gamma
                     // template context menu instead of the default header.
                     if (firstTrace.IsVorlage)
                     {
-                        textBox = new TreeViewItemEditNameControl(itemDatensatz.FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(itemDatensatz.GetDokument())), Mesprove.Icons.ResourcesCached.Vorlagen, firstTrace, Properties.Settings.Default.DatensatzIconGröße, false);
+                        textBox = new TreeViewItemEditNameControl(itemDatensatz.FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(itemDatensatz.GetDokument())), Zendaza.Icons.ResourcesCached.Vorlagen, firstTrace, Properties.Settings.Default.DatensatzIconGröße, false);
                     }
 
                     TreeViewItem datensatzNode = new TreeViewItem
@@ -339,7 +335,7 @@ namespace Calvitro.Gamma
                     object textBox = new object();
                     if (itemTrace.IsVorlage)
                     {
-                        textBox = new TreeViewItemEditNameControl(itemTrace.GetDatensatz().FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(itemTrace.GetDokument())), Mesprove.Icons.ResourcesCached.Vorlagen, itemTrace, Properties.Settings.Default.TraceIconGröße, false);
+                        textBox = new TreeViewItemEditNameControl(itemTrace.GetDatensatz().FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(itemTrace.GetDokument())), Zendaza.Icons.ResourcesCached.Vorlagen, itemTrace, Properties.Settings.Default.TraceIconGröße, false);
                     }
                     else
                     {
@@ -383,7 +379,7 @@ namespace Calvitro.Gamma
                     // trace reuses the existing folder instead of building a duplicate.
                     if (!m_chapterNodeDict.ContainsKey(itemTrace.Markers))
                     {
-                        TreeViewItem markerNode = MesproveControls.WpfTreeHelper.SVGItemErzeugen(null, "Markers".Translate(), Mesprove.Icons.ResourcesCached.FolderMarkerClose);
+                        TreeViewItem markerNode = ZendazaControls.WpfTreeHelper.SVGItemErzeugen(null, "Markers".Translate(), Zendaza.Icons.ResourcesCached.FolderMarkerClose);
                         markerNode.ContextMenu = new ContextMenu();
                         if (itemTrace is TraceOTDR)
                         {
@@ -412,7 +408,7 @@ namespace Calvitro.Gamma
                     if (itemTrace.MeasurementMode.Mode != MeasurementModes.Fdr
                     && !m_chapterNodeDict.ContainsKey(itemTrace.Limits))
                     {
-                        TreeViewItem limitNode = MesproveControls.WpfTreeHelper.SVGItemErzeugen(null, "Limits".Translate(), Mesprove.Icons.ResourcesCached.FolderLimitClose);
+                        TreeViewItem limitNode = ZendazaControls.WpfTreeHelper.SVGItemErzeugen(null, "Limits".Translate(), Zendaza.Icons.ResourcesCached.FolderLimitClose);
                         limitNode.ContextMenu = new ContextMenu();
                         limitNode.ContextMenu.CreateMenu(limitNode, () => m_contextMenüs.CreateLimitsMenuItems(itemTrace));
                         limitNode.Expanded += NodeLimits_ExpandedLimits;
@@ -464,7 +460,7 @@ namespace Calvitro.Gamma
         private void NodeLimits_CollapsedLimits(object sender, RoutedEventArgs e)
         {
             TreeViewItem item = sender as TreeViewItem;
-            item.ItemSVGIconÄndern(Mesprove.Icons.ResourcesCached.FolderLimitClose);
+            item.ItemSVGIconÄndern(Zendaza.Icons.ResourcesCached.FolderLimitClose);
         }
 
         private void NodeLimits_ExpandedLimits(object sender, RoutedEventArgs e)
@@ -475,7 +471,7 @@ namespace Calvitro.Gamma
             {
                 return;
             }
-            item.ItemSVGIconÄndern(Mesprove.Icons.ResourcesCached.FolderLimitOpen);
+            item.ItemSVGIconÄndern(Zendaza.Icons.ResourcesCached.FolderLimitOpen);
         }
 
         private void NodeMarkers_ExpandedMarkers(object sender, RoutedEventArgs e)
@@ -486,13 +482,13 @@ namespace Calvitro.Gamma
             {
                 return;
             }
-            item.ItemSVGIconÄndern(Mesprove.Icons.ResourcesCached.FolderMarkerOpen);
+            item.ItemSVGIconÄndern(Zendaza.Icons.ResourcesCached.FolderMarkerOpen);
         }
 
         private void NodeMarkers_CollapsedMarkers(object sender, RoutedEventArgs e)
         {
             TreeViewItem item = sender as TreeViewItem;
-            item.ItemSVGIconÄndern(Mesprove.Icons.ResourcesCached.FolderMarkerClose);
+            item.ItemSVGIconÄndern(Zendaza.Icons.ResourcesCached.FolderMarkerClose);
         }
 
         private void Markers_AfterChanged(IEnumerableWithEvents<Marker> sender, IEnumerable<Marker> items, ListChange action)
@@ -522,10 +518,10 @@ namespace Calvitro.Gamma
 
                 if (action == ListChange.Add)
                 {
-                    System.Windows.Media.Drawing svgIcon = Mesprove.Icons.ResourcesCached.Marker;
+                    System.Windows.Media.Drawing svgIcon = Zendaza.Icons.ResourcesCached.Marker;
                     if (!itemMarker.IsOn)
                     {
-                        svgIcon = Mesprove.Icons.ResourcesCached.MarkerOff;
+                        svgIcon = Zendaza.Icons.ResourcesCached.MarkerOff;
                     }
 
                     TreeViewItemEditNameControl header = new TreeViewItemEditNameControl(itemMarker.FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(itemMarker.GetDokument())), svgIcon, null, 20, false);
@@ -615,10 +611,10 @@ namespace Calvitro.Gamma
 
                 if (action == ListChange.Add)
                 {
-                    System.Windows.Media.Drawing svgIcon = Mesprove.Icons.ResourcesCached.Limit;
+                    System.Windows.Media.Drawing svgIcon = Zendaza.Icons.ResourcesCached.Limit;
                     if (!itemLimits.IsOn)
                     {
-                        svgIcon = Mesprove.Icons.ResourcesCached.LimitOff;
+                        svgIcon = Zendaza.Icons.ResourcesCached.LimitOff;
                     }
                     TreeViewItemEditNameControl header = new TreeViewItemEditNameControl(itemLimits.FromProperty("Name").WithCommandStack(Controller.Instance.GetCommandStack(itemLimits.GetDokument())), svgIcon, null, 20, false);
                     TreeViewItem limitNode = new TreeViewItem

@@ -64,6 +64,14 @@ namespace Calvitro.Gamma
             EinstellungenUndEventHändler(trace);
         }
 
+        /// <summary>
+        /// A marker or limit node: the icon at the size the tree uses for them.
+        /// </summary>
+        public TreeViewItemEditNameControl(IDatabinder dataBinder, System.Windows.Media.Drawing icon)
+            : this(dataBinder, icon, null, 20, false)
+        {
+        }
+
         public TreeViewItemEditNameControl(IDatabinder dataBinder, Trace trace)
         {
             // Icon size comes from settings and the icon is drawn on a bitmap here, with OTDR

@@ -207,7 +207,10 @@ namespace Calvitro.Gamma.DataSerialization
             // CutOff is copied only when the file has one and marks it as used. Otherwise the
             // trace keeps its own default CutOff.
             if (loaded.CutOff != null && loaded.CutOff.IsUsed)
+            {
+                trace.CutOff.IsUsed = true;
                 trace.CutOff.Value = loaded.CutOff.Value;
+            }
             trace.Color = loaded.Color;
             trace.Bemerkung = loaded.Bemerkung;
             trace.Operator = loaded.Operator;
@@ -353,6 +356,10 @@ namespace Calvitro.Gamma.DataSerialization
                     return WertReferenzMarker.Referenz;
                 case SerialWertReferenzMarker.Zweiter:
                     return WertReferenzMarker.Marker;
+                case SerialWertReferenzMarker.Durchschnitt:
+                    return WertReferenzMarker.Durchschnitt;
+                case SerialWertReferenzMarker.DeltaDomain:
+                    return WertReferenzMarker.DeltaDomain;
                 default:
                     throw new Exception("unbekannter WertReferenzMarker");
             }
@@ -445,6 +452,60 @@ namespace Calvitro.Gamma.DataSerialization
                     return MeasurementModes.VSWR;
                 case SerialMeasurementModes.CableLoss:
                     return MeasurementModes.CableLoss;
+                case SerialMeasurementModes.SerialPIMDistancetoPIM:
+                    return MeasurementModes.PIMDistancetoPIM;
+                case SerialMeasurementModes.Transmission:
+                    return MeasurementModes.Transmission;
+                case SerialMeasurementModes.SwrDistance:
+                    return MeasurementModes.SwrDistance;
+                case SerialMeasurementModes.InsertionLoss:
+                    return MeasurementModes.InsertionLoss;
+                case SerialMeasurementModes.InsertionGain:
+                    return MeasurementModes.InsertionGain;
+                case SerialMeasurementModes.PowerMonitor:
+                    return MeasurementModes.PowerMonitor;
+                case SerialMeasurementModes.RFSource:
+                    return MeasurementModes.RFSource;
+                case SerialMeasurementModes.MrhoDistance:
+                    return MeasurementModes.MrhoDistance;
+                case SerialMeasurementModes.DBvSpektrumanalyse:
+                    return MeasurementModes.DBvSpektrumanalyse;
+                case SerialMeasurementModes.RlDistanceTime:
+                    return MeasurementModes.RlDistanceTime;
+                case SerialMeasurementModes.dBmPIMFrequency:
+                    return MeasurementModes.dBmPIMFrequency;
+                case SerialMeasurementModes.SweepPIMdBm:
+                    return MeasurementModes.SweepPIMdBm;
+                case SerialMeasurementModes.NoiseFloorSpektrumView:
+                    return MeasurementModes.NoiseFloorSpektrumView;
+                case SerialMeasurementModes.PIM_IM_VS_TIME:
+                    return MeasurementModes.PIM_IM_VS_TIME;
+                case SerialMeasurementModes.Analyzer:
+                    return MeasurementModes.Analyzer;
+                case SerialMeasurementModes.ScalarLoss:
+                    return MeasurementModes.ScalarLoss;
+                case SerialMeasurementModes.CableTest:
+                    return MeasurementModes.CableTest;
+                case SerialMeasurementModes.KTest:
+                    return MeasurementModes.KTest;
+                case SerialMeasurementModes.VectorNetworKAnalyser:
+                    return MeasurementModes.VectorNetworKAnalyser;
+                case SerialMeasurementModes.S11OpenShortLoad:
+                    return MeasurementModes.S11OpenShortLoad;
+                case SerialMeasurementModes.S11OpenShort:
+                    return MeasurementModes.S11OpenShort;
+                case SerialMeasurementModes.S11ShortLoad:
+                    return MeasurementModes.S11ShortLoad;
+                case SerialMeasurementModes.OpenShort:
+                    return MeasurementModes.OpenShort;
+                case SerialMeasurementModes.OpenShortLoad:
+                    return MeasurementModes.OpenShortLoad;
+                case SerialMeasurementModes.S21Duration:
+                    return MeasurementModes.S21Duration;
+                case SerialMeasurementModes.DistanceInsertionsLoss:
+                    return MeasurementModes.DistanceInsertionsLoss;
+                case SerialMeasurementModes.Distance:
+                    return MeasurementModes.Distance;
                 default:
                     throw new Exception("unbekannter MeasurementMode");
             }
@@ -471,6 +532,26 @@ namespace Calvitro.Gamma.DataSerialization
                     return DTFWindowingModes.Taylor;
                 case SerialDTFWindowingModes.WinFour:
                     return DTFWindowingModes.WinFour;
+                case SerialDTFWindowingModes.SerialNormal:
+                    return DTFWindowingModes.Normal;
+                case SerialDTFWindowingModes.SerialMinimal:
+                    return DTFWindowingModes.Minimal;
+                case SerialDTFWindowingModes.LowSideLobe:
+                    return DTFWindowingModes.LowSideLobe;
+                case SerialDTFWindowingModes.None:
+                    return DTFWindowingModes.None;
+                case SerialDTFWindowingModes.Trapezoid:
+                    return DTFWindowingModes.Trapezoid;
+                case SerialDTFWindowingModes.NoMinimalSidelobe:
+                    return DTFWindowingModes.NoMinimalSidelobe;
+                case SerialDTFWindowingModes.Maximum:
+                    return DTFWindowingModes.Maximum;
+                case SerialDTFWindowingModes.Unspecified:
+                    return DTFWindowingModes.Unspecified;
+                case SerialDTFWindowingModes.Kaiser:
+                    return DTFWindowingModes.Kaiser;
+                case SerialDTFWindowingModes.Dirac:
+                    return DTFWindowingModes.Dirac;
                 default:
                     throw new Exception("unbekannter SerialDTFWindowingModes");
             }

@@ -194,7 +194,10 @@ namespace Calvitro.Gamma.DataSerialization
             // Otherwise the serial CutOff keeps the value it got at construction. This line relies
             // on SerialTrace creating its own CutOff instance.
             if (loaded.CutOff != null && loaded.CutOff.IsUsed)
+            {
+                serialTrace.CutOff.IsUsed = true;
                 serialTrace.CutOff.Value = loaded.CutOff.Value;
+            }
             serialTrace.Color = loaded.Color;
             serialTrace.Bemerkung = loaded.Bemerkung;
             serialTrace.Operator = loaded.Operator;
@@ -327,6 +330,15 @@ namespace Calvitro.Gamma.DataSerialization
                 case WertReferenzMarker.MarkerNummer:
                     return Serialization.Data.SerialWertReferenzMarker.SerialMarkerNummer;
 
+                case WertReferenzMarker.Delta:
+                    return Serialization.Data.SerialWertReferenzMarker.Delta;
+
+                case WertReferenzMarker.Durchschnitt:
+                    return Serialization.Data.SerialWertReferenzMarker.Durchschnitt;
+
+                case WertReferenzMarker.DeltaDomain:
+                    return Serialization.Data.SerialWertReferenzMarker.DeltaDomain;
+
                 default:
                     throw new Exception("unbekannter WertReferenzMarker");
             }
@@ -445,6 +457,64 @@ namespace Calvitro.Gamma.DataSerialization
                     return Serialization.Data.SerialMeasurementModes.SerialAnalyzerQuantumd;
                 case MeasurementModes.AnalyzerRFExplorerd:
                     return Serialization.Data.SerialMeasurementModes.SerialAnalyzerRFExplorerd;
+                case MeasurementModes.RL:
+                    return Serialization.Data.SerialMeasurementModes.RL;
+                case MeasurementModes.VSWR:
+                    return Serialization.Data.SerialMeasurementModes.VSWR;
+                case MeasurementModes.CableLoss:
+                    return Serialization.Data.SerialMeasurementModes.CableLoss;
+                case MeasurementModes.Transmission:
+                    return Serialization.Data.SerialMeasurementModes.Transmission;
+                case MeasurementModes.SwrDistance:
+                    return Serialization.Data.SerialMeasurementModes.SwrDistance;
+                case MeasurementModes.InsertionLoss:
+                    return Serialization.Data.SerialMeasurementModes.InsertionLoss;
+                case MeasurementModes.InsertionGain:
+                    return Serialization.Data.SerialMeasurementModes.InsertionGain;
+                case MeasurementModes.PowerMonitor:
+                    return Serialization.Data.SerialMeasurementModes.PowerMonitor;
+                case MeasurementModes.RFSource:
+                    return Serialization.Data.SerialMeasurementModes.RFSource;
+                case MeasurementModes.MrhoDistance:
+                    return Serialization.Data.SerialMeasurementModes.MrhoDistance;
+                case MeasurementModes.DBvSpektrumanalyse:
+                    return Serialization.Data.SerialMeasurementModes.DBvSpektrumanalyse;
+                case MeasurementModes.RlDistanceTime:
+                    return Serialization.Data.SerialMeasurementModes.RlDistanceTime;
+                case MeasurementModes.dBmPIMFrequency:
+                    return Serialization.Data.SerialMeasurementModes.dBmPIMFrequency;
+                case MeasurementModes.SweepPIMdBm:
+                    return Serialization.Data.SerialMeasurementModes.SweepPIMdBm;
+                case MeasurementModes.NoiseFloorSpektrumView:
+                    return Serialization.Data.SerialMeasurementModes.NoiseFloorSpektrumView;
+                case MeasurementModes.PIM_IM_VS_TIME:
+                    return Serialization.Data.SerialMeasurementModes.PIM_IM_VS_TIME;
+                case MeasurementModes.Analyzer:
+                    return Serialization.Data.SerialMeasurementModes.Analyzer;
+                case MeasurementModes.ScalarLoss:
+                    return Serialization.Data.SerialMeasurementModes.ScalarLoss;
+                case MeasurementModes.CableTest:
+                    return Serialization.Data.SerialMeasurementModes.CableTest;
+                case MeasurementModes.KTest:
+                    return Serialization.Data.SerialMeasurementModes.KTest;
+                case MeasurementModes.VectorNetworKAnalyser:
+                    return Serialization.Data.SerialMeasurementModes.VectorNetworKAnalyser;
+                case MeasurementModes.S11OpenShortLoad:
+                    return Serialization.Data.SerialMeasurementModes.S11OpenShortLoad;
+                case MeasurementModes.S11OpenShort:
+                    return Serialization.Data.SerialMeasurementModes.S11OpenShort;
+                case MeasurementModes.S11ShortLoad:
+                    return Serialization.Data.SerialMeasurementModes.S11ShortLoad;
+                case MeasurementModes.OpenShort:
+                    return Serialization.Data.SerialMeasurementModes.OpenShort;
+                case MeasurementModes.OpenShortLoad:
+                    return Serialization.Data.SerialMeasurementModes.OpenShortLoad;
+                case MeasurementModes.S21Duration:
+                    return Serialization.Data.SerialMeasurementModes.S21Duration;
+                case MeasurementModes.DistanceInsertionsLoss:
+                    return Serialization.Data.SerialMeasurementModes.DistanceInsertionsLoss;
+                case MeasurementModes.Distance:
+                    return Serialization.Data.SerialMeasurementModes.Distance;
                 default:
                     throw new Exception("unbekannter MeasurementMode");
             }
@@ -478,6 +548,36 @@ namespace Calvitro.Gamma.DataSerialization
 
                 case DTFWindowingModes.GaussianHalb:
                     return Serialization.Data.SerialDTFWindowingModes.SerialGaussianHalb;
+
+                case DTFWindowingModes.Rectangle:
+                    return Serialization.Data.SerialDTFWindowingModes.Rectangle;
+
+                case DTFWindowingModes.Hanning:
+                    return Serialization.Data.SerialDTFWindowingModes.Hanning;
+
+                case DTFWindowingModes.LowSideLobe:
+                    return Serialization.Data.SerialDTFWindowingModes.LowSideLobe;
+
+                case DTFWindowingModes.None:
+                    return Serialization.Data.SerialDTFWindowingModes.None;
+
+                case DTFWindowingModes.Trapezoid:
+                    return Serialization.Data.SerialDTFWindowingModes.Trapezoid;
+
+                case DTFWindowingModes.NoMinimalSidelobe:
+                    return Serialization.Data.SerialDTFWindowingModes.NoMinimalSidelobe;
+
+                case DTFWindowingModes.Maximum:
+                    return Serialization.Data.SerialDTFWindowingModes.Maximum;
+
+                case DTFWindowingModes.Unspecified:
+                    return Serialization.Data.SerialDTFWindowingModes.Unspecified;
+
+                case DTFWindowingModes.Kaiser:
+                    return Serialization.Data.SerialDTFWindowingModes.Kaiser;
+
+                case DTFWindowingModes.Dirac:
+                    return Serialization.Data.SerialDTFWindowingModes.Dirac;
 
                 default:
                     throw new Exception("unbekannter DTFWindowingModes");

@@ -22,7 +22,7 @@ namespace Calvitro.Gamma
     ///   DistanceToPIM: PIMDistancetoPIM, DTPIMdB
     ///   SweepPIM: SweepPim, PIMSweepPIM, PIMSweep, PIMvsSweep, Sweep (009: "Sweep")
     ///   NoiseFloorSpektrumView: Noisefloor
-    ///   PIM_IM_VS_TIME (PIM über der Zeit): PIMTrend, PimTimeBase, PIMvsTime
+    ///   PIM_IM_VS_TIME (PIM über der Zeit): PIMTrend, PimTimeBase, PIMvsTime, PIMIM3, PIMIM32
     ///   TimeBase: TIME (009)
     ///   OTDR: Rücklicht
     ///   SmithChart: Smith
@@ -120,8 +120,6 @@ namespace Calvitro.Gamma
         PIM3f,
         PIM3fSweepPim,
         PIM4Param,
-        PIMIM3,
-        PIMIM32,
         PIMRetMeasurement,
         PIMSpektrum,
         PIMSpotmeasurement,
@@ -224,6 +222,8 @@ namespace Calvitro.Gamma
         PIMTrend = PIM_IM_VS_TIME,
         PimTimeBase = PIM_IM_VS_TIME,
         PIMvsTime = PIM_IM_VS_TIME,
+        PIMIM3 = PIM_IM_VS_TIME,
+        PIMIM32 = PIM_IM_VS_TIME,
         TIME = TimeBase,
         Time = RlDistanceTime,
         Rücklicht = OTDR,

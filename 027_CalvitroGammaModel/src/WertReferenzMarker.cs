@@ -2,7 +2,7 @@ namespace Calvitro.Gamma
 {
     /// <summary>
     /// Was ein Marker mit Referenzmarker anzeigt. Die Werte 0 bis 2 folgen dem alten Dateiformat. Aliase:
-    /// Delta = Differenz (009) = DELTA (012), DeltaDomain = DELTA_DOMAIN (012), Durchschnitt = DURCHSCHNITT (012).
+    /// Delta = Differenz (009) = DELTA (012), DeltaDomain = DELTA_DOMAIN (012), Durchschnitt = DURCHSCHNITT (012) = WertReferenzMarker (018, set where the source marker shows an average).
     /// </summary>
     public enum WertReferenzMarker
     {
@@ -14,11 +14,11 @@ namespace Calvitro.Gamma
         Marker,
         MarkerNummer,
         Referenz,
-        WertReferenzMarker,
 
         Differenz = Delta,
         DELTA = Delta,
         DELTA_DOMAIN = DeltaDomain,
         DURCHSCHNITT = Durchschnitt,
+        WertReferenzMarker = Durchschnitt,
     }
 }

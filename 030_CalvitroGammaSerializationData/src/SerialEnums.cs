@@ -4,6 +4,7 @@ namespace Calvitro.Gamma.Serialization.Data
     /// Measurement mode as stored in a document file. SaveMapper writes the names with the prefix
     /// Serial, LoadMapper reads the names without it; a prefixed name that stands for the same
     /// mode of the data model as an unprefixed one has its value, so that a saved trace loads back.
+    /// The names after SerialAnalyzerRFExplorerd are written and read by both.
     /// </summary>
     public enum SerialMeasurementModes
     {
@@ -47,6 +48,32 @@ namespace Calvitro.Gamma.Serialization.Data
         SerialTextmarkierungen,
         SerialAnalyzerQuantumd,
         SerialAnalyzerRFExplorerd,
+        Transmission,
+        SwrDistance,
+        InsertionLoss,
+        InsertionGain,
+        PowerMonitor,
+        RFSource,
+        MrhoDistance,
+        DBvSpektrumanalyse,
+        RlDistanceTime,
+        dBmPIMFrequency,
+        SweepPIMdBm,
+        NoiseFloorSpektrumView,
+        PIM_IM_VS_TIME,
+        Analyzer,
+        ScalarLoss,
+        CableTest,
+        KTest,
+        VectorNetworKAnalyser,
+        S11OpenShortLoad,
+        S11OpenShort,
+        S11ShortLoad,
+        OpenShort,
+        OpenShortLoad,
+        S21Duration,
+        DistanceInsertionsLoss,
+        Distance,
 
         SerialAnalyzerSpectrumm = Spectrum,
         SerialOTDR = OTDR,
@@ -73,6 +100,14 @@ namespace Calvitro.Gamma.Serialization.Data
         SerialMinimal,
         SerialGaussian7,
         SerialGaussianHalb,
+        LowSideLobe,
+        None,
+        Trapezoid,
+        NoMinimalSidelobe,
+        Maximum,
+        Unspecified,
+        Kaiser,
+        Dirac,
 
         SerialCheb = Chebychev40dB,
         SerialHamming = Hamming,
@@ -98,5 +133,7 @@ namespace Calvitro.Gamma.Serialization.Data
         SerialKein,
         SerialLastUsed,
         SerialMarkerNummer,
+        Durchschnitt,
+        DeltaDomain,
     }
 }

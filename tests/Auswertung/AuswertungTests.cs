@@ -149,8 +149,9 @@ namespace Calvitro.Tests.Auswertung
             List<string> bericht = BerichtErstellen.Do(new List<Trace> { DtfMitMarkern(), DistanceMitMarkern() }, false, null);
 
             Assert.Equal(2, bericht.Count);
-            Assert.Equal("Kabel1  DTF  Max: -12.50 dB   5.00 m  ( MAX Kabel ):  -8.00 dB   7.00m"
+            Assert.StartsWith("Kabel1  DTF  Max: -12.50 dB   5.00 m  ( MAX Kabel ):  -8.00 dB   7.00m"
                 + "  Marker M2: -12.50 /   5.00  Marker M1: -20.00 /   2.00  Marker ( MAX Kabel ):  -8.00 /   7.00 [dB / m]", bericht[0]);
+            Assert.EndsWith("Länge: M1-M2   3.00 m", bericht[0]);
             Assert.StartsWith("Kabel2  Max: -25.00 dB   8.00 m  ( MAX Kabel ): -23.00 dB  10.00m", bericht[1]);
             Assert.EndsWith("  Ges.Länge : ( MAX Kabel )  10.00 m  Länge: B-C   5.00 m  Länge: A-B   3.00 m", bericht[1]);
         }
@@ -162,7 +163,7 @@ namespace Calvitro.Tests.Auswertung
 
             List<string> bericht = BerichtErstellen.Do(new List<Trace> { DtfMitMarkern(), DistanceMitMarkern() }, false, null);
 
-            Assert.Equal(new[] { "Kabel1", "Kabel2  Länge: B-C   5.00 m  Länge: A-B   3.00 m" }, bericht);
+            Assert.Equal(new[] { "Kabel1  Länge: M1-M2   3.00 m", "Kabel2  Länge: B-C   5.00 m  Länge: A-B   3.00 m" }, bericht);
         }
     }
 }

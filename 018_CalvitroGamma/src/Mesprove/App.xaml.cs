@@ -72,13 +72,13 @@ namespace Mesprove
             Calvitro.Gamma.Properties.Settings.Default.Save();
 
             string updaterFilename = "Updater.exe";
-            string httpsSource = "https://updates.example/download/repo/KOM/Mesprove/Extern";
+            string httpsSource = Calvitro.Gamma.Properties.Settings.Default.UpdateServer;
             string killfilesFileName = "DeleteFileList.txt";
             string startupPath = StartupPath;
 
             if (UpdateFileHttps(updaterFilename, startupPath, httpsSource))
             {
-                RunUpdater(startupPath, updaterFilename, killfilesFileName, string.Empty, httpsSource, wait, Args);
+                RunUpdater(startupPath, updaterFilename, killfilesFileName, wait ? string.Empty : Calvitro.Gamma.Properties.Settings.Default.UpdatePath, httpsSource, wait, Args);
             }
         }
 
