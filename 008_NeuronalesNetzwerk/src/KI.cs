@@ -452,6 +452,7 @@ namespace NeuronalesNetzwerk
             SaveFile save = new SaveFile();
 
             save.Filter = new string[] { "*.neuro" };
+            save.ShowDialog();
 
             try
             {
@@ -496,12 +497,13 @@ namespace NeuronalesNetzwerk
         {
             OpenFile open = new OpenFile();
             open.Filter = new string[] { "*.neuro" };
+            open.ShowDialog();
 
-            if (open.DialogResult.Value)
+            if (open.DialogResult == true)
             {
                 try
                 {
-                    configuration = Perceptron.PerceptronLaden(open.Pfad, configuration);
+                    configuration = Perceptron.PerceptronLaden(open.PfadMitDateinameFürSettingsSpeicherung, configuration);
                 }
                 catch (Exception ex)
                 {
@@ -523,12 +525,13 @@ namespace NeuronalesNetzwerk
         {
             OpenFile open = new OpenFile();
             open.Filter = new string[] { "*.lrn" };
+            open.ShowDialog();
 
-            if (open.DialogResult.Value)
+            if (open.DialogResult == true)
             {
                 try
                 {
-                    Perceptron.DateiName = open.Pfad;
+                    Perceptron.DateiName = open.PfadMitDateinameFürSettingsSpeicherung;
                 }
                 catch (Exception ex)
                 {

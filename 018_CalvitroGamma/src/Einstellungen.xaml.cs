@@ -30,9 +30,9 @@ namespace Calvitro.Gamma
             // Loads the working-folder settings before the controls are filled from
             // Properties.Settings.Default, because the Init methods below read those values.
             SettingsImArbeitsOrdnerSichern.Laden();
-            // Restores the last stored window bounds. 930 × 610 are the fallback values and match
+            // Restores the last stored window bounds. Height 610 and width 930 are the fallback values and match
             // the size set in XAML.
-            FensterGrößeSpeichern.SettingsContainer c = FensterGrößeSpeichern.Laden(application, "settings.bin", 930, 610, this);
+            FensterGrößeSpeichern.SettingsContainer c = FensterGrößeSpeichern.Laden(application, "settings.bin", 610, 930, this);
             Width = c.Breite;
             Height = c.Höhe;
             Top = c.Top;

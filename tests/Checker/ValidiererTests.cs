@@ -129,7 +129,7 @@ namespace Calvitro.Tests.Checker
         {
             var trace = Prüflauf.Pim(ausgangsleistung: 40);
 
-            Assert.Contains("Falsche Ausgangsleistung ", Prüflauf.Meldungen(Prüflauf.Prüfen(PimProjekt, trace), trace));
+            Assert.Contains("PIM vs. Time Falsche Ausgangsleistung ", Prüflauf.Meldungen(Prüflauf.Prüfen(PimProjekt, trace), trace));
         }
 
         [Fact]
