@@ -30,6 +30,7 @@ namespace Calvitro.Gamma.ImportFSH4
             var pfad2 = pfad + Path.DirectorySeparatorChar + "temp.csv";
             if (!Directory.Exists(pfad))
                 Directory.CreateDirectory(pfad);
+            File.Delete(pfad2);
             var proc = new Process();
             // If no converter is found, Process.Start throws before any file is read.
             proc.StartInfo.FileName = KonverterPfad();
@@ -40,8 +41,8 @@ namespace Calvitro.Gamma.ImportFSH4
             // The CSV must exist before it is read, so the wait is required; the exit code is not
             // checked.
             proc.WaitForExit();
-            // The temp file is reused across imports; if conversion fails, a CSV left from an
-            // earlier import may be read.
+            // The temp file is reused across imports and deleted before each conversion, so a
+            // failed conversion leaves no CSV to read.
             string rsDatei = File.ReadAllText(pfad2);
             var plotZeilen = StringInArrayZerlegen.Zerlegen(rsDatei);
             var trace = new Trace(datensatz);

@@ -51,7 +51,7 @@ namespace Calvitro.Gamma.ImportFSH4
                             trace.MeasurementMode = new MeasurementMode(MeasurementModes.Transmission);
                             return;
                         case "Spectrum":
-                            SpektrumModus(trace, ref traceAnalyzer, datensatz);
+                            SpektrumModus(ref trace, ref traceAnalyzer, datensatz);
                             return;
                     }
                 }
@@ -94,10 +94,10 @@ namespace Calvitro.Gamma.ImportFSH4
             else
                 trace.MeasurementMode = new MeasurementMode(MeasurementModes.Rtl);
         }
-        private static void SpektrumModus(Trace trace, ref TraceAnlyzer traceAnalyzer, Datensatz datensatz)
+        private static void SpektrumModus(ref Trace trace, ref TraceAnlyzer traceAnalyzer, Datensatz datensatz)
         {
-            // Replaces the caller's trace only because the caller passes it by ref; both variables
-            // then refer to the same analyzer object.
+            // Replaces the caller's trace, passed by ref; both variables then refer to the same
+            // analyzer object.
             trace = traceAnalyzer = new TraceAnlyzer(datensatz);
             trace.MeasurementMode = new MeasurementMode(MeasurementModes.Analyzer);
             trace.Cal = true;

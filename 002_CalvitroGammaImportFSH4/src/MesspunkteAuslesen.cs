@@ -78,10 +78,11 @@ namespace Calvitro.Gamma.ImportFSH4
                         Ausgabe = Ergebnis;
 
                     trace.GammaPoints.Add(Ausgabe);
-                    // The analyzer list gets raw dBm values, not the converted ones.
+                    // The analyzer list gets raw dBm values, not the converted ones; in spectrum mode
+                    // trace is the analyzer itself and has its point already.
                     if (maßeinheit == "dBm")
                         Ausgabe = Ergebnis;
-                    if (traceAnalyzer != null)
+                    if (traceAnalyzer != null && traceAnalyzer != trace)
                         traceAnalyzer.GammaPoints.Add(Ausgabe);
 
                 }

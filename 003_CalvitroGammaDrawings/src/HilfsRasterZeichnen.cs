@@ -45,7 +45,7 @@ namespace Calvitro.Gamma.Drawings
 
             RasterHilfslinienYAchseZeichnen(graphics, teilerY, schriftBrush, offsetX, zeichenGröße, panelGröße, abschnittBreiteY, systemFarben, trace);
 
-            RasterHilfslinieXAchseZeichnen(graphics, trace.End, teilerX, schriftBrush, offsetX, offsetY, trace.GammaPoints.Count, zeichenGröße, panelGröße, abschnittBreiteX, systemFarben, start);
+            RasterHilfslinieXAchseZeichnen(graphics, stop, teilerX, schriftBrush, offsetX, offsetY, trace.GammaPoints.Count, zeichenGröße, panelGröße, abschnittBreiteX, systemFarben, start);
 
             Rahmen(systemFarben, graphics, offsetY, offsetX, panelGröße);
         }

@@ -153,8 +153,7 @@ namespace Calvitro.Gamma.ExportVNA
                     continue;
 
                 // Start 1.234 is rounded to 1.23 and written as "1230000.000000". Height -0.125
-                // becomes -125. The height is concatenated without Locale, so its separator
-                // follows the thread culture.
+                // becomes -125.
                 sw.WriteLine("LIMIT_POINT" + IndexObereLinie + "=" + (Math.Round(limit.Start, 2) * 1000000).ToString("0.000000", Locale) + " " + Math.Round(limit.StartHeight, 4) * 1000 + " " + 0);
                 IndexObereLinie++;
                 sw.WriteLine("LIMIT_POINT" + IndexObereLinie + "=" + (Math.Round(limit.End, 2) * 1000000).ToString("0.000000", Locale) + " " + Math.Round(limit.EndHeight, 4) * 1000 + " " + 0);

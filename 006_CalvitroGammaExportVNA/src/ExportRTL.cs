@@ -81,7 +81,7 @@ namespace Calvitro.Gamma.ExportVNA
             if (!vswr)
             {
                 // Only the top is truncated to int before Abs: top -3.7 gives 3, while bottom
-                // -60.5 gives 60.5, formatted in the thread culture.
+                // -60.5 gives 60.5.
                 sw.WriteLine("RL_MAG_TOP=" + Math.Abs((int)trace.ScaleTop));
                 sw.WriteLine("RL_MAG_BOTTOM=" + Math.Abs(trace.ScaleBottom));
             }
@@ -223,8 +223,7 @@ namespace Calvitro.Gamma.ExportVNA
                 if (!limit.IsOn)
                     continue;
 
-                // Start 1.25 is written as 1250000000. Height -0.0155 becomes 15.5. Both are
-                // concatenated in the thread culture.
+                // Start 1.25 is written as 1250000000. Height -0.0155 becomes 15.5.
                 sw.WriteLine("LIMIT_POINT" + IndexObereLinie + "=" + Math.Round(limit.Start, 2) * 1000000000 + " " + Math.Abs(Math.Round(limit.StartHeight, 4) * 1000));
                 IndexObereLinie++;
                 sw.WriteLine("LIMIT_POINT" + IndexObereLinie + "=" + Math.Round(limit.End, 2) * 1000000000 + " " + Math.Abs(Math.Round(limit.EndHeight, 4) * 1000));

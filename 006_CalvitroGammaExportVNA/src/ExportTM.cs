@@ -119,11 +119,11 @@ namespace Calvitro.Gamma.ExportVNA
                 if (trace.Markers[i].IsOn && i < trace.Markers.Count)
                 {
                     var tesdt = Math.Round(Umrechnungen.Markerposition(i, trace), 1);
-                    // The position is rounded to one decimal and scaled: 1.24 becomes 1.2, and
-                    // FREQM is written as "1200000000.000000".
+                    // The position is rounded to one decimal and scaled: 1.24 becomes 1.2, FREQN is
+                    // written as "1.200000" and FREQM as "1200000000.000000".
                     var markerPosition = Math.Round(tesdt, 2) * 1000000000;
 
-                    sw.WriteLine("MKR_SPA_FREQN" + id + "=" + tesdt.ToString(Locale) + "00000");
+                    sw.WriteLine("MKR_SPA_FREQN" + id + "=" + tesdt.ToString("0.000000", Locale));
                     sw.WriteLine("MKR_SPA_FREQM" + id + "=" + markerPosition.ToString(Locale) + ".000000");
                     sw.WriteLine("MKR_SPA_POINT" + id + "=" + trace.Markers[i].PositionUnChecked);
                     // On this branch MAGNT is height - 80, so 25 gives -55. Otherwise the raw

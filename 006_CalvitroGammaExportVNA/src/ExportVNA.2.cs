@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
+using System.Threading;
 
 namespace Calvitro.Gamma.ExportVNA
 {
@@ -13,6 +15,22 @@ namespace Calvitro.Gamma.ExportVNA
         public int Priorität => 10;
 
         public void Exportieren(string folder, IEnumerable<Trace> traces)
+        {
+            // The writers join numbers into the lines in the thread's culture; the files need a
+            // decimal point.
+            CultureInfo kultur = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                InDateienSchreiben(folder, traces);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = kultur;
+            }
+        }
+
+        private void InDateienSchreiben(string folder, IEnumerable<Trace> traces)
         {
             foreach (Trace trace in traces)
             {

@@ -126,8 +126,11 @@ namespace NeuronalesNetzwerk
             }
             m_dtfBewertungsuntergrenze = untergrenzeRemember;
 
-            // These early returns skip restoring ScaleTop and ScaleBottom, so the trace keeps the
-            // 0..-60 scale.
+            if (ereignisse.Count < 2)
+            {
+                trace.ScaleTop = maxYPoint;
+                trace.ScaleBottom = minYPoint;
+            }
             if (ereignisse.Count == 1) return DtfKiEnum.NichtsGefunden;
             if (ereignisse.Count == 0) return DtfKiEnum.Peak;
 
@@ -146,6 +149,8 @@ namespace NeuronalesNetzwerk
                 MyMessageBox messageBox = new MyMessageBox(Calvitro.GlobalTranslatorService.Translate("Keine KI Daten geladen"));
                 messageBox.ShowDialog();
 
+                trace.ScaleTop = maxYPoint;
+                trace.ScaleBottom = minYPoint;
                 return DtfKiEnum.NichtsGefunden;
             }
 

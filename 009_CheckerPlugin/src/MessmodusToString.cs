@@ -42,7 +42,7 @@ namespace Checker_Plugin
                     return "DTF ";
                 case MeasurementModes.Distance2D:
                     return "DTF ";
-                case MeasurementModes.Distance:
+                case MeasurementModes.Rtl:
                     return "RTL ";
                 case MeasurementModes.Level2D:
                     return "VSWR ";

@@ -26,7 +26,7 @@ namespace Checker_Plugin
                 {
                     dtf = true;
                 }
-                else if (traces[i].MeasurementMode.Mode == MeasurementModes.Distance)
+                else if (traces[i].MeasurementMode.Mode == MeasurementModes.Rtl)
                 {
                     rtl = true;
                 }
@@ -90,7 +90,7 @@ namespace Checker_Plugin
             bool multiRtl = false;
             for (int i = 0; i < traces.Count; i++)
             {
-                if (traces[i].MeasurementMode.Mode == MeasurementModes.Distance ||
+                if (traces[i].MeasurementMode.Mode == MeasurementModes.Rtl ||
                     traces[i].MeasurementMode.Mode == MeasurementModes.CableLoss ||
                     traces[i].MeasurementMode.Mode == MeasurementModes.Level2D ||
                     traces[i].MeasurementMode.Mode == MeasurementModes.Analyzer ||

@@ -212,10 +212,10 @@ namespace AuswertungFürAlleHFmessungen_Plugin
                 case MeasurementModes.TimeVoltage:
                     einzelmessung.m_messmodus = "Time Base";
                     break;
-                case MeasurementModes.ReturnLossTimeDomain:
+                case MeasurementModes.Rtl:
                     einzelmessung.m_messmodus = "RTL";
                     break;
-                case MeasurementModes.ChannelLossMultiTrace:
+                case MeasurementModes.CL:
                     einzelmessung.m_messmodus = "CL";
                     break;
                 case MeasurementModes.GainLossAnalogMod:
@@ -268,7 +268,7 @@ namespace AuswertungFürAlleHFmessungen_Plugin
             double maxWert = double.MinValue;
             foreach (Calvitro.Gamma.Marker gl in trace.Markers)
             {
-                if (trace.MeasurementMode.Mode == MeasurementModes.ReturnLossTimeDomain)
+                if (trace.MeasurementMode.Mode == MeasurementModes.Rtl)
                 {
 
                         // In RTL mode, when StartFrequency and StopFrequency sum to zero, Start
@@ -334,6 +334,8 @@ namespace AuswertungFürAlleHFmessungen_Plugin
                                                              out List<Marker> markerliste)
         {
             int markerzaehler = 0;
+            while (markerzaehler < trace.Markers.Count - 1 && !(trace.Markers[markerzaehler].IsOn && Math.Round(trace.Markers[markerzaehler].Wert, 2) == maxWert && !MarkerAusblenden.Prüfen(trace.Markers[markerzaehler].Name)))
+                markerzaehler++;
             markerliste = new List<Marker>();
             // The highest value is shown only when it is not hidden, the trace has markers and at
             // least one marker is on.
@@ -396,7 +398,7 @@ namespace AuswertungFürAlleHFmessungen_Plugin
                                 einzelmessung.MarkerDaten.Messwert.Add(MyToString.myToString(Math.Round(gl.Durchschnitt, 2)));
                             }
                             einzelmessung.MarkerDaten.Position.Add(string.Empty);
-                            if (trace.MeasurementMode.Mode != MeasurementModes.ChannelLossMultiTrace && voreinstellungen.Durchnitt_d2)
+                            if (trace.MeasurementMode.Mode != MeasurementModes.CL && voreinstellungen.Durchnitt_d2)
                             {
                                 einzelmessung.MarkerDaten.Markername.Add(Calvitro.GlobalTranslatorService.Translate("Ø ") + "/2  " + gl.ReferenceMarker.Name);
                                 // The half value is formatted in de-DE without padding. Math.Round
@@ -404,7 +406,7 @@ namespace AuswertungFürAlleHFmessungen_Plugin
                                 // shows as "3,62".
                                 einzelmessung.MarkerDaten.Messwert.Add((Math.Round((gl.Durchschnitt / 2) , 2)).ToString(m_culture));
                             }
-                            if (voreinstellungen.Durchnitt_d2 && trace.MeasurementMode.Mode == MeasurementModes.ChannelLossMultiTrace)
+                            if (voreinstellungen.Durchnitt_d2 && trace.MeasurementMode.Mode == MeasurementModes.CL)
                             {
                                 einzelmessung.MarkerDaten.Markername.Add(Calvitro.GlobalTranslatorService.Translate("Ø ") + "" + gl.ReferenceMarker.Name);
                                 einzelmessung.MarkerDaten.Messwert.Add(MyToString.myToString(Math.Round(gl.Durchschnitt, 2)));
@@ -427,7 +429,7 @@ namespace AuswertungFürAlleHFmessungen_Plugin
 
                     // Per-marker rows for RTL and VSWR, unless Einzelwerte (hide RTL single
                     // values) is set.
-                    if (trace.MeasurementMode.Mode == Calvitro.Gamma.MeasurementModes.ReturnLossTimeDomain
+                    if (trace.MeasurementMode.Mode == Calvitro.Gamma.MeasurementModes.Rtl
                         || trace.MeasurementMode.Mode == Calvitro.Gamma.MeasurementModes.Vswr)
                     {
                         if (!voreinstellungen.Einzelwerte)

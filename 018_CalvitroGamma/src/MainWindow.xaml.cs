@@ -121,6 +121,8 @@ namespace Calvitro.Gamma
         private void DatensatzZeigen(Datensatz datensatz)
         {
             m_zeichenPanel.DatensatzZeichnen = datensatz;
+            // the plug-in may have changed the trace drawers of the data set already shown
+            m_zeichenPanel.Neuzeichnen();
             m_treeViewHandler.SelectNodes(new object[] { datensatz });
         }
 
@@ -278,6 +280,11 @@ namespace Calvitro.Gamma
             new Einstellungen(m_controller).ShowDialog();
             KurveZeichnenParameterFromSettings.Instance.ResetLogo();
             m_zeichenPanel.Neuzeichnen();
+            // icon sizes and mode colours of the data sets; the document nodes keep their unsaved mark
+            foreach (Datensatz datensatz in m_controller.GetAllDatensätze().Where(d => d.Traces.Count > 0 && !d.Traces[0].IsVorlage))
+            {
+                DatensatzItemHeaderIconNeuZeichnen.Do(datensatz.Traces[0], datenExplorer, m_treeViewHandler.ChapterNodeDict);
+            }
         }
 
         private void Update_Click(object sender, RoutedEventArgs e)

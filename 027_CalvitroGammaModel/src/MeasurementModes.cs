@@ -27,9 +27,8 @@ namespace Calvitro.Gamma
     ///   OTDR: Rücklicht
     ///   SmithChart: Smith
     /// Namen, die in einem switch als eigene case-Marken nebeneinander stehen, bleiben eigene Werte
-    /// (z. B. VSWRFrequency neben VSWR in 015, ReturnLossTimeDomain neben DTF in 012, CableLoss2D neben
-    /// Distance2D in 009). Distance bleibt ein eigener Wert über der Länge: 004 setzt ihn für Messungen über der
-    /// Länge, 009 zählt ihn dagegen als RTL.
+    /// (z. B. VSWRFrequency neben VSWR in 015, CableLoss2D neben Distance2D in 009). Distance bleibt ein eigener
+    /// Wert über der Länge: 004 setzt ihn für Messungen über der Länge; 009 und 012 fragen RTL als Rtl ab.
     /// </summary>
     public enum MeasurementModes
     {

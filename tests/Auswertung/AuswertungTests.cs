@@ -99,6 +99,33 @@ namespace Calvitro.Tests.Auswertung
         }
 
         [Fact]
+        public void PositionDesHöchstwertsIstDieDesHöchstenMarkers()
+        {
+            Einstellen(false, false, false);
+            Trace trace = TraceErzeugen("Kabel4", MeasurementModes.DTF, s_werte);
+            trace.Markers.Add(new Marker("M1", trace, 2));
+            trace.Markers.Add(new Marker("M2", trace, 5));
+
+            MessungAuswerten messung = MessungAuswerten.ErzeugeAuswertung(new List<Trace> { trace })[0];
+
+            Assert.Equal("-12.50", messung.HöchsterWert);
+            Assert.Equal("  5.00", messung.HöchsterWert_position);
+        }
+
+        [Fact]
+        public void RtlMessungHatIhreBezeichnungUndMarkerzeilen()
+        {
+            Einstellen(false, false, false);
+            Trace trace = TraceErzeugen("Antenne1", MeasurementModes.Rtl, s_werte);
+            trace.Markers.Add(new Marker("M1", trace, 5));
+
+            MessungAuswerten messung = MessungAuswerten.ErzeugeAuswertung(new List<Trace> { trace })[0];
+
+            Assert.Equal("RTL", messung.Messmodus);
+            Assert.Equal(new[] { "Marker M1" }, messung.MarkerDaten.Markername);
+        }
+
+        [Fact]
         public void MaximumAusgeblendetLässtHöchstwerteLeer()
         {
             Einstellen(false, false, false);

@@ -29,6 +29,25 @@ namespace Calvitro.Tests.Checker
         }
 
         [Fact]
+        public void BewertungOhneEreignisLässtDieSkalaDerMessung()
+        {
+            var dtf = Prüflauf.Netz("DtfAvvAnt.neuro");
+            var trace = Prüflauf.Dtf();
+            for (int i = 0; i < trace.GammaPoints.Count; i++)
+            {
+                trace.GammaPoints[i] = Calvitro.Gamma.Umrechnungen.DBnachGamma(-50);
+            }
+            trace.ScaleTop = -5;
+            trace.ScaleBottom = -55;
+
+            DtfKiEnum bewertung = dtf.KompletteDistanceMessungenBewerten(trace, Prüflauf.Projekt());
+
+            Assert.True(bewertung == DtfKiEnum.NichtsGefunden || bewertung == DtfKiEnum.Peak);
+            Assert.Equal(-5, trace.ScaleTop);
+            Assert.Equal(-55, trace.ScaleBottom);
+        }
+
+        [Fact]
         public void NetzMitBekanntenGewichtenLiefertBekannteAusgabe()
         {
             // 2 inputs, 2 hidden, 1 output; per target neuron the bias first, then its weights

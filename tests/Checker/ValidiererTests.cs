@@ -24,6 +24,19 @@ namespace Calvitro.Tests.Checker
         private static readonly Kundendaten PimProjekt = ProjektMit(c => c.CheckerPimTesten = true);
 
         [Fact]
+        public void RtlMessungZeigtIhrBandInDerParametereingabe()
+        {
+            var projekt = Prüflauf.Projekt();
+            projekt.RTLdaten.RtlMultiMitteLimit800MHz = 806;
+
+            var boxen = Checker_Plugin.MessungenAnalysieren.Analyse(new[] { Prüflauf.Rtl() }, projekt);
+
+            Assert.True(boxen.GetRTLvorhanden());
+            Assert.True(boxen.Get800MHzVorhanden());
+            Assert.Equal("RTL ", Checker_Plugin.MessmodusToString.ToString(Prüflauf.Rtl()));
+        }
+
+        [Fact]
         public void DtfMessungNachVorgabeErgibtKeinenBefund()
         {
             var trace = Prüflauf.Dtf();
@@ -75,7 +88,7 @@ namespace Calvitro.Tests.Checker
         {
             var trace = Prüflauf.Rtl(limitHöhe: -24);
 
-            Assert.Equal(new[] { " Limit Überschritten" }, Prüflauf.Meldungen(Prüflauf.Prüfen(RtlProjekt, trace), trace));
+            Assert.Equal(new[] { "RTL  Limit Überschritten" }, Prüflauf.Meldungen(Prüflauf.Prüfen(RtlProjekt, trace), trace));
         }
 
         [Fact]
@@ -83,7 +96,7 @@ namespace Calvitro.Tests.Checker
         {
             var trace = Prüflauf.Rtl(punkte: 101);
 
-            Assert.Equal(new[] { "Falsche Anzahl Messpunkte." }, Prüflauf.Meldungen(Prüflauf.Prüfen(RtlProjekt, trace), trace));
+            Assert.Equal(new[] { "RTL Falsche Anzahl Messpunkte." }, Prüflauf.Meldungen(Prüflauf.Prüfen(RtlProjekt, trace), trace));
         }
 
         [Fact]
@@ -142,8 +155,8 @@ namespace Calvitro.Tests.Checker
 
             var items = Prüflauf.Prüfen(new Kundendaten(), eins, zwei, anders);
 
-            Assert.Equal(new[] { "Kurve Doppelt " }, Prüflauf.Meldungen(items, eins));
-            Assert.Equal(new[] { "Kurve Doppelt " }, Prüflauf.Meldungen(items, zwei));
+            Assert.Equal(new[] { "RTL Kurve Doppelt " }, Prüflauf.Meldungen(items, eins));
+            Assert.Equal(new[] { "RTL Kurve Doppelt " }, Prüflauf.Meldungen(items, zwei));
             Assert.Empty(Prüflauf.Meldungen(items, anders));
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Calvitro.Gamma;
 using Prüfsumme;
 using Xunit;
@@ -198,6 +199,39 @@ namespace Calvitro.Tests.Exporter
             Assert.Equal("1500000000.000000", export.Werte["MKR_SPA_FREQM0"]);
             Assert.Equal(-25, Zahl(export.Werte["MKR_SPA_MAGNT0"]), 9);
             Assert.Equal("20", export.Werte["LIMIT_FLAG"]);
+        }
+
+        [Fact]
+        public void TmMarkerAufGanzerFrequenzHatSechsNachkommastellen()
+        {
+            Trace trace = Messung(new Trace(NeuerDatensatz()), "Strecke", MeasurementModes.TM_3, i => -20 - i);
+            trace.Markers[0].Position = 0;
+
+            ExportDatei export = Exportieren(trace, "Strecke.tm");
+
+            Assert.Equal("1.000000", export.Werte["MKR_SPA_FREQN0"]);
+        }
+
+        [Fact]
+        public void UnterDeutscherKulturWerdenZahlenMitPunktGeschrieben()
+        {
+            Trace trace = Messung("RL", MeasurementModes.RTL);
+            trace.StartFrequency = 1000.5;
+            trace.ScaleBottom = -40.5;
+            CultureInfo kultur = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ExportDatei export = Exportieren(trace, "RL.vna");
+
+                Assert.Equal("1000.5", export.Werte["FREQ_START"]);
+                Assert.Equal("40.5", export.Werte["RL_MAG_BOTTOM"]);
+                Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = kultur;
+            }
         }
 
         [Fact]

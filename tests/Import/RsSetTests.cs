@@ -44,6 +44,22 @@ namespace Calvitro.Tests.Import
         }
 
         [Fact]
+        public void SpektrumMessungWirdAlsAnalyzerKurveEingelesen()
+        {
+            var dokument = new Dokument();
+            Assert.True(Importieren(Import(), Kopie("rs_spectrum.set"), dokument));
+
+            // The analyzer trace replaces the plain one, so it carries the range and the raw points.
+            var trace = Assert.IsType<TraceAnlyzer>(Assert.Single(Assert.Single(dokument.Datensätze).Traces));
+            Assert.Equal(MeasurementModes.Analyzer, trace.MeasurementMode.Mode);
+            Assert.Equal(1000, trace.Start);
+            Assert.Equal(2000, trace.End);
+            Assert.Equal(new[] { -70.0, -32, -75 }, trace.GammaPoints);
+            Assert.Equal(-10, trace.RefLevel);
+            Assert.Equal("123456", trace.SerialNumber);
+        }
+
+        [Fact]
         public void DateiDieDerKonverterNichtLesenKannGibtKeinenDatensatz()
         {
             string datei = Kopie("rs_refl.set");
