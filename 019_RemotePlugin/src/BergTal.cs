@@ -1,8 +1,4 @@
-using DrawingModel;
 using Calvitro.Gamma;
-using Calvitro.Interrupt;
-using Calvitro.ZendazaControls;
-using SerializationData;
 using System;
 
 namespace Remote_Plugin

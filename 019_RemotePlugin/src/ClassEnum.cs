@@ -15,7 +15,7 @@ namespace Remote_Plugin
     }
     public class MessmodusEnums
     {                       
-        public enum Modus { DTF, RTL, VSWR, CL, Transmission, Time,Keiner }
+        public enum Modus { DTF, RTL, VSWR, CL, Transmission, Time,Keiner, Cable = DTF, RTD = DTF, Distance = DTF, DTFDistance = DTF, Dist = DTF }
 
         public enum Kalibrierung {Keine,Open,Short,Load,Thru,Fertig }
 

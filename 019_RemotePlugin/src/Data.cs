@@ -472,11 +472,11 @@ namespace Remote_Plugin
             dataNew.Messgerät.SetBottom(this.Messgerät.Bottom);
             dataNew.Messgerät.SetF1(this.Messgerät.F1);
             dataNew.Messgerät.SetF2(this.Messgerät.F2);
-            dataNew.Messgerät.SetGerätetyp(this.Messgerät.SerienNummer);
+            dataNew.Messgerät.SetGerätetyp(this.Messgerät.Gerätetyp);
             dataNew.Messgerät.SetMesspunkte(this.Messgerät.Messpunkte);
             dataNew.Messgerät.SetMesspunkteTransmission(this.Messgerät.MesspunkteTransmission);
             dataNew.Messgerät.SetOutputPower(this.Messgerät.OutputPower);
-            dataNew.Messgerät.SetSeriennummer(this.Messgerät.Gerätetyp);
+            dataNew.Messgerät.SetSeriennummer(this.Messgerät.SerienNummer);
             dataNew.Messgerät.SetTop(this.Messgerät.Top);
             dataNew.Messgerät.SetRBWBandbreiteTransmission(this.Messgerät.RBWBandbreiteTransmission);
             dataNew.Messgerät.SetAnzahlMessgeräte(this.Messgerät.AnzahlMessgeräte);
@@ -518,11 +518,11 @@ namespace Remote_Plugin
             ziel.Messgerät.SetBottom(this.Messgerät.Bottom);
             ziel.Messgerät.SetF1(this.Messgerät.F1);
             ziel.Messgerät.SetF2(this.Messgerät.F2);
-            ziel.Messgerät.SetGerätetyp(this.Messgerät.SerienNummer);
+            ziel.Messgerät.SetGerätetyp(this.Messgerät.Gerätetyp);
             ziel.Messgerät.SetMesspunkte(this.Messgerät.Messpunkte);
             ziel.Messgerät.SetMesspunkteTransmission(this.Messgerät.MesspunkteTransmission);
             ziel.Messgerät.SetOutputPower(this.Messgerät.OutputPower);
-            ziel.Messgerät.SetSeriennummer(this.Messgerät.Gerätetyp);
+            ziel.Messgerät.SetSeriennummer(this.Messgerät.SerienNummer);
             ziel.Messgerät.SetTop(this.Messgerät.Top);
             ziel.Messgerät.SetRBWBandbreiteTransmission(this.Messgerät.RBWBandbreiteTransmission);
             ziel.Messgerät.SetAnzahlMessgeräte(this.Messgerät.AnzahlMessgeräte);

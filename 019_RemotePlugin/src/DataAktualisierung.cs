@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Calvitro.Gamma;
-using Calvitro.Gamma.Serialisierung;
 
 namespace Remote_Plugin
 {

@@ -1,5 +1,4 @@
 using Calvitro.Gamma;
-using Calvitro.Gamma.Misc;
 
 namespace Remote_Plugin
 {

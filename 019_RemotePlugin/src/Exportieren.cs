@@ -1,8 +1,5 @@
 using Calvitro.Gamma.Drawings;
-using Calvitro.Gamma.Graphics;
-using Calvitro.Gamma.Misc;
 using Calvitro.Gamma.Serialization.Data;
-using Calvitro.SerializationData;
 using Calvitro.Serializer;
 using Calvitro;
 using ZendazaControls;

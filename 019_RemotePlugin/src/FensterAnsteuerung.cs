@@ -1,4 +1,3 @@
-using Calvitro.Data.Converter;
 using Calvitro.Gamma.Drawings;
 using System.Windows.Controls;
 

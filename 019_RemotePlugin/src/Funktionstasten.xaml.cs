@@ -3,12 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Calvitro.Drawings;
-using Calvitro.Compatibility;
 using Calvitro.Gamma;
 using ZendazaControls;
-using SerializationData;
-using Zendaza.Drawings;
 using Remote_Plugin.Properties;
 using Calvitro.Gui.Wpf.Controls;
 

@@ -12,8 +12,6 @@ using Calvitro.Gamma;
 using Calvitro.Gui.Wpf.Controls; 
 using Zendaza.Icons; 
 using ZendazaControls; 
-using TreeViewContextMenu; 
-using VisaControls; 
 
 namespace Remote_Plugin
 {

@@ -1,7 +1,5 @@
 using Calvitro.Gamma;
-using Calvitro.Gamma.InSituMessparameter;
 using Calvitro.Collections;
-using Zendaza.Mathematik;
 using ZendazaControls;
 
 namespace Remote_Plugin

@@ -72,9 +72,9 @@ namespace Remote_Plugin
         {
             // Converts the limit frequency into a point index and then into pixels; the 50-pixel
             // left margin is added when drawing.
-            limitStartX = (int)(teilerX * (MarkerPosition.WertNachPoint(data.F1, data.F2, markerLimit.LimitDaten.LimitStart[limitIndex], anzahlMesspunkte)));
+            limitStartX = (int)(teilerX * (RemoteUmrechner.WertNachPoint(data.F1, data.F2, markerLimit.LimitDaten.LimitStart[limitIndex], anzahlMesspunkte)));
 
-            limitStopX = (int)(teilerX * (MarkerPosition.WertNachPoint(data.F1, data.F2, markerLimit.LimitDaten.LimitStop[limitIndex], anzahlMesspunkte)));
+            limitStopX = (int)(teilerX * (RemoteUmrechner.WertNachPoint(data.F1, data.F2, markerLimit.LimitDaten.LimitStop[limitIndex], anzahlMesspunkte)));
         }
 
         /// <summary>
@@ -82,9 +82,9 @@ namespace Remote_Plugin
         /// </summary>
         static void DTFmodus(ref int limitStartX, ref int limitStopX, double teilerX, Data data, MarkerLimit markerLimit, int limitIndex, int anzahlMesspunkte)
         {
-            limitStartX = (int)(teilerX * (MarkerPosition.WertNachPoint(0, data.D2, markerLimit.LimitDaten.LimitStart[limitIndex], anzahlMesspunkte)));
+            limitStartX = (int)(teilerX * (RemoteUmrechner.WertNachPoint(0, data.D2, markerLimit.LimitDaten.LimitStart[limitIndex], anzahlMesspunkte)));
 
-            limitStopX = (int)(teilerX * (MarkerPosition.WertNachPoint(0, data.D2, markerLimit.LimitDaten.LimitStop[limitIndex], anzahlMesspunkte)));
+            limitStopX = (int)(teilerX * (RemoteUmrechner.WertNachPoint(0, data.D2, markerLimit.LimitDaten.LimitStop[limitIndex], anzahlMesspunkte)));
         }
 
         static void VSWRlimitZeichnen(int limitStartX, int limitStopX, Data data, Size panelGröße, MarkerLimit markerLimit, int limitIndex, IGraphics graphics, ThemeDark systemFarben)

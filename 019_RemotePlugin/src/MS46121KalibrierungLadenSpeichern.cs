@@ -1,11 +1,10 @@
-using Data;
 using System;
 
 namespace Remote_Plugin
 {
     internal static class MS46121KalibrierungLadenSpeichern
     {
-        public static void KalSpeichern(string name, Data.Data data, MarkerLimit markerLimit, uint sessionId)
+        public static void KalSpeichern(string name, Data data, MarkerLimit markerLimit, uint sessionId)
         {
             // A name ending in "cha" marks a transmission setup, so the name needs at least three
             // characters. Any other name is saved as a reflection setup, but only while the
@@ -16,12 +15,12 @@ namespace Remote_Plugin
             }
             else
             {
-                if (data.Enums.MessModus != Data.MessmodusEnums.Modus.Transmission)
+                if (data.Enums.MessModus != MessmodusEnums.Modus.Transmission)
                     KalibrierungSpeichern(name, data, markerLimit, sessionId);
             }
         }
 
-        public static KalibrierErgebnis KalLaden(Data.Data data, MarkerLimit markerLimit, string name,
+        public static KalibrierErgebnis KalLaden(Data data, MarkerLimit markerLimit, string name,
             uint sessionId,ref uint anzahlMesspunkteIstWert, ref uint anzahlMesspunkteSollWert, ref MS46121Messparameter messparameter)
         {
             // The instrument is reset before recalling, so nothing from the previous setup remains
@@ -76,7 +75,7 @@ namespace Remote_Plugin
         /// Top/Bottom with its on flag set to 1, and the markers are set by frequency on
         /// CH1:Trace1. The load side reads the same registers back.
         /// </summary>
-        private static void TransmissionKalSpeichern(string name, Data.Data data, MarkerLimit markerLimit, uint sessionId)
+        private static void TransmissionKalSpeichern(string name, Data data, MarkerLimit markerLimit, uint sessionId)
         {
             string trace = "CH1:Trace1";
 
@@ -110,7 +109,7 @@ namespace Remote_Plugin
 
                 // The stored point index is turned back into a frequency over F1..F2, using the
                 // transmission point count.
-                double frequenz_Trans = Umrechnungen.GammaUmrechner.PointNachWert(data.F1, data.F2, position, (int)data.Messgerät.MesspunkteTransmission);
+                double frequenz_Trans = RemoteUmrechner.PointNachWert(data.F1, data.F2, position, (int)data.Messgerät.MesspunkteTransmission);
 
                 ANVNA.SetMarkerFrequency(sessionId, trace, i, frequenz_Trans * 1e+06);
 
@@ -130,7 +129,7 @@ namespace Remote_Plugin
         /// Reverses TransmissionKalSpeichern. SettingsEinlesen stays true while the GUI data is
         /// being overwritten and is reset at the end.
         /// </summary>
-        private static void TransmissionKalibrierungLaden(string name, Data.Data data, MarkerLimit markerLimit, uint sessionId, ref MS46121Messparameter messparameter)
+        private static void TransmissionKalibrierungLaden(string name, Data data, MarkerLimit markerLimit, uint sessionId, ref MS46121Messparameter messparameter)
         {
             string trace = "CH1:Trace1";
 
@@ -184,7 +183,7 @@ namespace Remote_Plugin
 
                 // The marker frequency is mapped back to a point index. Negative results (below
                 // F1) are clamped to point 0.
-                int position = Umrechnungen.GammaUmrechner.WertNachPoint(data.F1, data.F2, (wert / 1e+06), (int)data.Messgerät.MesspunkteTransmission); // Position berechnen
+                int position = RemoteUmrechner.WertNachPoint(data.F1, data.F2, (wert / 1e+06), (int)data.Messgerät.MesspunkteTransmission); // Position berechnen
 
                 if (position < 0)
                     position = 0;
@@ -226,7 +225,7 @@ namespace Remote_Plugin
         /// Top/Bottom and the mode code, and register 8 holds the CL averaging range with the
         /// marker-on bitmask as its y value. KalibrierungLaden reads the same layout.
         /// </summary>
-        private static void KalibrierungSpeichern(string name, Data.Data data, MarkerLimit markerlimit, uint sessionId)
+        private static void KalibrierungSpeichern(string name, Data data, MarkerLimit markerlimit, uint sessionId)
         {
             string channel = "CH1:";                                    //Channel 
             string trace = channel + "TR1";                             //Trace 1
@@ -313,7 +312,7 @@ namespace Remote_Plugin
                 if (data.Enums.MessModus == MessmodusEnums.Modus.CL || MessmodusEnums.Modus.Time == data.Enums.MessModus)
                 {
                     uint option = 0;
-                    double d2 = Umrechnungen.GammaUmrechner.PointNachWert(0, data.D2, position, (int)data.Messgerät.Messpunkte);
+                    double d2 = RemoteUmrechner.PointNachWert(0, data.D2, position, (int)data.Messgerät.Messpunkte);
                     ANVNA.SetMarkerPosition(sessionId, trace2, i, option, d2);
                     ushort onOff = 0;
 
@@ -325,7 +324,7 @@ namespace Remote_Plugin
                 }
                 else
                 {
-                    double frequenz = Umrechnungen.GammaUmrechner.PointNachWert(data.F1, data.F2, position, (int)data.Messgerät.Messpunkte);
+                    double frequenz = RemoteUmrechner.PointNachWert(data.F1, data.F2, position, (int)data.Messgerät.Messpunkte);
                     ANVNA.SetMarkerFrequency(sessionId, trace, i, frequenz * 1e+06);
 
                     ushort onOff = 0;
@@ -345,7 +344,7 @@ namespace Remote_Plugin
         /// Reads back the layout written by KalibrierungSpeichern. The mode must be decoded from
         /// register 7 before the CL/Time-dependent steps below.
         /// </summary>
-        private static void KalibrierungLaden(Data.Data data, MarkerLimit markerLimit, string name, uint sessionId, ref uint anzahlMesspunkteSollWert)
+        private static void KalibrierungLaden(Data data, MarkerLimit markerLimit, string name, uint sessionId, ref uint anzahlMesspunkteSollWert)
         {
             var message = string.Empty;
             string channelName = "CH1:";                //Speicherstelle festlegen
@@ -450,7 +449,7 @@ namespace Remote_Plugin
                     double val = 0;
                     ANVNA.GetMarkerPosition(sessionId, trace2, i, ref zahl, ref val);
 
-                    int position = Umrechnungen.GammaUmrechner.WertNachPoint(0, data.D2, val, (int)data.Messgerät.Messpunkte);
+                    int position = RemoteUmrechner.WertNachPoint(0, data.D2, val, (int)data.Messgerät.Messpunkte);
                     if (position < 0)
                         position = 0;
 
@@ -461,7 +460,7 @@ namespace Remote_Plugin
                 {
                     ANVNA.GetMarkerFrequency(sessionId, trace, i, out double wert);      //WertABrufen
 
-                    int position = Umrechnungen.GammaUmrechner.WertNachPoint(data.F1, data.F2, (wert / 1e+06), (int)data.Messgerät.Messpunkte); // Position berechnen
+                    int position = RemoteUmrechner.WertNachPoint(data.F1, data.F2, (wert / 1e+06), (int)data.Messgerät.Messpunkte); // Position berechnen
                     if (position < 0)
                         position = 0;
 
@@ -498,7 +497,7 @@ namespace Remote_Plugin
             {
                 data.KalOn = false;
             }
-                Data.WriteLog.Debug(message);
+                WriteLog.Debug(message);
         }
         #endregion
     }

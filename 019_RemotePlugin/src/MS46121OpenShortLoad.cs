@@ -1,4 +1,3 @@
-using Data;
 using System;
 
 namespace Remote_Plugin
@@ -12,7 +11,7 @@ namespace Remote_Plugin
         /// pausing between standards. The original F1/F2 are saved first so they can be restored
         /// afterwards.
         /// </summary>
-        public static void TransmissionKalibrierung(Data.Data data, MS46121Messparameter messparameter, uint sessionId)
+        public static void TransmissionKalibrierung(Data data, MS46121Messparameter messparameter, uint sessionId)
         {
             messparameter.F1Transmission = data.F1;                                       //Damit am Ende der Trans messung die Frequenzeinstellungen wieder hergestellt werden können.
             messparameter.F2Transmission = data.F2;
@@ -83,7 +82,7 @@ namespace Remote_Plugin
         /// order stores standards into a calibration that is not running.
         /// </summary>
         public static void KalOpenAsync(
-            Data.Data data,
+            Data data,
             MessmodusEnums.Modus modus, uint sessionId, ref uint anzahlSplitPoints)
         {
             uint soll_messpunkte = 0;
@@ -130,14 +129,14 @@ namespace Remote_Plugin
 
         }
 
-        public static void KalShortAsync(Data.Data data,
+        public static void KalShortAsync(Data data,
             MessmodusEnums.Modus modus, uint sessionId)
         {
             ushort portNr = 1;
             ANVNA.CalStoreData(sessionId, "CH1:", (int)portNr, (int)portNr, (uint)ANVNA.VAL_ANRITSU_VNA_CALDATA_SHORT);               //Kal short speichern
         }
 
-        public static void KalLoadAsync(Data.Data data,
+        public static void KalLoadAsync(Data data,
             MessmodusEnums.Modus modus, uint sessionId)
         {
             ushort portNr = 1;

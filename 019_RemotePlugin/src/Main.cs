@@ -3,7 +3,6 @@ using System.Windows;
 using Calvitro.Gamma;
 using System.Windows.Controls;
 using Calvitro;
-using Zendaza.Data;
 using System.Management;
 using Zendaza.Icons;
 
@@ -17,7 +16,6 @@ namespace Remote_Plugin
     {
         private static Calvitro.Gamma.IApplication m_application;
         public static Calvitro.Gamma.IApplication Application { get { return m_application; } }
-        Window m_window;
 
         public void Load(IApplication application)
         {
@@ -49,9 +47,9 @@ namespace Remote_Plugin
 
         private void Container_PluginStarten()
         {
-            // Each start creates a new window; the field keeps only the most recent one.
-            m_window = new Window(m_application);
-            m_window.Show();
+            // Each start creates a new window. No field holds it, so Main, and with it Application,
+            // loads without the WPF assemblies.
+            new Window(m_application).Show();
         }
 
         private void Remote_Click(object sender, RoutedEventArgs e)
@@ -60,8 +58,7 @@ namespace Remote_Plugin
             // such guard.
             try
             {
-                m_window = new Window(m_application);
-                m_window.Show();
+                new Window(m_application).Show();
             }
             catch
             {

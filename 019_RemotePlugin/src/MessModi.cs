@@ -11,8 +11,8 @@ namespace Remote_Plugin
         /// </summary>
         public static void auswählen(Window window, Data data, MarkerLimit markerLimit, Backup settingsBackup, BackgroundService backgroundService, MessgeräteTyp.BenutztesGerät messgeräteTypEnum, MessmodusEnums.Modus modus, Calvitro.Gamma.ThemeDark systemfarben)
         {
-            // Backup is read before the switch and again after it, so stored settings are applied
-            // on both sides of the mode change.
+            // The settings of the old mode are stored before the switch, those of the new mode set
+            // back after it.
             settingsBackup.Lesen(data, settingsBackup, markerLimit);
             switch (modus)
             {
@@ -38,7 +38,7 @@ namespace Remote_Plugin
                     MessmodusAuswahl.Transmission(data, markerLimit, window, Sicherheitsabfrage.Abfragen.Ja, systemfarben, messgeräteTypEnum);
                     break;
             }
-            settingsBackup.Lesen(data, settingsBackup, markerLimit);
+            settingsBackup.Setzen(data, settingsBackup, markerLimit, backgroundService);
             // Runs even when the switch was cancelled or the mode was already active, so
             // parameters are always re-sent.
             window.MessparameterSetzen(messgeräteTypEnum);

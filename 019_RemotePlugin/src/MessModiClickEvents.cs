@@ -62,7 +62,7 @@ namespace Remote_Plugin
             string name = (sender as System.Windows.Controls.Button).Content.ToString();
             switch (name)
             {
-                case "Trans":
+                case "Transmission":
                     MessModi.auswählen(m_window, m_data, m_markerLimit, m_settingsBackup, m_backgroundService, m_messgeräteTypEnum, MessmodusEnums.Modus.Transmission, m_systemFarben);
                     break;
                 case "RTL":

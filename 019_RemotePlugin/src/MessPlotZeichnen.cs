@@ -1,7 +1,6 @@
 using Calvitro;
 using Calvitro.Drawing;
 using Calvitro.Gamma;
-using Zendaza.Data;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

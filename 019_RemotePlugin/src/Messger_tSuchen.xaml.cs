@@ -1,11 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Calvitro.Gamma;
-using Calvitro.Gamma.Zeichnen;
-using Calvitro.Gamma.Messerwerte;
-using Calvitro.Gamma.Gui.Controls;
 using Calvitro.Gamma.Drawings;
-using Calvitro.Gamma.Dialoge;
 using Calvitro.Gui.Wpf.Controls;
 
 

@@ -4,15 +4,6 @@ using Calvitro.Drawing;
 using System.Drawing;
 using Calvitro;
 
-using Zendaza.Data;
-using Zendaza.Drawings;
-using Zendaza.Drawings.Plotting;
-using Zendaza.Drawings.Plotting.Axes;
-using Zendaza.Drawings.Plotting.Grids.Lines;
-using Zendaza.Drawings.Plotting.Labels;
-using Zendaza.Drawings.Plotting.Markers;
-using Zendaza.Drawings.Plotting.Points;
-using Zendaza.Drawings.Plotting.References;
 using System.Drawing.Drawing2D;
 
 

@@ -88,7 +88,7 @@ namespace Remote_Plugin
             {
                 pointPosition = anzahlMesspunkte;
             }
-            return Umrechnungen.PointNachWertUmrechner(pointPosition, anzahlMesspunkte, bereichStart, bereichEnde);
+            return Umrechnungen.PointNachWertUmrechner((int)pointPosition, anzahlMesspunkte, bereichStart, bereichEnde);
         }
     }
 }

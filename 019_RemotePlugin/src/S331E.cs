@@ -17,7 +17,8 @@ namespace Remote_Plugin
         private static CultureInfo m_cultureInvariant = System.Globalization.CultureInfo.InvariantCulture;
 
         private VnaModus m_vnaModus;
-        private MessageBasedSession m_basisSession;
+        private MessageBasedSession m_session;
+        private MessageBasedSession m_basisSession { get => m_session = S331eSCPIreadWrite.Aktuell(m_session); set => m_session = value; }
         private int m_vna;
         private int m_transmission;
         private bool m_abbruch;

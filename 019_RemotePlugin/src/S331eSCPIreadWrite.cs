@@ -2,17 +2,30 @@ using NationalInstruments.VisaNS;
 namespace Remote_Plugin
 {
     /// <summary>
-    /// Static helpers that wrap every SCPI write and query in a fixed pause before and after. Any
-    /// error leads to a reconnect through SetNeustart, and then the same call is repeated.
+    /// Static helpers that wrap every SCPI write and query in a fixed pause before and after. An
+    /// error leads to one reconnect through SetNeustart, and then the same call is repeated once.
     /// </summary>
     static class S331eSCPIreadWrite
     {
+        private static MessageBasedSession m_ersetzteSession;
+        private static MessageBasedSession m_neueSession;
+        [System.ThreadStatic] private static bool m_neustartLäuft;
+
+        /// <summary>
+        /// A session that a reconnect has replaced stands for the one opened in its place.
+        /// </summary>
+        public static MessageBasedSession Aktuell(MessageBasedSession basisSession)
+        {
+            return basisSession != null && basisSession == m_ersetzteSession ? m_neueSession : basisSession;
+        }
+
         /// <summary>
         /// Does nothing when the session is null. Each successful call takes at least 500 ms
         /// because of the two 250 ms pauses.
         /// </summary>
         public static void SCPIWrite(string kommando, MessageBasedSession basisSession)
         {
+            basisSession = Aktuell(basisSession);
             if (null != basisSession)
             {
                 try
@@ -24,10 +37,15 @@ namespace Remote_Plugin
                 }
                 catch
                 {
-                    // On any exception the session is reopened and the whole method runs again,
-                    // including both pauses.
-                    SetNeustart(basisSession);
-                    SCPIWrite(kommando, basisSession);
+                    // On an exception the session is reopened and the whole method runs again,
+                    // including both pauses; no further reconnect while this one and its repeat run.
+                    if (!m_neustartLäuft)
+                    {
+                        m_neustartLäuft = true;
+                        SetNeustart(ref basisSession);
+                        SCPIWrite(kommando, basisSession);
+                        m_neustartLäuft = false;
+                    }
                 }
             }
         }
@@ -36,6 +54,7 @@ namespace Remote_Plugin
             // Stays empty when the session is null, so callers get the empty string rather than an
             // exception.
             string antwort = "";
+            basisSession = Aktuell(basisSession);
             if (null != basisSession)
             {
                 try
@@ -47,8 +66,13 @@ namespace Remote_Plugin
                 }
                 catch
                 {
-                    SetNeustart(basisSession);
-                    antwort = SCPIreadstring(kommando, basisSession);
+                    if (!m_neustartLäuft)
+                    {
+                        m_neustartLäuft = true;
+                        SetNeustart(ref basisSession);
+                        antwort = SCPIreadstring(kommando, basisSession);
+                        m_neustartLäuft = false;
+                    }
                 }
             }
             return antwort;
@@ -59,6 +83,7 @@ namespace Remote_Plugin
         public static string SCPIreadString(string kommando, int anzahlBytes, MessageBasedSession basisSession)
         {
             string antwort = "";
+            basisSession = Aktuell(basisSession);
             if (null != basisSession)
             {
                 try
@@ -70,8 +95,13 @@ namespace Remote_Plugin
                 }
                 catch
                 {
-                    SetNeustart(basisSession);
-                    antwort = SCPIreadString(kommando, anzahlBytes, basisSession);
+                    if (!m_neustartLäuft)
+                    {
+                        m_neustartLäuft = true;
+                        SetNeustart(ref basisSession);
+                        antwort = SCPIreadString(kommando, anzahlBytes, basisSession);
+                        m_neustartLäuft = false;
+                    }
                 }
             }
             return antwort;
@@ -79,8 +109,9 @@ namespace Remote_Plugin
         /// <summary>
         /// Any failure while closing or reopening is swallowed here.
         /// </summary>
-        public static void SetNeustart(MessageBasedSession basisSession)
+        public static void SetNeustart(ref MessageBasedSession basisSession)
         {
+            MessageBasedSession ersetzt = basisSession;
             try
             {
                 //Getting rid of the instrument resource object..
@@ -94,6 +125,8 @@ namespace Remote_Plugin
 
                 // Set the timeout for message-based communication if needed:
                 basisSession.Timeout = 30000;  // 30 seconds
+                m_neueSession = basisSession;
+                m_ersetzteSession = ersetzt;
             }
             catch
             {

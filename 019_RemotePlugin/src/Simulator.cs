@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Calvitro.Gamma;
-using Calvitro.Gamma.Serialisierung;
 using Calvitro.Gamma.Drawings;
-using Calvitro.Gamma.Files;
 
 namespace Remote_Plugin
 {
@@ -207,7 +205,7 @@ namespace Remote_Plugin
             return "";
         }
         /// <summary>
-        /// Calibrations are not stored, and KalLaden always returns null.
+        /// Calibrations are not stored; KalLaden gives back the settings it is passed.
         /// </summary>
         public void KalSpeichern(string name, Data data, MarkerLimit markerLimit)
         {
@@ -215,7 +213,7 @@ namespace Remote_Plugin
         }
         public KalibrierErgebnis KalLaden(Data data, MarkerLimit markerLimit, string name)
         {
-            return null;
+            return new KalibrierErgebnis(data, markerLimit);
         }
         /// <summary>
         /// Returns 401 points in transmission mode and 517 in every other mode.

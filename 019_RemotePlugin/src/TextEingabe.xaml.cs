@@ -6,7 +6,6 @@ using Calvitro.Gui.Wpf.Controls;
 using Calvitro.Gamma;
 using ZendazaControls;
 
-using MesproveDrawings;
 
 namespace Remote_Plugin
 {

@@ -1,6 +1,5 @@
 using System;
 using Calvitro.Gamma;
-using Calvitro.Gamma.Serialisierung;
 using Calvitro.Gamma.Drawings;
 
 namespace Remote_Plugin

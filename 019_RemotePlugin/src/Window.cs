@@ -168,6 +168,7 @@ namespace Remote_Plugin
             SystemSettingsContainer systemSettingsContainer = new SystemSettingsContainer(m_systemFarben.IsDarkMode);
             FunktionsTastenSpeicherManager.Speichern(systemSettingsContainer);
             FensterGrößeSpeichern.Speichern(this, systemSettingsContainer, m_application, "Remote.bin");
+            m_backgroundService?.SessionClose();
         }
 
         private void Start()
