@@ -5,12 +5,10 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
-using Calvitro.Collections;
 using Calvitro.Drawing;
 using Calvitro.Gamma;
 using Calvitro.Gamma.DataSerialization;
 using Calvitro.Gamma.Serialization.Data;
-using Calvitro.Logging;
 using Remote_Plugin;
 using Xunit;
 
@@ -152,7 +150,7 @@ namespace Calvitro.Tests.Remote
         /// <summary>
         /// A calibrated RTL measurement with limit L2 and markers M1 (on, inside) and M3 (off).
         /// </summary>
-        private static ExportDaten MessungExportieren(FakeRemoteApplication anwendung)
+        private static ExportDaten MessungExportieren(FakeApplication anwendung)
         {
             typeof(Remote_Plugin.Main).GetField("m_application", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, anwendung);
             Data data = Frequenzbereich(MessmodusEnums.Modus.RTL);
@@ -174,7 +172,7 @@ namespace Calvitro.Tests.Remote
         [Fact]
         public void MessungExportierenBautEinDokumentMitTraceLimitUndMarker()
         {
-            var anwendung = new FakeRemoteApplication();
+            var anwendung = new FakeApplication();
 
             ExportDaten exportDaten = MessungExportieren(anwendung);
 
@@ -200,7 +198,7 @@ namespace Calvitro.Tests.Remote
         [Fact]
         public void BackupDerMessungÖffnetSichWiederMitDemLoadMapper()
         {
-            ExportDaten exportDaten = MessungExportieren(new FakeRemoteApplication());
+            ExportDaten exportDaten = MessungExportieren(new FakeApplication());
             exportDaten.Backuppfad = Path.Combine(Path.GetTempPath(), "RemoteBackup" + Guid.NewGuid().ToString("N") + ".GammaD");
             try
             {
@@ -228,39 +226,5 @@ namespace Calvitro.Tests.Remote
                 File.Delete(exportDaten.Backuppfad);
             }
         }
-    }
-
-    /// <summary>
-    /// The main program as the remote plug-in sees it: a document list.
-    /// </summary>
-    internal class FakeRemoteApplication : IApplication
-    {
-        private readonly ListWithEvents<Dokument> m_dokumente = new ListWithEvents<Dokument>();
-
-        public IUser User => null;
-        public IApplicationSelection Selection => null;
-        public IEnumerableWithEvents<Dokument> Dokumente => m_dokumente;
-        public bool IsDemoMode => true;
-        public bool ExportImmerHell => false;
-        public bool DeltaABS => false;
-        public bool LicenceHasInfo(string info) => false;
-        public void RegisterImport(IImport import) => throw new NotSupportedException();
-        public void UnregisterImport(IImport import) => throw new NotSupportedException();
-        public void RegisterExport(IExport export) => throw new NotSupportedException();
-        public void UnregisterExport(IExport export) => throw new NotSupportedException();
-        public void RegisterDatenIORespository(IDataIORespository respository) => throw new NotSupportedException();
-        public void RegisterTraceDrawer(ITraceDrawer drawer) => throw new NotSupportedException();
-        public void RemoveTraceDrawer(Trace trace) => throw new NotSupportedException();
-        public IEnumerable<Trace> GetAllTraces() => throw new NotSupportedException();
-        public void OpenTrace(Datensatz datensatz) => throw new NotSupportedException();
-        public void SetUnsaved(Dokument dokument) => throw new NotSupportedException();
-        public Dokument OpenDokument(string storageInfo, bool vorlage, ILogger logger) => throw new NotSupportedException();
-        public void DokumentsAdd(Dokument dokument) => m_dokumente.Add(dokument);
-        public bool DokumentsContains(Dokument dokument) => m_dokumente.Contains(dokument);
-        public void DokumentsRemove(Dokument dokument, bool nachfragen) => m_dokumente.Remove(dokument);
-        public int GetTraceIconGröße() => throw new NotSupportedException();
-        public IKurveZeichnenParameter KurveZeichnenParamaterFromSettings() => throw new NotSupportedException();
-        public string LocalPath() => throw new NotSupportedException();
-        public string GetEindeutigenDateinamen(string folder, string name, string extension) => throw new NotSupportedException();
     }
 }
