@@ -137,8 +137,7 @@ namespace Calvitro.Gamma.ExportVNA
         {
             m_application.UnregisterExport(m_exportLST);
 
-            // Always reports false after unregistering.
-            return false;
+            return true;
         } // UnLoad
 
         public void ShowSettingsDialog()

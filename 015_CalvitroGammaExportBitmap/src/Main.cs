@@ -27,12 +27,12 @@ namespace Calvitro.Gamma.ExportBitmap
         public string Programmer => "Jane Doe";
 
         /// <summary>
-        /// Removes the registered export and always reports false.
+        /// Removes the registered export; the program may then close.
         /// </summary>
         public bool UnLoad()
         {
             m_application.UnregisterExport(m_exportBitmap);
-            return false;
+            return true;
         }
 
         public void ShowSettingsDialog() { throw new NotSupportedException(); }

@@ -51,9 +51,10 @@ namespace Calvitro.Gamma
                 }
                 return m_instance;
             }
+            internal set { m_instance = value; }
         }
 
-        private Controller()
+        protected Controller()
         {
         }
 

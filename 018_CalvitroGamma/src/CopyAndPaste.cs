@@ -20,7 +20,7 @@ namespace Calvitro.Gamma
                 return;
             }
 
-            if (Controller.Instance.IsDemoMode)
+            if (Controller.Instance.IsDemoMode && e.Key == Key.C && Keyboard.IsKeyDown(Key.LeftCtrl))
             {
                 new ZendazaControls.MyMessageBox(Calvitro.GlobalTranslatorService.Translate("Steht im Demo Mode nicht zur Verfügung", "", "de")).ShowDialog();
                 return;

@@ -568,9 +568,10 @@ namespace Calvitro.Gamma
         {
             // A null or empty name is replaced by a translated default. Limits use this same
             // handler.
-            if((sender as Marker).Name == null || (sender as Marker).Name == "")
+            if (string.IsNullOrEmpty(newName))
             {
-                (sender as Marker).Name = "kein Name".Translate();
+                if (sender is Marker) (sender as Marker).Name = "kein Name".Translate();
+                else (sender as Limit).Name = "kein Name".Translate();
             }
             ChangeHelper.MarkerUndLimitNamenÄndern(sender);
         }

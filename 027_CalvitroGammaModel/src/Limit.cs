@@ -153,6 +153,21 @@ namespace Calvitro.Gamma
             }
         }
 
+        /// <summary>
+        /// The height at the middle of the limit (the plot's height box); setting it moves the whole line.
+        /// </summary>
+        public double Height
+        {
+            get { return (m_startHeight + m_endHeight) / 2.0; }
+            set
+            {
+                double verschiebung = value - Height;
+                m_startHeight += verschiebung;
+                m_endHeight += verschiebung;
+                OnChanged();
+            }
+        }
+
         public bool IsOn
         {
             get { return m_isOn; }

@@ -27,7 +27,7 @@ namespace Calvitro.Gamma
             public Darstellung Darstellung;
         }
 
-        private const string GHz = "GHz";
+        private const string MHz = "MHz";
         private const string Meter = "m";
         private const string Sekunde = "s";
 
@@ -39,15 +39,15 @@ namespace Calvitro.Gamma
         static MeasurementMode()
         {
             // Reflexion und Kabel
-            Eintragen(MeasurementModes.RL, "Return Loss", "RTL", GHz, "dB", true, false, Darstellung.DB);
-            Eintragen(MeasurementModes.SWR, "VSWR", "VSWR", GHz, "VSWR", true, false, Darstellung.VSWR);
-            Eintragen(MeasurementModes.CableLossFrequency, "Cable Loss", "CL", GHz, "dB", true, false, Darstellung.CL);
+            Eintragen(MeasurementModes.RL, "Return Loss", "RTL", MHz, "dB", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.SWR, "VSWR", "VSWR", MHz, "VSWR", true, false, Darstellung.VSWR);
+            Eintragen(MeasurementModes.CableLossFrequency, "Cable Loss", "CL", MHz, "dB", true, false, Darstellung.CL);
             Eintragen(MeasurementModes.RlDistance, "Distance to Fault Return Loss", "DTF", Meter, "dB", false, false, Darstellung.DB);
             Eintragen(MeasurementModes.SwrDistance, "Distance to Fault VSWR", "DTF VSWR", Meter, "VSWR", false, false, Darstellung.VSWR);
             Eintragen(MeasurementModes.MrhoDistance, "Distance to Fault mRho", "DTF mRho", Meter, "mRho", false, false, Darstellung.MRho);
             Eintragen(MeasurementModes.RlDistanceTime, "DTF Return Loss Time", "DTF Time", "ns", "dB", false, false, Darstellung.DB);
-            Eintragen(MeasurementModes.VSWRFrequency, "VSWR Frequency", "VSWR", GHz, "VSWR", true, false, Darstellung.VSWR);
-            Eintragen(MeasurementModes.CorrVSWR, "Corrected VSWR", "VSWR", GHz, "VSWR", true, false, Darstellung.VSWR);
+            Eintragen(MeasurementModes.VSWRFrequency, "VSWR Frequency", "VSWR", MHz, "VSWR", true, false, Darstellung.VSWR);
+            Eintragen(MeasurementModes.CorrVSWR, "Corrected VSWR", "VSWR", MHz, "VSWR", true, false, Darstellung.VSWR);
             Eintragen(MeasurementModes.VswrTDR, "DTF VSWR TDR", "DTF VSWR", Meter, "VSWR", false, false, Darstellung.VSWR);
             Eintragen(MeasurementModes.VswrTDR2, "DTF VSWR TDR 2", "DTF VSWR", Meter, "VSWR", false, false, Darstellung.VSWR);
             Eintragen(MeasurementModes.ReturnLossTimeDomain, "Return Loss Time Domain", "DTF", Meter, "dB", false, false, Darstellung.DB);
@@ -63,38 +63,44 @@ namespace Calvitro.Gamma
             Eintragen(MeasurementModes.Fdr, "FDR", "FDR", Meter, "dB", false, false, Darstellung.DB);
             Eintragen(MeasurementModes.OTDR, "OTDR", "OTDR", Meter, "dB", false, false, Darstellung.DB);
             Eintragen(MeasurementModes.OTDRpro, "OTDR pro", "OTDR", Meter, "dB", false, false, Darstellung.DB);
+            // 016 (HHST .dat): S11 über der Frequenz, Open/Short über der Länge
+            Eintragen(MeasurementModes.S11OpenShortLoad, "S11 Open Short Load", "RTL", MHz, "dB", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.S11OpenShort, "S11 Open Short", "VSWR", MHz, "VSWR", true, false, Darstellung.VSWR);
+            Eintragen(MeasurementModes.S11ShortLoad, "S11 Short Load", "RTL", MHz, "dB", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.OpenShort, "Distance Open Short", "DTF", Meter, "dB", false, false, Darstellung.DB);
+            Eintragen(MeasurementModes.OpenShortLoad, "Distance Open Short Load", "DTF VSWR", Meter, "VSWR", false, false, Darstellung.VSWR);
 
             // Transmission
-            Eintragen(MeasurementModes.InsertionLoss, "Insertion Loss", "IL", GHz, "dB", true, false, Darstellung.DB);
-            Eintragen(MeasurementModes.InsertionGain, "Insertion Gain", "IG", GHz, "dB", true, false, Darstellung.DB);
-            Eintragen(MeasurementModes.Transmission, "Transmission", "TM", GHz, "dB", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.InsertionLoss, "Insertion Loss", "IL", MHz, "dB", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.InsertionGain, "Insertion Gain", "IG", MHz, "dB", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.Transmission, "Transmission", "TM", MHz, "dB", true, false, Darstellung.DB);
 
             // Analysator und Leistung
-            Eintragen(MeasurementModes.PowerMonitor, "Power Monitor", "PM", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.RFSource, "RF Source", "RF", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.SpectrumAnalyzer, "Spectrum Analyzer", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.DBvSpektrumanalyse, "Spectrum Analyzer dBV", "SA", GHz, "dBV", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.NoiseFloorSpektrumView, "Noise Floor Spectrum", "NF", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.Analyzer, "Analyzer", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.AnalyzerLogMag, "Analyzer Log Mag", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.AnalyzerNoAmplitude, "Analyzer No Amplitude", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.AnalyzerNoPut, "Analyzer No PUT", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.AnalyzerQuantumd, "Analyzer Quantum", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.AnalyzerRFExplorerd, "Analyzer RF Explorer", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.AnalyzerSingleCarrier, "Analyzer Single Carrier", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.HandheldAnalyzingLogMag, "Handheld Log Mag", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.HandheldAnalyzingSingleCarrier, "Handheld Single Carrier", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.HandheldAnalyzingSpectrumAnalysis, "Handheld Spectrum Analysis", "SA", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.ChPower, "Channel Power", "CHP", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.NF_Signalquellen, "NF Signalquellen", "NF", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.NF_Untergrund_Rauschen, "NF Untergrundrauschen", "NF", GHz, "dBm", true, true, Darstellung.DB);
-            Eintragen(MeasurementModes.WB_Signalquellen, "WB Signalquellen", "WB", GHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.PowerMonitor, "Power Monitor", "PM", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.RFSource, "RF Source", "RF", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.SpectrumAnalyzer, "Spectrum Analyzer", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.DBvSpektrumanalyse, "Spectrum Analyzer dBV", "SA", MHz, "dBV", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.NoiseFloorSpektrumView, "Noise Floor Spectrum", "NF", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.Analyzer, "Analyzer", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.AnalyzerLogMag, "Analyzer Log Mag", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.AnalyzerNoAmplitude, "Analyzer No Amplitude", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.AnalyzerNoPut, "Analyzer No PUT", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.AnalyzerQuantumd, "Analyzer Quantum", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.AnalyzerRFExplorerd, "Analyzer RF Explorer", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.AnalyzerSingleCarrier, "Analyzer Single Carrier", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.HandheldAnalyzingLogMag, "Handheld Log Mag", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.HandheldAnalyzingSingleCarrier, "Handheld Single Carrier", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.HandheldAnalyzingSpectrumAnalysis, "Handheld Spectrum Analysis", "SA", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.ChPower, "Channel Power", "CHP", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.NF_Signalquellen, "NF Signalquellen", "NF", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.NF_Untergrund_Rauschen, "NF Untergrundrauschen", "NF", MHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.WB_Signalquellen, "WB Signalquellen", "WB", MHz, "dBm", true, true, Darstellung.DB);
 
             // PIM
-            Eintragen(MeasurementModes.PIM, "PIM IMx dBc", "PIM", GHz, "dBc", true, false, Darstellung.DB);
-            Eintragen(MeasurementModes.dBmPIMFrequency, "PIM IMx dBm", "PIM", GHz, "dBm", true, false, Darstellung.DB);
-            Eintragen(MeasurementModes.SweepPIM, "Sweep PIM", "Sweep", GHz, "dBc", true, false, Darstellung.DB);
-            Eintragen(MeasurementModes.SweepPIMdBm, "Sweep PIM dBm", "Sweep", GHz, "dBm", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.PIM, "PIM IMx dBc", "PIM", MHz, "dBc", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.dBmPIMFrequency, "PIM IMx dBm", "PIM", MHz, "dBm", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.SweepPIM, "Sweep PIM", "Sweep", MHz, "dBc", true, false, Darstellung.DB);
+            Eintragen(MeasurementModes.SweepPIMdBm, "Sweep PIM dBm", "Sweep", MHz, "dBm", true, false, Darstellung.DB);
             Eintragen(MeasurementModes.DistanceToPIM, "Distance to PIM dBc", "DTP", Meter, "dBc", false, false, Darstellung.DB);
             Eintragen(MeasurementModes.DTPIMdBm, "Distance to PIM dBm", "DTP", Meter, "dBm", false, false, Darstellung.DB);
             Eintragen(MeasurementModes.DistancetoPIMControlled, "Distance to PIM Controlled", "DTP", Meter, "dBc", false, false, Darstellung.DB);
@@ -107,7 +113,7 @@ namespace Calvitro.Gamma
             Eintragen(MeasurementModes.NoiseTimePower, "Noise Time Power", "Time", Sekunde, "dBm", false, false, Darstellung.DB);
             Eintragen(MeasurementModes.TimeVoltage, "Time Voltage", "Time", Sekunde, "dBV", false, false, Darstellung.DB);
             Eintragen(MeasurementModes.S21Duration, "S21 Duration", "Time", Sekunde, "dB", false, false, Darstellung.DB);
-            Eintragen(MeasurementModes.PIMSpektrum, "PIM Spectrum", "PIM SA", GHz, "dBm", true, true, Darstellung.DB);
+            Eintragen(MeasurementModes.PIMSpektrum, "PIM Spectrum", "PIM SA", MHz, "dBm", true, true, Darstellung.DB);
         }
 
         private static void Eintragen(MeasurementModes mode, string name, string kürzel, string einheitX, string einheitY, bool isFrequency, bool isAnalyzerMode, Darstellung darstellung)
@@ -137,7 +143,7 @@ namespace Calvitro.Gamma
                 {
                     Name = mode.ToString(),
                     Kürzel = mode.ToString(),
-                    EinheitX = GHz,
+                    EinheitX = MHz,
                     EinheitY = "dB",
                     IsFrequency = true,
                     IsAnalyzerMode = false,

@@ -587,8 +587,8 @@ namespace Calvitro.Gamma
             trace.BiasTee = m_biasTee;
             trace.OutputPower = m_outputPower;
             trace.UnitMetric = m_unitMetric;
-            trace.CutOff.IsUsed = m_cutOff.IsUsed;
             trace.CutOff.Value = m_cutOff.Value;
+            trace.CutOff.IsUsed = m_cutOff.IsUsed;
             trace.Color = m_color;
             trace.Bemerkung = m_bemerkung;
             trace.Operator = m_operator;

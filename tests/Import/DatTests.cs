@@ -42,6 +42,27 @@ namespace Calvitro.Tests.Import
         }
 
         [Fact]
+        public void OpenShortIstEineLängenmessung()
+        {
+            string datei = Kopie("graph39_rl.dat");
+            ZeileErsetzen(datei, "12:01:04\r\n\r\n0,0", "12:01:04\r\n\r\n1,0");
+            ZeileErsetzen(datei, "0,-50\r\n0,0", "0,-50\r\n0,30");
+            // DTF settings: cable loss and windowing (line 21), propagation velocity (line 27).
+            ZeileErsetzen(datei, "1\r\n\r\n\r\n\r\nPOWER", "1\r\n0,0,0.05,1\r\n\r\n\r\nPOWER");
+            ZeileErsetzen(datei, "POWER,6\r\n\r\n\r\n\r\n1,-15", "POWER,6\r\n\r\n\r\n0,0,0,0,0.8\r\n1,-15");
+
+            var dokument = new Dokument();
+            Assert.True(Importieren(Import(), datei, dokument));
+
+            var trace = Assert.Single(Assert.Single(dokument.Datensätze).Traces);
+            Assert.Equal(MeasurementModes.OpenShort, trace.MeasurementMode.Mode);
+            Assert.False(trace.MeasurementMode.IsFrequency);
+            Assert.Equal("m", trace.MeasurementMode.EinheitX);
+            Assert.Equal(0, trace.Start);
+            Assert.Equal(30, trace.End);
+        }
+
+        [Fact]
         public void UnbekannteVersionWirdNichtEingelesen()
         {
             string datei = Kopie("graph39_rl.dat");

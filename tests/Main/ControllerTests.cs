@@ -170,6 +170,15 @@ namespace Calvitro.Tests.MainProgram
         }
 
         [Fact]
+        public void DerProgrammstartGibtDenPluginsEinenWpfController()
+        {
+            // App.OnStartup makes a ControllerWpf the instance that the main window hands to PluginManager.LoadPlugins;
+            // the plug-ins' menu and colour calls cast it to IApplicationWpf.
+            Assert.True(typeof(IApplicationWpf).IsAssignableFrom(typeof(ControllerWpf)));
+            Assert.True(typeof(Controller).IsAssignableFrom(typeof(ControllerWpf)));
+        }
+
+        [Fact]
         public void ProgrammLäuftAlsDemoversion()
         {
             Assert.True(Controller.Instance.IsDemoMode);

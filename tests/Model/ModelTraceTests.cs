@@ -85,6 +85,31 @@ namespace Calvitro.Tests.Model
         }
 
         [Fact]
+        public void LimitHöheIstDieMitteUndVerschiebtDieGanzeLinie()
+        {
+            var limit = new Limit("L1", new Trace(new Datensatz(new Dokument()))) { StartHeight = -20, EndHeight = -10 };
+            Assert.Equal(-15, limit.Height);
+
+            limit.Height = -12;
+            Assert.Equal(-17, limit.StartHeight);
+            Assert.Equal(-7, limit.EndHeight);
+        }
+
+        [Fact]
+        public void GesetzterCutOffGiltUndEinUngenutzterBleibtBeimKlonenUngenutzt()
+        {
+            var trace = new Trace(new Datensatz(new Dokument()));
+            Assert.False(trace.CutOff.IsUsed);
+            trace.CutOff.Value = 1.25;
+            Assert.True(trace.CutOff.IsUsed);
+
+            trace.CutOff.IsUsed = false;
+            var kopie = trace.Clone(new Datensatz(new Dokument()), new Dictionary<Marker, Marker>());
+            Assert.False(kopie.CutOff.IsUsed);
+            Assert.Equal(1.25, kopie.CutOff.Value);
+        }
+
+        [Fact]
         public void TraceCloneLässtDeltaMarkerAufDenKopiertenReferenzmarkerZeigen()
         {
             var datensatz = new Datensatz(new Dokument());

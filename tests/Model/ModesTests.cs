@@ -9,13 +9,13 @@ namespace Calvitro.Tests.Model
     public class ModesTests
     {
         [Fact]
-        public void FrequenzmessungZeigtRückflussdämpfungÜberGHz()
+        public void FrequenzmessungZeigtRückflussdämpfungÜberMHz()
         {
             var mode = new MeasurementMode(MeasurementModes.RTL);
 
             Assert.True(mode.IsFrequency);
             Assert.False(mode.IsAnalyzerMode);
-            Assert.Equal("GHz", mode.EinheitX);
+            Assert.Equal("MHz", mode.EinheitX);
             Assert.Equal("dB", mode.EinheitY);
             Assert.Equal(-20.0, mode.Umrechnung(0.1, false, null), 9);
             Assert.Equal(0.1, mode.Umrechnung(-20.0, true, null), 12);

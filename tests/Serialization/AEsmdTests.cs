@@ -139,7 +139,8 @@ namespace Calvitro.Tests.Serialization
             object marker2 = Neu("SerialMarker", ("m_name", "M2"), ("m_position", 3), ("m_isOn", true), ("m_referenceMarker", referenz), ("m_referenzDurchschnitt", (bool?)true));
             object limit = Neu("SerialLimit", ("m_name", "L1"), ("m_start", 10.0), ("m_end", 90.0), ("m_startHeight", -15.0), ("m_endHeight", -15.0), ("m_isOn", true), ("m_isUpperLimit", true));
             object rl = Trace("SerialTrace", "RL Sektor 1", Modus("RL_Frequency"), new[] { 0.1, 0.2, 0.3, 0.25, 0.15 },
-                MyList("SerialMarker", referenz, marker2), MyList("SerialLimit", limit));
+                MyList("SerialMarker", referenz, marker2), MyList("SerialLimit", limit),
+                ("m_cutOff", Neu("SerialDoubleRef", ("m_isUsed", true), ("m_value", 1.25))));
 
             object delta = Neu("SerialMarkerOTDRDelta", ("m_name", "D1"), ("m_position", 2), ("m_deltaPos", 2), ("m_messMethode", Enum("SerialMarkerOTDRDelta+SerialDeltaMethod", "LSA")));
             object variabel = Neu("SerialMarkerOTDRNonReflectionVariabel", ("m_name", "V1"), ("m_position", 4), ("m_deltaPosAnkommendStart", 1), ("m_deltaPosAnkommendStop", 3), ("m_deltaPosAbgehendStart", 5), ("m_deltaPosAbgehendStop", 7));
@@ -188,6 +189,8 @@ namespace Calvitro.Tests.Serialization
                 Assert.Equal(DTFWindowingModes.NominalSideLobe, rl.DTFWindowingMode);
                 Assert.Equal(new[] { 0.1, 0.2, 0.3, 0.25, 0.15 }, rl.GammaPoints);
                 Assert.Equal(50.0, rl.Impedance);
+                Assert.True(rl.CutOff.IsUsed);
+                Assert.Equal(1.25, rl.CutOff.Value);
                 var limit = Assert.Single(rl.Limits);
                 Assert.Equal(10.0, limit.Start);
                 Assert.Equal(90.0, limit.End);

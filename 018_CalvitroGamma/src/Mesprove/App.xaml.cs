@@ -26,6 +26,8 @@ namespace Mesprove
 
             System.AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledExeption);
 
+            Calvitro.Gamma.Controller.Instance = new Calvitro.Gamma.ControllerWpf();
+
             if (Calvitro.Gamma.Properties.Settings.Default.UpdateDays > 0)
             {
                 if ((DateTime.Now.Date - Calvitro.Gamma.Properties.Settings.Default.LastUpdate.Date).TotalDays >= Calvitro.Gamma.Properties.Settings.Default.UpdateDays)
