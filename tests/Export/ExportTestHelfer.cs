@@ -52,13 +52,22 @@ namespace Calvitro.Tests.Exporter
     internal static class ExportTestHelfer
     {
         /// <summary>
-        /// Loads the plug-in as the host does (by its assembly, type Main) and returns the exporter it registers.
+        /// Loads the plug-in as the host does (by its assembly, type Main).
         /// </summary>
-        public static IExport Exporter(string assembly, string mainTyp, FakeApplication application)
+        public static IPlugin PluginLaden(string assembly, string mainTyp, FakeApplication application)
         {
             Type typ = Assembly.Load(assembly).GetType(mainTyp, true);
             var plugin = (IPlugin)Activator.CreateInstance(typ);
             plugin.Load(application);
+            return plugin;
+        }
+
+        /// <summary>
+        /// Loads the plug-in and returns the exporter it registers.
+        /// </summary>
+        public static IExport Exporter(string assembly, string mainTyp, FakeApplication application)
+        {
+            PluginLaden(assembly, mainTyp, application);
             return application.Exporte.Count == 0 ? null : application.Exporte[0];
         }
 

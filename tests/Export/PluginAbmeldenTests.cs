@@ -1,9 +1,6 @@
-using System;
-using System.Reflection;
-using Calvitro.Gamma;
 using Xunit;
 
-namespace Calvitro.Tests.Export
+namespace Calvitro.Tests.Exporter
 {
     public class PluginAbmeldenTests
     {
@@ -16,8 +13,7 @@ namespace Calvitro.Tests.Export
         public void AbmeldenNimmtDenExportZurückUndLässtDasProgrammSchließen(string assembly, string mainTyp)
         {
             var application = new FakeApplication();
-            var plugin = (IPlugin)Activator.CreateInstance(Assembly.Load(assembly).GetType(mainTyp, true));
-            plugin.Load(application);
+            var plugin = ExportTestHelfer.PluginLaden(assembly, mainTyp, application);
             Assert.NotEmpty(application.Exporte);
 
             Assert.True(plugin.UnLoad());
