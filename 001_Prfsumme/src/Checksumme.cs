@@ -52,7 +52,7 @@ namespace Prüfsumme
                     b4 = 0;
                 }
                 r = (256 * (256 * (256 * b + b2) + b3) + b4);
-                zs = zs + r;
+                zs = zs + (uint)r;
                 if (zs > 4294967296L)
                     zs -= 4294967296;
             }
