@@ -19,9 +19,7 @@ namespace Calvitro.Gamma.ImportFSH4
 
             foreach (var c in traceString)
             {
-                // The cast to byte keeps only the low eight bits of each char, so some non-ASCII
-                // characters also match CR or LF.
-                if (((byte)c == _lineFeed) || ((byte)c == _carriageReturn))
+                if ((c == _lineFeed) || (c == _carriageReturn))
                 {
                     if (s.Length > 0)
                         zeilen.Add(s.ToString());
@@ -30,6 +28,8 @@ namespace Calvitro.Gamma.ImportFSH4
                 else
                     s.Append(c);
             }
+            if (s.Length > 0)
+                zeilen.Add(s.ToString());
             return zeilen;
         }
     }
