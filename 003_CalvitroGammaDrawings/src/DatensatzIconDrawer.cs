@@ -15,6 +15,7 @@ namespace Calvitro.Gamma.Drawings
 
         private readonly Datensatz m_datensatz;
         private Image m_cacheImage = null;
+        private bool m_cacheCal = true;
 
         #endregion Private Felder
 
@@ -98,6 +99,7 @@ namespace Calvitro.Gamma.Drawings
                         cacheGraphics.Clear(Color.Red);
                     }
                 }
+                m_cacheCal = cal;
             }
             graphics.DrawImageUnscaled(m_cacheImage, bounds.Location);
 
@@ -106,7 +108,7 @@ namespace Calvitro.Gamma.Drawings
             if (otdr)
                 RoterOTDRpunktZeichnen.Zeichnen(graphics, bounds);
 
-            if(cal == false) CalOffZeichnen(graphics, bounds);
+            if(m_cacheCal == false) CalOffZeichnen(graphics, bounds);
         }
 
         private static void CalOffZeichnen(Graphics graphics, Rectangle bounds)
