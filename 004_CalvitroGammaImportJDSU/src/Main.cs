@@ -36,7 +36,8 @@ namespace Calvitro.Gamma.ImportJDSU
 
 		public bool UnLoad()
 		{
-			m_application.UnregisterImport(m_import);
+			if (m_import != null)
+				m_application.UnregisterImport(m_import);
 			return true;
 		}
 
