@@ -50,7 +50,7 @@ namespace Calvitro.Gamma.ImportVNA
             using (var sr = new StreamReader(datei))
             {
                 bool run = true;
-                while (run)
+                while (run && !sr.EndOfStream)
                 {
                     // The first pass upper-cases and trims each line, so every key comparison in
                     // this method uses upper-case keys. The pass ends at the first line that
@@ -364,7 +364,7 @@ namespace Calvitro.Gamma.ImportVNA
                                 bool read = false;
                                 string markerDistance="";
                                 if (!trace.MeasurementMode.IsFrequency)   {
-                                    if( zeile.Substring(0,7)== "MKR_REF")
+                                    if( zeile.StartsWith("MKR_REF", StringComparison.Ordinal))
                                         if( zeile.Length > 22 | zeile.Length ==16)                              
                                     {
                                         for (int i=0; i<zeile.Length; i++ ) 
@@ -407,7 +407,7 @@ namespace Calvitro.Gamma.ImportVNA
                                 markerDistance="";
                                 double markerFrequenz = 0;
                                 if (trace.MeasurementMode.IsFrequency){
-                                    if( zeile.Substring(0,7)== "MKR_REF")
+                                    if( zeile.StartsWith("MKR_REF", StringComparison.Ordinal))
                                         if( zeile.Length > 22 )                              
                                     {
                                         // The marker value is the text between '=' and the next
@@ -444,12 +444,12 @@ namespace Calvitro.Gamma.ImportVNA
                                     // example 5 gives 2 against 2.5. The digit at position 13
                                     // selects the marker by its zero-based place in trace.Markers.
                                     // Flags for markers that were not created are ignored.
-                                    if( zeile.Substring(0,15)== "MKR_REF_FLAGS0=" |
-                                        zeile.Substring(0,15)== "MKR_REF_FLAGS1=" |
-                                        zeile.Substring(0,15)== "MKR_REF_FLAGS2=" |
-                                        zeile.Substring(0,15)== "MKR_REF_FLAGS3=" |
-                                        zeile.Substring(0,15)== "MKR_REF_FLAGS4=" |
-                                        zeile.Substring(0,15)== "MKR_REF_FLAGS5=" ) 
+                                    if( zeile.StartsWith("MKR_REF_FLAGS0=", StringComparison.Ordinal) |
+                                        zeile.StartsWith("MKR_REF_FLAGS1=", StringComparison.Ordinal) |
+                                        zeile.StartsWith("MKR_REF_FLAGS2=", StringComparison.Ordinal) |
+                                        zeile.StartsWith("MKR_REF_FLAGS3=", StringComparison.Ordinal) |
+                                        zeile.StartsWith("MKR_REF_FLAGS4=", StringComparison.Ordinal) |
+                                        zeile.StartsWith("MKR_REF_FLAGS5=", StringComparison.Ordinal) ) 
                                         {
                                             read = false;
                                             string status = "";
@@ -482,7 +482,7 @@ namespace Calvitro.Gamma.ImportVNA
                                 // Each limit line carries one value, between '=' and the first
                                 // tab. A line can fill at most one of the four strings, so only
                                 // that one bound is updated per line.
-                                if (zeile.Substring(0, 14) == "LIM_FREQNC_UP0")
+                                if (zeile.StartsWith("LIM_FREQNC_UP0", StringComparison.Ordinal))
                                 {
                                     for (int i = 0; i < zeile.Length; i++)
                                     {
@@ -495,7 +495,7 @@ namespace Calvitro.Gamma.ImportVNA
                                     }
                                 }                                
                                 string limitFrequencyEnd ="";
-                                if (zeile.Substring(0, 14) == "LIM_FREQNC_UP1")                               
+                                if (zeile.StartsWith("LIM_FREQNC_UP1", StringComparison.Ordinal))
                                 {                                   
                                     for (int i = 0; i < zeile.Length; i++)
                                     {
@@ -508,7 +508,7 @@ namespace Calvitro.Gamma.ImportVNA
                                     }                                   
                                 }
                                 string limitMagnitudeStart = "";
-                                if (zeile.Substring(0, 14) == "LIM_MAGNTD_UP0")
+                                if (zeile.StartsWith("LIM_MAGNTD_UP0", StringComparison.Ordinal))
                                 {
                                     for (int i = 0; i < zeile.Length; i++)
                                     {
@@ -521,7 +521,7 @@ namespace Calvitro.Gamma.ImportVNA
                                     }
                                 } 
                                 string limitMagnitudeEnd = "";
-                                if (zeile.Substring(0, 14) == "LIM_MAGNTD_UP1")
+                                if (zeile.StartsWith("LIM_MAGNTD_UP1", StringComparison.Ordinal))
                                 {
                                     for (int i = 0; i < zeile.Length; i++)
                                     {
