@@ -67,13 +67,13 @@ namespace Calvitro.Gamma.ExportVNA
                 // 130, 259 or 517 points take Start/End; other counts take
                 // StartFrequency/StopFrequency. SPAN and the data frequencies below use the same
                 // test.
-                sw.WriteLine("FREQ_START=" + trace.Start);
-                sw.WriteLine("FREQ_STOP=" + trace.End);
+                sw.WriteLine("FREQ_START=" + trace.Start.ToString(Locale));
+                sw.WriteLine("FREQ_STOP=" + trace.End.ToString(Locale));
             }
             else
             {
-                sw.WriteLine("FREQ_START=" + trace.StartFrequency);
-                sw.WriteLine("FREQ_STOP=" + trace.StopFrequency);
+                sw.WriteLine("FREQ_START=" + trace.StartFrequency.ToString(Locale));
+                sw.WriteLine("FREQ_STOP=" + trace.StopFrequency.ToString(Locale));
             }
             //Scale
             if(vswr==false)
@@ -222,10 +222,10 @@ namespace Calvitro.Gamma.ExportVNA
                     continue;
 
                 // Start 1.25 is written as 1250000000 and height -0.0155 as 15.5. Both are
-                // concatenated in the thread culture, not Locale.
-                sw.WriteLine("LIMIT_POINT" + IndexObereLinie + "=" + Math.Round(limit.Start, 2) * 1000000000 + " " + Math.Abs(Math.Round(limit.StartHeight,4)*1000));
+                // formatted through Locale.
+                sw.WriteLine(string.Format(Locale, "LIMIT_POINT{0}={1} {2}", IndexObereLinie, Math.Round(limit.Start, 2) * 1000000000, Math.Abs(Math.Round(limit.StartHeight,4)*1000)));
                 IndexObereLinie++;
-                sw.WriteLine("LIMIT_POINT" + IndexObereLinie + "=" + Math.Round(limit.End,2)*1000000000 + " " + Math.Abs(Math.Round(limit.EndHeight,4) * 1000));
+                sw.WriteLine(string.Format(Locale, "LIMIT_POINT{0}={1} {2}", IndexObereLinie, Math.Round(limit.End,2)*1000000000, Math.Abs(Math.Round(limit.EndHeight,4) * 1000)));
                 IndexObereLinie++;
             }
             //Eine Zeile muss immer gebraucht werden
