@@ -48,12 +48,12 @@ namespace Calvitro.Gamma.ExportVNA
             if (Math.Abs(exportScale) <= 1)
                 exportScale = -exportScale;
             sw.WriteLine("SCALE=" + exportScale);
-            sw.WriteLine("REFERENCE_LEVEL=" + traceP.ScaleTop);//Top-->Top vom Spektrumviewer, da immer vom Viewer ausgegangen wird
+            sw.WriteLine("REFERENCE_LEVEL=" + traceP.ScaleTop.ToString(Locale));//Top-->Top vom Spektrumviewer, da immer vom Viewer ausgegangen wird
             sw.WriteLine("UI_DATA_POINTS=" + trace.GammaPoints.Count);
             sw.WriteLine("PARAM=0.000000");
-            // The center uses Locale, but the span goes through ToString() in the thread culture.
+            // The center and the span both use Locale.
             sw.WriteLine("FREQ_CENTER=" + ((double)(traceP.End + traceP.Start) / 2).ToString("0.000000", Locale));
-            sw.WriteLine("FREQ_SPAN=" + ((double)(traceP.End - traceP.Start)).ToString());
+            sw.WriteLine("FREQ_SPAN=" + ((double)(traceP.End - traceP.Start)).ToString(Locale));
             if (traceP.Cal == false)
             {
                 sw.WriteLine("FULL_CALIBRATION=" + 0.ToString("0.000000", Locale));
@@ -93,9 +93,8 @@ namespace Calvitro.Gamma.ExportVNA
             sw.WriteLine("# Begin TRACE A Data");
             sw.WriteLine();
 
-            // The step divides by Count, not Count - 1: 0 to 100 over 100 points gives step 1,
-            // with the last point at 99.
-            var dt = (traceP.End - traceP.Start) / trace.GammaPoints.Count;
+            // The step divides by Count - 1, so the last point lands on End.
+            var dt = (traceP.End - traceP.Start) / (trace.GammaPoints.Count - 1);
             var Zeit = traceP.Start;
             foreach (var item in trace.GammaPoints)
             {
