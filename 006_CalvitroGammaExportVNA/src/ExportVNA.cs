@@ -153,6 +153,7 @@ namespace Calvitro.Gamma.ExportVNA
                         Aus.WriteLine("MKR_REF_POINT" + Zähler + "=0");
                         Aus.WriteLine("MKR_REF_MAGNT" + Zähler + "=0.000000");
                         Aus.WriteLine("MKR_REF_FLAGS" + Zähler + "=0");
+                        o++;
                     }
                 }
 
@@ -329,7 +330,7 @@ namespace Calvitro.Gamma.ExportVNA
             Aus.WriteLine("");
             int o = 0;
             int Zähler = 0;
-            // Six marker slots, one key set each. Unlike the CL export, o is advanced in every
+            // Six marker slots, one key set each. As in the CL export, o is advanced in every
             // branch, so marker i always lands in slot i.
             for (int i = 0; i < 6; i++)
             {
