@@ -135,7 +135,7 @@ namespace Calvitro.Gamma.ExportVNA
 
         public bool UnLoad()
         {
-            m_application.UnregisterExport(m_exportLST);
+            if (m_exportLST != null) m_application.UnregisterExport(m_exportLST);
 
             return true;
         } // UnLoad
