@@ -191,9 +191,8 @@ namespace Calvitro.Parser3.Double
 				return true;
 			}
 			double result;
-			// Parses with the current thread culture, not the parser's format provider used to
-			// accept chars.
-			if (double.TryParse(this.m_sb.ToString(), out result))
+			// Parses with the parser's format provider, the same one used to accept chars.
+			if (double.TryParse(this.m_sb.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, this.m_parser.Setting.FormatProvider, out result))
 			{
 				this.m_cachedValue = result;
 				return true;
