@@ -84,6 +84,10 @@ namespace Calvitro.Parser3
                 exc = new FormulaException("Nicht geschlossene Klammer", m_startPos, m_currentPos-m_startPos+1);
                 return false;
             }
+            if (m_ended && m_solverInside != null && !m_solverInside.IsValid(out exc))
+            {
+                return false;
+            }
 
             return m_ended;
         }
