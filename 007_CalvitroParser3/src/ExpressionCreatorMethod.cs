@@ -319,10 +319,10 @@ namespace Calvitro.Parser3
 
         public IExpression GetMethodExpression(String methodName, IExpression[] parameter)
         {
-            // Static lookup is chosen here by checking for ExpressionCreatorTypeReference, while
-            // GetMethods checks for ExpressionTypeReference. The list of names and the overload
-            // lookup can therefore treat a static base differently.
-            System.Reflection.MethodInfo methodInfo = ExpressionMethod.GetMethodByName(m_baseExpression.ValueType, methodName, m_baseExpression is ExpressionCreatorTypeReference, parameter);
+            // Static lookup is chosen here by checking for ExpressionTypeReference, as
+            // GetMethods does. The list of names and the overload lookup therefore treat a
+            // static base alike.
+            System.Reflection.MethodInfo methodInfo = ExpressionMethod.GetMethodByName(m_baseExpression.ValueType, methodName, m_baseExpression is ExpressionTypeReference, parameter);
             if (methodInfo != null)
             {
                 return new ExpressionMethod(m_baseExpression, methodInfo, parameter);
