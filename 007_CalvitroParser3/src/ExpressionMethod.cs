@@ -187,11 +187,6 @@ namespace Calvitro.Parser3
                 return true;
             }
 
-            // Without arguments, no params overload can match in this search, since every
-            // candidate needs at least one parameter.
-            if (parameterTypes.Length == 0) //keine params möglich
-                return false;
-
             foreach (var methodeInfo in type.GetMethods())
             {
                 if (!string.Equals(methodName, methodeInfo.Name))
@@ -199,8 +194,8 @@ namespace Calvitro.Parser3
 
                 var arrParams = methodeInfo.GetParameters();
                 // The params array may receive zero or more items, so a candidate may have at most
-                // as many parameters as there are arguments.
-                if (arrParams.Length == 0 || arrParams.Length > parameterTypes.Length)
+                // one parameter more than there are arguments.
+                if (arrParams.Length == 0 || arrParams.Length > parameterTypes.Length + 1)
                     continue;
 
                 ParameterInfo pim = arrParams[arrParams.Length - 1];
