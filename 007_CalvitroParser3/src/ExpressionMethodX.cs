@@ -55,11 +55,14 @@ namespace Calvitro.Parser3
         /// <summary>
         /// A call bound to an instance target is never constant, because the target's state may
         /// change. A static call is constant only when all of its parameters are.
+        /// A call without a result value runs for its effects and is never constant.
         /// </summary>
         public bool IsConstant
         {
             get
             {
+                if (ValueType == typeof(void))
+                    return false;
                 if (m_target != null)
                     return false;
                 foreach (var parameter in m_parameters)
