@@ -147,7 +147,9 @@ namespace Calvitro.Parser3
             object ret = null;
             foreach (var expression in expressions)
             {
-                var value = expression.Execute(expressionExecuter);
+                var value = expression is ExpressionMulti
+                    ? ExecuteExpressions(((ExpressionMulti)expression).m_expressions, expressionExecuter)
+                    : expression.Execute(expressionExecuter);
                 // The first error stops execution, and null is returned.
                 if (expressionExecuter.Exception != null)
                     return null;
