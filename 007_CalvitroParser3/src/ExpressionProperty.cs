@@ -190,7 +190,12 @@ namespace Calvitro.Parser3
         {
             // A constant property is folded into a value; the descriptor is taken again only for
             // its PropertyType.
-            if (this.IsConstant) return new ExpressionValue(this.Execute(expressionExecuter), this.GetPropertyDescriptor(expressionExecuter).PropertyType);
+            if (this.IsConstant)
+            {
+                Object value = this.Execute(expressionExecuter);
+                if (expressionExecuter.Exception != null) return this;
+                return new ExpressionValue(value, this.GetPropertyDescriptor(expressionExecuter).PropertyType);
+            }
             return new ExpressionProperty(m_baseExpression.Optimize(expressionExecuter), m_propertyName);
         }
 
