@@ -52,8 +52,8 @@ namespace Calvitro.Parser3
 		/// </summary>
 		public bool IsConstant
 		{
-			// Reported as constant even with an attached non-constant expression.
-			get { return true; }
+			// Constant only when no expression is attached or the attached expression is constant.
+			get { return m_subExpressions.Length == 0 || m_subExpressions[0].IsConstant; }
 		}
 
 		/// <summary>
