@@ -224,7 +224,7 @@ namespace Calvitro.Parser3
             {
                 // Other types use their TypeDescriptor converter when it can produce a string;
                 // otherwise ToString is used.
-                var converter = System.ComponentModel.TypeDescriptor.GetConverter(m_valueType);
+                var converter = System.ComponentModel.TypeDescriptor.GetConverter(this.ValueType);
                 if (converter != null)
                 {
                     if (converter.CanConvertTo(typeof(string)))
