@@ -46,9 +46,9 @@ namespace Calvitro.Parser3
         /// </summary>
         public Boolean IsConstant
         {
-            // It always reports true, so a parent can fold this node during Optimize. That
-            // executes the assignment once at optimization time.
-            get { return true; }
+            // It always reports false, so a parent does not fold this node during Optimize and
+            // the assignment runs on every execution.
+            get { return false; }
         }
 
         /// <summary>
