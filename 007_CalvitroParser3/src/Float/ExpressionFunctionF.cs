@@ -110,7 +110,7 @@ namespace Calvitro.Parser3.Float
         public IExpression Optimize(IExpressionExecuter expressionExecuter)
         {
             if (m_baseExpression.IsConstant)
-                return new ExpressionValue((float)(double)m_baseExpression.Execute(expressionExecuter), typeof(float));
+                return new ExpressionValue((float)Execute(expressionExecuter), typeof(float));
             return this;
         }
 
