@@ -48,11 +48,17 @@ namespace Calvitro.Parser3
 
             // Source operators are filtered by ReturnType == T since a type may define several
             // op_Implicit overloads.
-            implicitConvertMethodInfo = sourceType.GetMethod("op_Implicit",
-                BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic,
-                null,
-                new Type[] { sourceType },
-                null);
+            implicitConvertMethodInfo = null;
+            foreach (MethodInfo candidate in sourceType.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                ParameterInfo[] parameters = candidate.GetParameters();
+                if (candidate.Name == "op_Implicit" && candidate.ReturnType == targetType
+                    && parameters.Length == 1 && parameters[0].ParameterType == sourceType)
+                {
+                    implicitConvertMethodInfo = candidate;
+                    break;
+                }
+            }
             if (implicitConvertMethodInfo != null && implicitConvertMethodInfo.ReturnType == targetType)
             {
                 result = (T)implicitConvertMethodInfo.Invoke(null, new object[] { value });
