@@ -175,7 +175,7 @@ namespace Calvitro.Parser3.Int
 
             // Parsing uses the parser's FormatProvider, the same culture used for separator
             // acceptance.
-            m_cachedValue = int.Parse(t, m_parser.Setting.FormatProvider);
+            m_cachedValue = int.Parse(t, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
         }
 
         public ExpressionCreatorNumberI(Parser parser, IList<IVariable> variables) : base(parser, variables)
