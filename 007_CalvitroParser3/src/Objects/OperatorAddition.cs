@@ -512,7 +512,7 @@ namespace Calvitro.Parser3.Objects
             if(leftValue != null && rightValue != null)
             { 
                 // versuchen mit Operatormethode auszuführen
-                if (left.ValueType != null)
+                if (left.ValueType != null && right.ValueType != null)
                 {
                     // This uses the same lookup order as ValueType, so at run time the operator
                     // whose return type was predicted is the one invoked.
@@ -523,7 +523,7 @@ namespace Calvitro.Parser3.Objects
                         return info.Invoke(null, new object[] { leftValue, rightValue });
                 }
 
-                if (right.ValueType != null)
+                if (left.ValueType != null && right.ValueType != null)
                 {
                     var info = right.ValueType.GetMethod(m_methodName, System.Reflection.BindingFlags.Static
                             | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, 
