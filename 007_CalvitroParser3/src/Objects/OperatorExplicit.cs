@@ -56,7 +56,7 @@ namespace Calvitro.Parser3.Objects
                 // An op_Implicit declared on the source type only counts if its return type is
                 // exactly the target type, since a type may declare conversions to several
                 // targets.
-                methodInfo = typeLo.GetMethod("op_Implicit", BindingFlags.Public | BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeLo }, null);
+                methodInfo = FindConversion(typeLo, "op_Implicit", typeLo, typeTo);
                 if (methodInfo != null && methodInfo.ReturnType == typeTo)
                     return methodInfo.Invoke(null, new object[] { lo });
 	        }
@@ -64,10 +64,10 @@ namespace Calvitro.Parser3.Objects
                 // Explicit user-defined conversions are only tried after no implicit one was
                 // found.
                 MethodInfo methodInfo;
-                methodInfo = typeTo.GetMethod("op_Explicit", BindingFlags.Public | BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeLo }, null);
+                methodInfo = FindConversion(typeTo, "op_Explicit", typeLo, typeTo);
                 if (methodInfo != null)
                     return methodInfo.Invoke(null, new object[] { lo });
-                methodInfo = typeLo.GetMethod("op_Explicit", BindingFlags.Public | BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeLo }, null);
+                methodInfo = FindConversion(typeLo, "op_Explicit", typeLo, typeTo);
                 if (methodInfo != null && methodInfo.ReturnType == typeTo)
                     return methodInfo.Invoke(null, new object[] { lo });
             }
@@ -756,6 +756,22 @@ namespace Calvitro.Parser3.Objects
         /// </summary>
         public OperatorExplicit()
         {
+        }
+
+        /// <summary>
+        /// Sucht einen Konvertierungsoperator mit passendem Parameter- und Rückgabetyp
+        /// </summary>
+        private static MethodInfo FindConversion(Type declaringType, string name, Type typeFrom, Type typeTo)
+        {
+            foreach (MethodInfo method in declaringType.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                if (method.Name != name || method.ReturnType != typeTo)
+                    continue;
+                ParameterInfo[] parameters = method.GetParameters();
+                if (parameters.Length == 1 && parameters[0].ParameterType.IsAssignableFrom(typeFrom))
+                    return method;
+            }
+            return null;
         }
     }
 }
