@@ -39,9 +39,9 @@ namespace Calvitro.Parser3.Objects {
 			// Numeric values of different types compare by value, so 1 != 1.0 is false.
 			if (NumericComparer.TryCompareValues(v1, v2, out i))
 				return i != 0;
-			// For non-numeric values this is reference inequality on the boxed objects, so two
-			// boxes of equal value still count as unequal.
-			return v1 != v2;
+			// For non-numeric values this is value inequality via object.Equals, so two
+			// boxes of equal value count as equal.
+			return !object.Equals(v1, v2);
 		}
 		
 		public System.Type GetValueType(IExpression left, IExpression right) {
