@@ -128,6 +128,8 @@ namespace Calvitro.Parser3
         public void Reset(Int32 startPos)
         {
             m_sb = new StringBuilder();
+            m_creatorTypeReference = null;
+            m_explicitEnd = false;
             m_operators.Clear();
             m_operators.AddRange(m_parser.OperatorsUnary);
         }
