@@ -375,8 +375,8 @@ namespace Calvitro.Parser3
     /// <returns>Klon der Einstellungen</returns>
     public ParserSettings Clone()
     {
-      // Scalar settings are copied, but the suffix map, the escape map and the whitespace list are
-      // shared with the original, so changing them in one object changes both.
+      // Scalar settings are copied, and the suffix map, the escape map and the whitespace list are
+      // copied into new collections, so changing them in one object does not change the other.
       return new ParserSettings
       {
         m_blockCloseChar = this.m_blockCloseChar,
@@ -384,16 +384,16 @@ namespace Calvitro.Parser3
         m_formatProvider = this.m_formatProvider,
         m_hexMarker = this.m_hexMarker,
         m_memberSeparator = this.m_memberSeparator,
-        m_numberSuffixDict = this.m_numberSuffixDict,
+        m_numberSuffixDict = new Dictionary<NumberType, string>(this.m_numberSuffixDict),
         m_parameterSeperator = this.m_parameterSeperator,
         m_remarkMarker = this.m_remarkMarker,
         m_stringChar = this.m_stringChar,
         m_stringComparison = this.m_stringComparison,
         m_stringEscapeChar = this.m_stringEscapeChar,
-        m_stringEscapeReplaces = this.m_stringEscapeReplaces,
+        m_stringEscapeReplaces = new Dictionary<char, string>(this.m_stringEscapeReplaces),
         m_stringIgnoreEscapeChar = this.m_stringIgnoreEscapeChar,
         m_translator = this.m_translator,
-        m_whiteChars = this.m_whiteChars
+        m_whiteChars = new List<char>(this.m_whiteChars)
       };
     }
 
