@@ -104,10 +104,11 @@ namespace NeuronalesNetzwerk
                 // than from index 0, so that range must lie inside trace.
                 if (gammaStopPoint > originalTrace.GammaPoints.Count) gammaStopPoint = originalTrace.GammaPoints.Count - 1;
                 // Integer division. For example, 100 points into 20 slots gives step 5; if the
-                // range is shorter than zielAnzahl, step is 0 and every point becomes its own
-                // group.
+                // range is shorter than zielAnzahl, step is raised to 1 and i starts at 1, so
+                // every point becomes its own group.
                 int step = (gammaStopPoint - gammaStartPoint) / zielAnzahl;
-                int i = 0;
+                int i = step == 0 ? 1 : 0;
+                step = Math.Max(1, step);
                 double maxValue = double.MinValue;
                 double value = 0;
                 double summe = 0;
@@ -117,9 +118,9 @@ namespace NeuronalesNetzwerk
                     if (!maxHold)
                     {
                         summe += trace[src];
-                        // i starts at 0, so the first group closes after step+1 points. Later
-                        // groups also sum step+1 points but are divided by step, and any trailing
-                        // partial group is dropped.
+                        // With i starting at 0 the first group sums step+1 points and later
+                        // groups step points; all are divided by step, and any trailing partial
+                        // group is dropped.
                         if (i == step)
                         {
                             doppelt.Add(summe / step);
