@@ -171,12 +171,12 @@ namespace NeuronalesNetzwerk
                 muster.EingangsMuster = ereignisScaliert.ToList<double>();
                 Muster normiertesMuster = Normieren.MusterWerteNormieren(muster, tonTopBottom, trace);
 
-                // After this message, execution continues and ToArray below is called on the null
-                // pattern.
+                // After this message, the event is skipped.
                 if (normiertesMuster.EingangsMuster == null)
                 {
                     MyMessageBox messageBox = new MyMessageBox(error);
                     messageBox.ShowDialog();
+                    continue;
                 }
 
                 double[] antwort = AntwortAbfragen(normiertesMuster.EingangsMuster.ToArray());
@@ -404,6 +404,7 @@ namespace NeuronalesNetzwerk
                 {
                     MyMessageBox messageBox = new MyMessageBox(Calvitro.GlobalTranslatorService.Translate("Musterfehler"));
                     messageBox.ShowDialog();
+                    continue;
                 }
                 double[] antwort = AntwortAbfragen(normiertesMuster.EingangsMuster.ToArray());
 
