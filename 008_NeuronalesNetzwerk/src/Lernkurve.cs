@@ -38,6 +38,8 @@ namespace NeuronalesNetzwerk
             DSolidBrush bruch = new DSolidBrush(theme.FensterHintergrundFarbe);
             Rectangle rect = new Rectangle(xDiff, yDiff, widht, lenght);
             graphics.FillRectangle(bruch, rect);
+            if (fehlerKurve.Count == 0)
+                return;
 
             foreach (var item in fehlerKurve)
             {
