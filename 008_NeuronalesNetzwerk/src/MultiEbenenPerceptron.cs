@@ -198,11 +198,12 @@ namespace NeuronalesNetzwerk
             tokens = lesePuffer.Split(charDelimiters, 2);
             anOutput = Convert.ToInt32(tokens[1], m_cultureCalvitro);
 
-            // When the header does not match the net, -1 is set here, but the next statement
-            // overwrites it with the pattern count.
+            // When the header does not match the net, -1 is set here and no patterns are
+            // returned.
             if (anInput != m_anzahlEingangsNeuronen || anOutput != m_anzahlAusgangsNeuronen)
             {
                 m_anzahlMuster = -1;
+                return new System.Collections.Generic.List<string>();
             }
 
             m_anzahlMuster = indexNetzeingabe;
