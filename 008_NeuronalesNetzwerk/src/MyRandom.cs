@@ -42,15 +42,15 @@ namespace NeuronalesNetzwerk
 
         public double Normal(double mean, double sigma)
         {
-            // Box-Muller with a base-2 logarithm. A zero uniform value makes the log infinite.
-            m_normal = sigma * Math.Sqrt(-2 * Math.Log(Uniform1(), 2)) * Math.Sin(2 * PI * Uniform2()) + mean;
+            // Box-Muller with a natural logarithm. A zero uniform value makes the log infinite.
+            m_normal = sigma * Math.Sqrt(-2 * Math.Log(Uniform1())) * Math.Sin(2 * PI * Uniform2()) + mean;
             return m_normal;
         }
 
         public double Exponential(double lambda)
         {
             // The small offset avoids log(0).
-            m_exponential = -(1 / lambda) * Math.Log(Uniform1() + 0.1e-11, 2);
+            m_exponential = -(1 / lambda) * Math.Log(Uniform1() + 0.1e-11);
             return m_exponential;
         }
 
