@@ -205,9 +205,13 @@ namespace Checker_Plugin
                 if (differenzZweiPunkte > kurvenDurchschnittDifferenz && differenzZweiPunkte > einstreuungCutOffHöhe)
                 {
                     // Index 0 doubles as "not set", so a jump starting at the very first point is
-                    // never recorded as a start.
-                    if (einstreuungStartIndex == 0)
+                    // never recorded as a start. A jump that ended before the hit is dropped, so
+                    // the box starts again at the next jump.
+                    if (einstreuungStartIndex == 0 || (einstreuungEndeIndex != 0 && einstreuungEndeIndex <= pointIndex))
+                    {
                         einstreuungStartIndex = puffer;
+                        einstreuungEndeIndex = 0;
+                    }
                 }
                 else
                 {
