@@ -35,8 +35,8 @@ namespace Checker_Plugin
 
             
             List<string> uniqueLines1 = new List<string>();
-            // The last split piece is always skipped; empty lines are dropped.
-            for (int i = 0; i < lines.Length - 1; i++)
+            // Every split piece is checked; empty lines are dropped.
+            for (int i = 0; i < lines.Length; i++)
             {
                 lines[i] = lines[i].Replace("\r", "");
                 if (lines[i] != "")
