@@ -16,6 +16,7 @@ namespace Checker_Plugin
         public static void Setzen(Kundendaten kundenDaten, bool multiSegmentLimitLinie, RTLKiEnum kiAntwortRTLmessung, Trace trace, double limitHöhe, List<MultiRTLFrequenzbereich> multiRtlFrequenzBereiche, ILogger logger)
         {
             List<Limit> limitListe = new List<Limit>();
+            RTLKiEnum kiAntwortGesamt = kiAntwortRTLmessung;
 
             // Nothing is added unless multi-range mode is configured; the list then stays empty
             // and the trace is left unchanged.
@@ -49,6 +50,7 @@ namespace Checker_Plugin
                             // Wenn Limits Bereich von Start-Stopp kotrollierbar ist
                             if (kundenDaten.RTLdaten.RtlAntAvvUnterscheidung)
                             {
+                                kiAntwortRTLmessung = kiAntwortGesamt;
                                 foreach (MultiRTLFrequenzbereich multiRtlFrequenzBereich in multiRtlFrequenzBereiche)
                                 {
                                     if (multiRtlFrequenzBereich.Bereichsname == bereich)
