@@ -32,7 +32,7 @@ namespace Checker_Plugin
             FrequenzenAusblenden();
             WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
             // Checked and Unchecked share one handler, which copies the current state to every
-            // band box, including boxes that are hidden.
+            // visible band box; hidden boxes are left unchecked.
             checkBoxAlleAuswählen.Checked += CheckBoxAlleAuswählen_Checked;
             checkBoxAlleAuswählen.Unchecked += CheckBoxAlleAuswählen_Checked;
         }
@@ -40,16 +40,16 @@ namespace Checker_Plugin
         private void CheckBoxAlleAuswählen_Checked(object sender, RoutedEventArgs e)
         {
             bool check = checkBoxAlleAuswählen.IsChecked.Value;
-            checkBox450MHz.IsChecked = check;
-            checkBox700MHz.IsChecked = check;
-            checkBox800MHz.IsChecked = check;
-            checkBox900MHz.IsChecked = check;
-            checkBox1500MHz.IsChecked = check;
-            checkBox1800MHz.IsChecked = check;
-            checkBox2100MHz.IsChecked = check;
-            checkBox2600MHz.IsChecked = check;
-            checkBox3600MHz.IsChecked = check;
-            checkBox3800MHz.IsChecked = check;
+            checkBox450MHz.IsChecked = check && checkBox450MHz.Visibility == Visibility.Visible;
+            checkBox700MHz.IsChecked = check && checkBox700MHz.Visibility == Visibility.Visible;
+            checkBox800MHz.IsChecked = check && checkBox800MHz.Visibility == Visibility.Visible;
+            checkBox900MHz.IsChecked = check && checkBox900MHz.Visibility == Visibility.Visible;
+            checkBox1500MHz.IsChecked = check && checkBox1500MHz.Visibility == Visibility.Visible;
+            checkBox1800MHz.IsChecked = check && checkBox1800MHz.Visibility == Visibility.Visible;
+            checkBox2100MHz.IsChecked = check && checkBox2100MHz.Visibility == Visibility.Visible;
+            checkBox2600MHz.IsChecked = check && checkBox2600MHz.Visibility == Visibility.Visible;
+            checkBox3600MHz.IsChecked = check && checkBox3600MHz.Visibility == Visibility.Visible;
+            checkBox3800MHz.IsChecked = check && checkBox3800MHz.Visibility == Visibility.Visible;
         }
 
         private void CheckBoxenKonfigurieren()
@@ -108,12 +108,15 @@ namespace Checker_Plugin
 
         private void okButton_Click(object sender, RoutedEventArgs e)
         {
+            // Double.TryParse uses the current culture; on empty or non-numeric text the dialog
+            // stays open.
+            double limit;
+            if (!Double.TryParse(rtlLimitZahleneingabe.Text, out limit)) return;
             // Setting DialogResult closes the window, but the remaining statements in this handler
             // still run before it returns.
             DialogResult = true;
             m_kundendaten.CheckerParameterDaten = m_expertDaten;
-            // Double.Parse uses the current culture and throws on empty or non-numeric text.
-            m_expertDaten.NeuesRTLlimitFürAlle = Double.Parse(rtlLimitZahleneingabe.Text);
+            m_expertDaten.NeuesRTLlimitFürAlle = limit;
             m_expertDaten.LimitsUndMarkerSetzen = checkBoxLimitsUndMarkerSetzen.IsChecked.Value;
             m_expertDaten.BemerkungDTF = DTFTextBox.Text;
             m_expertDaten.BemerkungRTL = RTLTextBox.Text;
