@@ -65,6 +65,19 @@ namespace Checker_Plugin
             }
 
 
+            //Schließt ein Ereignis, das bis zum letzten Punkt andauert
+            if (anfang)
+            {
+                fehler.EndeIndex = index - 1;
+                fehler.EreignisPositionEnde = index - 1;
+
+                fehler.MaxIndex = maxIndex;
+                fehler.EreignisPosition = maxIndex;
+
+                fehlerListe.Add(fehler);
+                anfang = false;
+            }
+
             if (fehlerListe.Count > 0)
             {
                 Limit limit = new Limit(GlobalTranslatorService.Translate("Limit 0 dB "), trace);
