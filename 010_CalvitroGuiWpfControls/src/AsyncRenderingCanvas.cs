@@ -41,6 +41,7 @@ namespace Calvitro.Gui.Wpf.Controls
         public AsyncRenderingCanvas()
         {
             m_visual = new HostVisual();
+            AddVisualChild(m_visual);
             SizeChanged += AsyncRenderingCanvas_SizeChanged;
             Loaded += AsyncRenderingCanvas_Loaded;
 
@@ -124,10 +125,10 @@ namespace Calvitro.Gui.Wpf.Controls
 
             try
             {
-                // The lambda is async, so InvokeAsync completes at its first await. Any work after
-                // that point, including setting RootVisual and clearing m_isDrawing, can happen
-                // later than this method returns.
-                await m_renderDispatcher.InvokeAsync(async () =>
+                // The lambda is async, so InvokeAsync completes at its first await. The inner task
+                // is awaited as well, so RootVisual is set before m_isDrawing is cleared and this
+                // method returns.
+                await await m_renderDispatcher.InvokeAsync(async () =>
                 {
                     var visual = new DrawingVisual();
 
