@@ -170,16 +170,15 @@ namespace Calvitro
                         0.0
                         );
 
-                    // Moving back by center*scale rather than by center means the point does not
-                    // stay fixed. For center (10,0) and scale 2, the point (10,0) goes to (0,0),
-                    // then (0,0), then (20,0).
+                    // Moving back by center keeps the center point fixed. For center (10,0) and
+                    // scale 2, the point (10,0) goes to (0,0), then (0,0), then (10,0).
                     transform *= new Matrix(
                      1.0,
                      0.0,
                      0.0,
                      1.0,
-                     m_center.X * m_scale,
-                     m_center.Y * m_scale
+                     m_center.X,
+                     m_center.Y
                      );
                     if (transformDrawing == null)
                     {
