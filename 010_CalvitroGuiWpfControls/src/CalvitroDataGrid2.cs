@@ -1262,9 +1262,15 @@ namespace Calvitro.Gui.Wpf.Controls
                 // Sort reorders the items but leaves merge areas and the selection at their old
                 // indices, so those now refer to other items.
                 this.m_innerCollection.Sort(comparison);
-                // Clears the row cache even when this collection holds columns, so a column sort
-                // leaves column positions cached in their pre-sort order.
-                m_dataGrid.m_rowColumnPositionHelper.ClearRowCache();
+                // Clears the position cache of the axis this collection holds.
+                if (this is ColumnCollection)
+                {
+                    m_dataGrid.m_rowColumnPositionHelper.ClearColumnCache();
+                }
+                else
+                {
+                    m_dataGrid.m_rowColumnPositionHelper.ClearRowCache();
+                }
                 // An empty Insert list: indices are not remapped. The position helper, the grid
                 // and the cell cache do run their handlers, which mainly trigger a re-layout.
                 this.m_afterChanged?.Invoke(this, Enumerable.Empty<Tuple<T, int>>(), ListChange.Insert);
