@@ -239,7 +239,7 @@ namespace Calvitro.Gui.Wpf.Controls
 						// first, so the move to the right has a target.
 						if (columnIndex == sender.Columns.Count - 2)
 							AddColumnToEnd();
-						if (rowIndex < sender.Rows.Count - 1)
+						if (columnIndex < sender.Columns.Count - 1)
 							return sender.Rows[rowIndex].Cells[columnIndex + 1];
 					}
 					else if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && keyArgs.Key == Key.Return)
