@@ -96,6 +96,9 @@ namespace Calvitro.Gui.Wpf.Controls.Docking
                     // Removed elements are dropped from the selection history so the history only
                     // holds current children.
                     m_lastSelectedElements.Remove(item);
+                    DockContentPanel mappedPanel;
+                    if (m_parentDockpanelDict.TryGetValue(item, out mappedPanel) && mappedPanel == this && !m_children.Contains(item))
+                        m_parentDockpanelDict.Remove(item);
                     var asDockContentPanel = item as DockContentPanel;
                     if (asDockContentPanel != null)
                     {
@@ -107,6 +110,8 @@ namespace Calvitro.Gui.Wpf.Controls.Docking
             if(e.Action == NotifyCollectionChangedAction.Reset)
             {
                 m_lastSelectedElements.Clear();
+                foreach (var key in m_parentDockpanelDict.Where(pair => pair.Value == this && !m_children.Contains(pair.Key)).Select(pair => pair.Key).ToArray())
+                    m_parentDockpanelDict.Remove(key);
             }
 
             if ((e.NewItems != null && e.NewItems.Count > 0) || (e.OldItems != null && e.OldItems.Count > 0))
@@ -1540,7 +1545,7 @@ namespace Calvitro.Gui.Wpf.Controls.Docking
                 var headerHeight = m_dockHeader?.Height ?? 0;
 
                 m_dockHeader?.Arrange(new Rect(0, 0, finalSize.Width, headerHeight));
-                m_content?.Arrange(new Rect(0, headerHeight, finalSize.Width, finalSize.Height - headerHeight));
+                m_content?.Arrange(new Rect(0, headerHeight, finalSize.Width, Math.Max(0, finalSize.Height - headerHeight)));
                 return finalSize;
             }
 
