@@ -81,8 +81,8 @@ namespace Calvitro.Gui.Wpf.Controls
         var cb = item as CheckBox;
         if (cb != null)
         {
-          if (cb.IsChecked != true)
-            cb.IsChecked = true;
+          cb.IsChecked = false;
+          cb.IsChecked = true;
         }
       }
     }
