@@ -69,7 +69,7 @@ namespace Calvitro.Gui.Wpf.Controls
                 Point point = e.GetPosition(null);
                 Vector diff = this.m_dragStartPoint - point;
 
-                if (Math.Abs(diff.X) < SystemParameters.MinimumHorizontalDragDistance ||
+                if (Math.Abs(diff.X) < SystemParameters.MinimumHorizontalDragDistance &&
                     Math.Abs(diff.Y) < SystemParameters.MinimumVerticalDragDistance)
                 {
                     return;
