@@ -140,6 +140,13 @@ namespace Calvitro.Gui.Wpf.Controls
         {
             m_children = new ObservableCollection<UIElement>();
             m_children.CollectionChanged += Children_CollectionChanged;
+            Loaded += (s, e) =>
+            {
+                foreach(var item in m_children)
+                    m_childParentDict[item] = this;
+                InvalidateZOrder();
+            };
+            Unloaded += (s, e) => RemoveChildMappings();
             
             // set default background brush
             Background = FindResource("BackgroundNormal") as Brush;
@@ -148,6 +155,12 @@ namespace Calvitro.Gui.Wpf.Controls
 
         void Children_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
+            if(e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
+            {
+                RemoveChildMappings();
+                foreach(var item in m_children)
+                    m_childParentDict[item] = this;
+            }
             if(e.OldItems != null)
             {
                 foreach(UIElement item in e.OldItems)
@@ -1187,6 +1200,12 @@ namespace Calvitro.Gui.Wpf.Controls
         {
             m_childInfosCache = null;
             InvalidateArrange();
+        }
+
+        private void RemoveChildMappings()
+        {
+            foreach(var item in m_childParentDict.Where(p => p.Value == this).Select(p => p.Key).ToList())
+                m_childParentDict.Remove(item);
         }
 
         /// <summary>
