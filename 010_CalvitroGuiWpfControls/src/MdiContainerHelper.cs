@@ -56,7 +56,7 @@ namespace Calvitro.Gui.Wpf.Controls
                 for (var curRow = 0; curRow < curRowCount; curRow++)
                 {
                     var rowItemCount = Math.Min((curRow + 1) * perRow, children.Count) - (curRow * perRow);
-                    if (rowItemCount == 0)
+                    if (rowItemCount <= 0)
                     {
                         // Penalty that steers the search away from row counts that leave a row
                         // empty.
@@ -84,8 +84,8 @@ namespace Calvitro.Gui.Wpf.Controls
             int childrenPerRow = children.Count / rowCount + (children.Count % rowCount > 0 ? 1 : 0);
             for (int i = 0; i < rowCount; i++)
             {
-                // pseudocode: rows[i] = children[i*(childrenPerRow-1)]
-                sum += children[i * (childrenPerRow - 1)].DestAspectRatio;
+                // pseudocode: rows[i] = children[i*childrenPerRow]
+                sum += 1d / children[i * childrenPerRow].DestAspectRatio;
             }
 
             // Suspends dispatcher processing while the attached properties are set, so queued work
@@ -95,7 +95,7 @@ namespace Calvitro.Gui.Wpf.Controls
                 double topOffset = 0;
                 for (int row = 0; row < rowCount; row++)
                 {
-                    double rowHeight = 1d / children[row * (childrenPerRow - 1)].DestAspectRatio / sum;
+                    double rowHeight = 1d / children[row * childrenPerRow].DestAspectRatio / sum;
                     var rowItemCount = Math.Min((row + 1) * childrenPerRow, children.Count) - (row * childrenPerRow);
                     double rowRatio = 0;
                     for (var itemInRow = 0; itemInRow < rowItemCount; itemInRow++)
