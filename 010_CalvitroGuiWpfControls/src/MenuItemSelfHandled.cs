@@ -5,7 +5,8 @@ using System.Windows.Controls;
 namespace Calvitro.Gui.Wpf.Controls
 {
     /// <summary>
-    /// A menu item that runs its own action on every Click, without a bound command.
+    /// A menu item that runs its own action, without a bound command, when it is clicked itself.
+    /// Clicks on its submenu items that bubble up to it do not run the action.
     /// </summary>
     public class MenuItemSelfHandled : MenuItem
     {
@@ -25,7 +26,8 @@ namespace Calvitro.Gui.Wpf.Controls
 
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            m_command();
+            if (e.OriginalSource == this)
+                m_command();
         }
     }
 }
