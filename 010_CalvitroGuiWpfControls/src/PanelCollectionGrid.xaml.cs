@@ -126,7 +126,7 @@ namespace Calvitro.Gui.Wpf.Controls
                             var item = factory.Create();
                             if (item != null)
                             {
-                                commandStack.DoAndAddCommand(Calvitro.CommandStacking.CommandCollectionAdd.Create(m_newItemCommandName, m_collection, item));
+                                m_commandStack.DoAndAddCommand(Calvitro.CommandStacking.CommandCollectionAdd.Create(m_newItemCommandName, m_collection, item));
                             }
                         };
                         panel.pnl_collectionButtons.Children.Add(btn_add);
@@ -163,7 +163,7 @@ namespace Calvitro.Gui.Wpf.Controls
                                                 // Inserting at the selected index moves the selected
                                                 // item down. With the selection at index 2, the new
                                                 // item takes index 2 and the old one moves to 3.
-                                                commandStack.DoAndAddCommand(Calvitro.CommandStacking.CommandCollectionInsert.Create(m_newItemCommandName, m_collection, newT, index));
+                                                m_commandStack.DoAndAddCommand(Calvitro.CommandStacking.CommandCollectionInsert.Create(m_newItemCommandName, m_collection, newT, index));
                                             }
                                         }
                                     }
@@ -196,7 +196,7 @@ namespace Calvitro.Gui.Wpf.Controls
                                                 // index + 1 places the new item right after the
                                                 // selection. With the selection at index 2, the new
                                                 // item lands at 3.
-                                                commandStack.DoAndAddCommand(Calvitro.CommandStacking.CommandCollectionInsert.Create(m_newItemCommandName, m_collection, newT, index+1));
+                                                m_commandStack.DoAndAddCommand(Calvitro.CommandStacking.CommandCollectionInsert.Create(m_newItemCommandName, m_collection, newT, index+1));
                                             }
                                         }
                                     }
@@ -246,7 +246,7 @@ namespace Calvitro.Gui.Wpf.Controls
                             // empty entry.
                             if (deleteThis.Count > 0)
                             {
-                                commandStack.DoAndAddCommand(Calvitro.CommandStacking.CommandCollectionRemoveRange.Create(deleteItemCommandName, m_collection, deleteThis));
+                                m_commandStack.DoAndAddCommand(Calvitro.CommandStacking.CommandCollectionRemoveRange.Create(deleteItemCommandName, m_collection, deleteThis));
                             }
                         };
                         panel.pnl_collectionButtons.Children.Add(btn_delete);
@@ -364,12 +364,12 @@ namespace Calvitro.Gui.Wpf.Controls
 
 
             /// <summary>
-            /// Updates the delete and insert buttons for the current selection. This runs only when
-            /// a delete callback was given.
+            /// Updates the delete and insert buttons for the current selection. Without a delete
+            /// callback, a selected row carrying a T counts as allowed.
             /// </summary>
             private void Grid_SelectionChanged(CalvitroDataGrid2 dataGrid)
             {
-                if (m_allowDeleteCallback != null)
+                if (m_allowDeleteCallback != null || btn_insertAbove != null)
                 {
                     var deleteActive = false;
                     if (dataGrid.Selection != null)
@@ -378,7 +378,7 @@ namespace Calvitro.Gui.Wpf.Controls
                         {
                             if (id.Tag is T)
                             {
-                                deleteActive |= m_allowDeleteCallback(id.Tag as T);
+                                deleteActive |= m_allowDeleteCallback == null || m_allowDeleteCallback(id.Tag as T);
                                 // Only the first selected row carrying a T decides. Any later
                                 // selected rows are not checked.
                                 break;
