@@ -546,7 +546,7 @@ namespace Calvitro.Gui.Wpf.Controls
                     }
                 }
 
-                if (e.Key == Key.Delete)
+                if (e.Key == Key.Delete && !m_binder.IsReadOnly)
                 {
                     // Delete resets the value but is not marked handled, so the text box still
                     // handles the key.
