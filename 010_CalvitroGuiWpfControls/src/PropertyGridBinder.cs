@@ -55,7 +55,7 @@ namespace Calvitro.Gui.Wpf.Controls
 			//create action for refreshing the whole selection
 			Action refreshAll = () =>
 				{
-					grid.SetSelectedObjects(selectedObjectsGeneric, commandStackProvider, multiMethodAdapterServices, bindingControlProvider, null);
+					grid.SetSelectedObjects(selectedObjectsGeneric, commandStackProvider, multiMethodAdapterServices, bindingControlProvider, propertiesFilter);
 				};
 
 			List<IDisposable> disposeItems = new List<IDisposable>();
@@ -137,6 +137,7 @@ namespace Calvitro.Gui.Wpf.Controls
 					else createUIMethods = false;
 				}
 				//combine all UIMEthods with the same text to an multi selection method or add an simple one
+				if (createUIMethods)
 				foreach (List<IUIMethod> list in uIMethodLists)
 				{
 					if (list.Count == 1)
@@ -285,7 +286,7 @@ namespace Calvitro.Gui.Wpf.Controls
 						DisposeList.Add(new SubBindingsHandler(this, expandButton, nameGrid, subBindingService, binding.Databinder, categoryHandler));
 					}
 
-					row++;
+					row = grid.m_propertiesGrid.RowDefinitions.Count;
 				}
 
 
