@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -72,11 +73,11 @@ namespace Calvitro.Gui.Wpf.Controls
                 -drawingBounds.Left - drawingBounds.Width * 0.5,
                 -drawingBounds.Top - drawingBounds.Height * 0.5));
             transform.Children.Add(new ScaleTransform(scale, scale));
-            // Places the scaled centre at the centre of bounds, then shifts it by the left and top
-            // padding.
+            // Places the scaled centre at the centre of the area left inside bounds after the
+            // padding is taken off.
             transform.Children.Add(new TranslateTransform(
-                bounds.X + bounds.Width * 0.5 + padding.Left,
-                bounds.Top + bounds.Height * 0.5 + padding.Top));
+                bounds.X + (bounds.Width + padding.Left - padding.Right) * 0.5,
+                bounds.Top + (bounds.Height + padding.Top - padding.Bottom) * 0.5));
 
             return new DrawingGroup
             {
@@ -119,9 +120,20 @@ namespace Calvitro.Gui.Wpf.Controls
 
         public static ImageSource ToImageSource(this Bitmap image)
         {
-            return Imaging.CreateBitmapSourceFromHBitmap(image.GetHbitmap(),
-                IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            var hBitmap = image.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+                    IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public static ImageSource ToImageSource(this Drawing drawing)
         {
