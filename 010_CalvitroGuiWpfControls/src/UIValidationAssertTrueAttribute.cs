@@ -36,9 +36,9 @@ namespace Calvitro.Gui.Wpf.Controls
                 }
 
             object ttt = value;
-            // This starts as false, not true, and is replaced only when a converter exists.
-            // Without one, the message shows false as the required value.
-            object c = false;
+            // This starts as true and is replaced only when a converter exists.
+            // Without one, the message shows true as the required value.
+            object c = true;
             if (context != null && context.PropertyDescriptor != null && context.PropertyDescriptor.Converter != null && context.PropertyDescriptor.Converter.CanConvertTo(context, typeof(string)))
             {
                 ttt = context.PropertyDescriptor.Converter.ConvertTo(context, System.Globalization.CultureInfo.CurrentCulture, (bool)value, typeof(string));
