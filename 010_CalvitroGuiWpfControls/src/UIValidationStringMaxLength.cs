@@ -37,8 +37,8 @@ namespace Calvitro.Gui.Wpf.Controls
             {
                 string val = (string)value;
                 // Length is measured after trimming, so "  ab  " with limit 2 passes. An empty
-                // string is reported with the same message.
-                if (string.IsNullOrEmpty(val) || val.Trim().Length > m_maxLength)
+                // string passes as well.
+                if (val.Trim().Length > m_maxLength)
                 {
                     yield return new Validation.ValidationMessage(m_invalidState,
                         string.Format(GlobalTranslatorService.Translate(m_message, m_context, m_countryCode), m_maxLength));
