@@ -337,11 +337,12 @@ namespace AuswertungFürAlleHFmessungen_Plugin
             while (markerzaehler < trace.Markers.Count - 1 && !(trace.Markers[markerzaehler].IsOn && Math.Round(trace.Markers[markerzaehler].Wert, 2) == maxWert && !MarkerAusblenden.Prüfen(trace.Markers[markerzaehler].Name)))
                 markerzaehler++;
             markerliste = new List<Marker>();
-            // The highest value is shown only when it is not hidden, the trace has markers and at
-            // least one marker is on.
+            // The highest value is shown only when it is not hidden, the trace has markers, at
+            // least one marker is on and a marker without a bracketed name gave the maximum.
             if (!voreinstellungen.Maxwert
                 && trace.Markers.Count > 0
-                && markerOn)
+                && markerOn
+                && maxWert != double.MinValue)
             {
                 einzelmessung.m_höchsterWert = MyToString.myToString(Math.Round(maxWert, 2)).ToString(m_culture);
                 einzelmessung.m_höchsterWert_position = MyToString.myToString(Math.Round(trace.Markers[markerzaehler].PositionErrechnet, 2)).ToString(m_culture);
