@@ -87,7 +87,7 @@ namespace AuswertungFürAlleHFmessungen_Plugin
             }
             // The tree is 50 wider than the longest name, with a minimum of 200. A name 120 wide
             // gives 200, and 300 gives 350.
-            window.treeView.Width = breite + 50;
+            window.treeView.Width = System.Math.Max(breite + 50, 200);
             if (window.treeView.Width < 200) window.treeView.Width = 200;
         }
 
