@@ -242,7 +242,7 @@ namespace Calvitro.Gamma.DataSerialization
                     System.Object[] invocationList = new Object[delegateCount];
                     for (DelegateEntry d = m_delegateEntry; d != null; d = d.Entry)
                         invocationList[--delegateCount] = GetDelegate(d, lastDelegateIndex - delegateCount);
-                    return ((MulticastDelegate)invocationList[0]);
+                    return Delegate.Combine(Array.ConvertAll(invocationList, o => (Delegate)o));
                 }
             }
             #endregion
@@ -431,9 +431,9 @@ namespace Calvitro.Gamma.DataSerialization
                     switch (matchMyListEventHandler.Groups[1].Value)
                     {
                         case ("ChangedEventHandler"):
-                            return typeof(SerialChangedEventBasisClass.ChangedEventHandler).MakeGenericType(l_inner);
+                            return typeof(SerialChangedEventBasisClass.ChangedEventHandler);
                         case ("ChangedFieldEventHandler"):
-                            return typeof(SerialChangedEventBasisClass.ChangedFieldEventHandler).MakeGenericType(l_inner);
+                            return typeof(SerialChangedEventBasisClass.ChangedFieldEventHandler);
                         case ("ItemFieldChangedEventHandler"):
                             return typeof(SerialMyList<>.ItemFieldChangedEventHandler).MakeGenericType(l_inner);
                         case ("ItemValueChangedEventHandler"):
