@@ -138,8 +138,7 @@ namespace DTFparameterÄndern_Plugin
 
         private void Ausführen_Click(object sender, RoutedEventArgs e)
         {
-            // double.Parse below still throws on text that is not a number, such as a lone
-            // separator.
+            // Text that is not a number, such as a lone separator, is ignored below as well.
             if (dbEingabe.Text == "" || verkEingabe.Text == "")
                 return;
 
@@ -148,8 +147,11 @@ namespace DTFparameterÄndern_Plugin
             if (m_multiSelect.AusgewählteDatensätze == null)
                 return;
 
-            m_dBproMeterNeu = double.Parse(dbEingabe.Text);
-            m_verkFaktorNeu = double.Parse(verkEingabe.Text);
+            if (!double.TryParse(dbEingabe.Text, out double dbWert) || !double.TryParse(verkEingabe.Text, out double verkWert))
+                return;
+
+            m_dBproMeterNeu = dbWert;
+            m_verkFaktorNeu = verkWert;
 
             IList<Trace> alleTraces = new List<Trace>();
             foreach (Datensatz ds in m_multiSelect.AusgewählteDatensätze)
