@@ -862,7 +862,7 @@ namespace Calvitro.Gamma
 					trace.RelativePropagationVelocy = ByteKonvertierungen.GetUInt(data, 182) / 100000.0;
 					trace.CableLoss = ByteKonvertierungen.GetUInt(data, 186) / 100000.0;
 					trace.Cal = (data[198] & 1) > 0;
-					trace.CWmode = (data[196] & 2) <= 0;
+					trace.CWmode = (data[196] & 2) > 0;
 					trace.BiasTee = false;
 					trace.OutputPower = -10.0;
 					if ((data[197] & 3) == 0)
@@ -1270,7 +1270,7 @@ namespace Calvitro.Gamma
 
 					if (!trace.MeasurementMode.IsAnalyzerMode)
 					{
-						datum = ByteKonvertierungen.GetString(data, 15, 10) + ByteKonvertierungen.GetString(data, 23, 8);
+						datum = ByteKonvertierungen.GetString(data, 15, 10) + ByteKonvertierungen.GetString(data, 25, 8);
 						try
 						{
 							trace.Zeit = new DateTime(int.Parse(datum.Substring(6, 4)), int.Parse(datum.Substring(0, 2)), int.Parse(datum.Substring(3, 2)),
