@@ -176,8 +176,8 @@ namespace Calvitro.Gamma
             }
         }
         /// <summary>
-        /// Moves the item to the end of its trace's list by adding a clone and removing the last
-        /// entry with the same name. The clone is taken before removal; any item that is not a
+        /// Moves the item to the end of its trace's list by adding a clone and removing the item
+        /// itself. The clone is taken before removal; any item that is not a
         /// Marker is cast to Limit.
         /// </summary>
         public static void MarkerUndLimitNamenÄndern(object item)
@@ -190,9 +190,9 @@ namespace Calvitro.Gamma
 
                 for (int i = trace.Markers.Count - 1; i >= 0; i--)
                 {
-                    // Matching is by name, not reference, so with duplicate names the last one is
-                    // removed, which may be a different object than item.
-                    if (trace.Markers[i].Name == (item as Marker).Name)
+                    // Matching is by reference, so with duplicate names only item itself is
+                    // removed.
+                    if (trace.Markers[i] == (item as Marker))
                     {
                         trace.Markers.RemoveAt(i);
                         break;
@@ -207,7 +207,7 @@ namespace Calvitro.Gamma
 
                 for (int i = trace.Limits.Count - 1; i >= 0; i--)
                 {
-                    if (trace.Limits[i].Name == (item as Limit).Name)
+                    if (trace.Limits[i] == (item as Limit))
                     {
                         trace.Limits.RemoveAt(i);
                         break;
