@@ -214,6 +214,10 @@ namespace Calvitro.Gamma
             {
                 // The drop target is a folder node whose parent node carries the receiving trace.
                 Trace traceTag = ((sender as TreeViewItem).Parent as TreeViewItem).Tag as Trace;
+                if (sendenderTag.LimitsTrace == traceTag)
+                {
+                    return;
+                }
                 foreach (Limit item in sendenderTag.LimitsTrace.Limits)
                 {
                     traceTag.Limits.Add(item.Clone(traceTag));
@@ -328,6 +332,10 @@ namespace Calvitro.Gamma
             Markers markersVrerquelle = m_dataObj.GetData("Markers") as Markers;
             // Markers are added to the target trace without clearing the ones it already has.
             MarkerCollection alteMarkersTree = new MarkerCollection(traceNeu);
+            if (markersVrerquelle.MarkerTrace == traceNeu)
+            {
+                return;
+            }
             foreach (Marker item in markersVrerquelle.MarkerTrace.Markers)
             {
                 Marker markerNeu = new Marker(item.Name, traceNeu);
@@ -457,10 +465,13 @@ namespace Calvitro.Gamma
         private void VorlageAufTraceZiehen(Trace ziel)
         {
             Trace quelle = m_dataObj.GetData("Vorlage") as Trace;
-            // The dialog result is not checked; the template is applied with whatever delete
+            // The template is applied only when the dialog is confirmed, with the delete
             // options the dialog holds after it closes.
             DialogVorlageAnwenden tmpAnwendenDialog = new DialogVorlageAnwenden(quelle);
-            tmpAnwendenDialog.ShowDialog();
+            if (tmpAnwendenDialog.ShowDialog() != true)
+            {
+                return;
+            }
             List<Trace> newList = new List<Trace>();
             newList.Add(ziel);
             VorlagenAnwenden.Anwenden(quelle, newList, tmpAnwendenDialog.DeleteMarkers, tmpAnwendenDialog.DeleteLimits);
