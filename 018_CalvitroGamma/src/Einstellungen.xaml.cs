@@ -294,11 +294,17 @@ namespace Calvitro.Gamma
         {
             // Only the last character of the composed text is checked, so a composition such as
             // "a1" passes. Pasted text never raises this event, so a field can still hold
-            // non-digits or be empty, and int.Parse in ok_Click then throws FormatException.
+            // non-digits or be empty; ok_Click then keeps the stored value for such a field.
             if (!char.IsDigit(e.Text, e.Text.Length - 1))
             {
                 e.Handled = true;
             }
+        }
+
+        private static double ZahlOderBisher(string text, double bisher)
+        {
+            int wert;
+            return int.TryParse(text, out wert) ? wert : bisher;
         }
 
         private void ok_Click(object sender, RoutedEventArgs e)
@@ -317,10 +323,10 @@ namespace Calvitro.Gamma
             Properties.Settings.Default.DruckerSortiert = druckSortieren.IsChecked.Value;
 
             // Auswahlradius.
-            Properties.Settings.Default.Auswahlradius = int.Parse(auswahlRadius.Text);
+            Properties.Settings.Default.Auswahlradius = ZahlOderBisher(auswahlRadius.Text, Properties.Settings.Default.Auswahlradius);
 
             // LinienStärke.
-            Properties.Settings.Default.StärkeKurvenLinie = int.Parse(linienStärke.Text);
+            Properties.Settings.Default.StärkeKurvenLinie = (float)ZahlOderBisher(linienStärke.Text, Properties.Settings.Default.StärkeKurvenLinie);
 
             // ExportFarbe.
             if (exportDunkel.IsChecked == true)
@@ -333,8 +339,8 @@ namespace Calvitro.Gamma
             }
 
             // ExportGröße
-            Properties.Settings.Default.BildExportBreite = int.Parse(bildbreite.Text);
-            Properties.Settings.Default.BildExportHöhe = int.Parse(bildhöhe.Text);
+            Properties.Settings.Default.BildExportBreite = (int)ZahlOderBisher(bildbreite.Text, Properties.Settings.Default.BildExportBreite);
+            Properties.Settings.Default.BildExportHöhe = (int)ZahlOderBisher(bildhöhe.Text, Properties.Settings.Default.BildExportHöhe);
 
             // WindowsFarben
             Properties.Settings.Default.FarbeDTF = Drawings.WpfBitMapHelper.SolidColorBrushInDrawingColorUmwandeln(dtf.Background);
@@ -355,16 +361,16 @@ namespace Calvitro.Gamma
 
             // UpdatePfad
             Properties.Settings.Default.UpdatePath = updatePfad.Text;
-            Properties.Settings.Default.UpdateDays = int.Parse(tage.Text);
+            Properties.Settings.Default.UpdateDays = ZahlOderBisher(tage.Text, Properties.Settings.Default.UpdateDays);
 
             // Logo
             Properties.Settings.Default.LogoPath = logoPfad.Text;
             Properties.Settings.Default.KeinLogo = keinLogo.IsChecked.Value;
 
             // DatenSatzIconGröße
-            Properties.Settings.Default.DatensatzIconGröße = int.Parse(datenSatzIcon.Text);
+            Properties.Settings.Default.DatensatzIconGröße = (int)ZahlOderBisher(datenSatzIcon.Text, Properties.Settings.Default.DatensatzIconGröße);
 
-            Properties.Settings.Default.TraceIconGröße = int.Parse(traceIcon.Text);
+            Properties.Settings.Default.TraceIconGröße = (int)ZahlOderBisher(traceIcon.Text, Properties.Settings.Default.TraceIconGröße);
 
             Properties.Settings.Default.DruckerSortiert = druckSortieren.IsChecked.Value;
 
