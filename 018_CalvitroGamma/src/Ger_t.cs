@@ -351,6 +351,14 @@ namespace Calvitro.Gamma
                     }
                     catch
                     {
+                        m_gerät = null;
+                        try
+                        {
+                            if (m_port.IsOpen)
+                                m_port.Close();
+                        }
+                        catch
+                        { }
                     }
                 }
             }
@@ -448,8 +456,9 @@ namespace Calvitro.Gamma
         {
             int i = 0;
             int j = 0;
-            // Blocks until exactly anzahlLesen bytes have arrived. There is no timeout, so a
-            // silent device makes this loop forever.
+            // Blocks until exactly anzahlLesen bytes have arrived. If no new data arrives within
+            // Timeout, a TimeoutException is thrown.
+            DateTime letzterZeitpunkt = DateTime.Now;
             while (i < anzahlLesen)
             {
                 if (m_port.BytesToRead > 0)
@@ -457,7 +466,10 @@ namespace Calvitro.Gamma
                     j = Math.Min(m_port.BytesToRead, anzahlLesen - i);
                     m_port.Read(lesen, offSet + i, j);
                     i += j;
+                    letzterZeitpunkt = DateTime.Now;
                 }
+                else if (DateTime.Now - letzterZeitpunkt > Timeout)
+                    throw new TimeoutException();
                 System.Threading.Thread.Sleep(10);
             }
         }
