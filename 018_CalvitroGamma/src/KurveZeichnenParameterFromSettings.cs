@@ -134,16 +134,20 @@ namespace Calvitro.Gamma
                     if (Path.GetExtension(logoPath).ToUpper() == ".SVG")
                     {
                         // The logo is loaded again on every draw, and the drawer it replaces is
-                        // not disposed.
-                        m_logoZeichner = new LogoZeichnerSVG(SvgDocumentLoader.Load(logoPath));
+                        // disposed.
+                        ISvgDocument svgLogo = SvgDocumentLoader.Load(logoPath);
+                        ResetLogo();
+                        m_logoZeichner = new LogoZeichnerSVG(svgLogo);
                     }
                     else
                     {
-                        using (Stream stream = File.OpenRead(logoPath))
+                        // The stream stays open for the lifetime of the image.
+                        Stream stream = new MemoryStream(File.ReadAllBytes(logoPath));
                         {
                             Image tempImage = Image.FromStream(stream);
                             if (tempImage != null)
                             {
+                                ResetLogo();
                                 m_logoZeichner = new LogoZeichnerImage(tempImage);
                             }
                         }
@@ -160,7 +164,9 @@ namespace Calvitro.Gamma
                 // The SVG is read while the stream is open; the loader must not keep the stream.
                 using (MemoryStream stream = new MemoryStream(Properties.Resources.FENTEMEX_Energie_Invert))
                 {
-                    m_logoZeichner = new LogoZeichnerSVG(SvgDocumentLoader.Load(stream));
+                    ISvgDocument svgLogo = SvgDocumentLoader.Load(stream);
+                    ResetLogo();
+                    m_logoZeichner = new LogoZeichnerSVG(svgLogo);
                 }
             }
 
