@@ -188,8 +188,8 @@ namespace Calvitro.Gamma
         //damit fehlende Kurve zu einem Button wieder gelöscht wird
         public void KurveLöschen()
         {
-            // m_pickedLimits is set to null, which makes MouseUp and right-click return early
-            // until a left-click fills it again.
+            // m_pickedLimits is set to null, which makes right-click return early until a
+            // left-click fills it again.
             m_datenSatz = null;
             m_selectedLimit = null;
             m_pickedLimits = null;
@@ -1035,7 +1035,7 @@ namespace Calvitro.Gamma
                     else
                     {
                         SelectedMarker = null;
-                        // After KurveLöschen the list is null; then no limit is selected.
+                        // FindLimits gives an empty list after KurveLöschen, so no limit is selected.
                         if (m_pickedLimits == null)
                             return;
                         if (m_pickedLimits.Count > 0)
@@ -1207,7 +1207,7 @@ namespace Calvitro.Gamma
         private List<Marker> FindMarker(int x)
         {
             List<Marker> pickedMarker = new List<Marker>();
-            if (m_datenSatz.Traces.Count == 0)
+            if (m_datenSatz == null || m_datenSatz.Traces.Count == 0)
                 return pickedMarker;
             foreach (var trace in m_datenSatz.Traces)
             {
@@ -1254,7 +1254,7 @@ namespace Calvitro.Gamma
         private List<Limit> FindLimits(Point point)
         {
             List<Limit> pickedLimit = new List<Limit>();
-            if (m_datenSatz.Traces.Count == 0)
+            if (m_datenSatz == null || m_datenSatz.Traces.Count == 0)
                 return pickedLimit;
             foreach (Trace trace in m_datenSatz.Traces)
             {
