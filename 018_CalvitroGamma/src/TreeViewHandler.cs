@@ -99,15 +99,14 @@ namespace Calvitro.Gamma
                 TreeViewItem item = m_chapterNodeDict[tagObject];
                 item.IsSelected = true;
                 TreeViewItem parent = item.Parent as TreeViewItem;
-                // Assumes the node sits exactly three levels deep (data set, trace, then a folder
-                // such as Markers or Limits), so its parent, grandparent and great-grandparent are
-                // all TreeViewItems. A shallower node, such as a document or data set, has a null
-                // parent here.
-                parent.IsExpanded = true;
-                TreeViewItem parentParent = parent.Parent as TreeViewItem;
-                parentParent.IsExpanded = true;
-                TreeViewItem parentParentParent = parentParent.Parent as TreeViewItem;
-                parentParentParent.IsExpanded = true;
+                // Expands up to three ancestor levels (data set, trace, then a folder such as
+                // Markers or Limits). A shallower node, such as a document or data set, has fewer
+                // TreeViewItem ancestors, and the missing levels are skipped.
+                if (parent != null) parent.IsExpanded = true;
+                TreeViewItem parentParent = parent?.Parent as TreeViewItem;
+                if (parentParent != null) parentParent.IsExpanded = true;
+                TreeViewItem parentParentParent = parentParent?.Parent as TreeViewItem;
+                if (parentParentParent != null) parentParentParent.IsExpanded = true;
             }
         }
 
@@ -375,8 +374,8 @@ namespace Calvitro.Gamma
                     parentnodeCollection.Insert(insertIndex, traceNode);
                     m_chapterNodeDict.Add(itemTrace, traceNode);
 
-                    // The Markers folder is keyed by the trace's Markers list, so re-adding the
-                    // trace reuses the existing folder instead of building a duplicate.
+                    // The Markers folder is keyed by the trace's Markers list, so the same list
+                    // never gets a second folder node.
                     if (!m_chapterNodeDict.ContainsKey(itemTrace.Markers))
                     {
                         TreeViewItem markerNode = ZendazaControls.WpfTreeHelper.SVGItemErzeugen(null, "Markers".Translate(), Zendaza.Icons.ResourcesCached.FolderMarkerClose);
@@ -426,9 +425,13 @@ namespace Calvitro.Gamma
                 if (action == ListChange.Remove)
                 {
                     itemTrace.Markers.AfterChanged -= Markers_AfterChanged;
-                    // Clears the marker nodes before the trace node is removed. Limits are not
-                    // replayed here.
+                    // Clears the marker and limit nodes and their folder entries before the trace
+                    // node is removed.
                     Markers_AfterChanged(itemTrace.Markers, itemTrace.Markers, action);
+                    itemTrace.Limits.AfterChanged -= Limits_AfterChanged;
+                    Limits_AfterChanged(itemTrace.Limits, itemTrace.Limits, action);
+                    m_chapterNodeDict.Remove(itemTrace.Markers);
+                    m_chapterNodeDict.Remove(itemTrace.Limits);
                     TreeViewItem node = m_chapterNodeDict[itemTrace];
                     parentnodeCollection.Remove(node);
                     m_chapterNodeDict.Remove(itemTrace);
@@ -600,6 +603,10 @@ namespace Calvitro.Gamma
             }
             TreeViewItem limitItem = new TreeViewItem();
             m_chapterNodeDict.TryGetValue(sender, out limitItem);
+            if (limitItem == null)
+            {
+                return;
+            }
             // An empty limit list resets the folder icon to closed.
             if (i == 0)
             {
