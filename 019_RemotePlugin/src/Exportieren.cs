@@ -50,6 +50,7 @@ namespace Remote_Plugin
             name = export.DateiName;
             if (export.Abbruch)
             {
+                anzeigeBoolwerte.HoldSaveAbbruch = false;
                 return backuppfad;
             }
             
