@@ -85,19 +85,19 @@ namespace Remote_Plugin
             FunktionsTaste7.MouseRightButtonDown += FunktionsTaste_MouseRightButtonDown;
             FunktionsTaste8.MouseRightButtonDown += FunktionsTaste_MouseRightButtonDown;
 
-            FunktionsTaste1.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste2.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste3.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste4.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste5.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste6.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste7.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste8.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste9.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste10.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste11.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste12.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
-            FunktionsTaste13.MouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste1.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste2.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste3.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste4.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste5.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste6.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste7.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste8.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste9.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste10.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste11.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste12.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
+            FunktionsTaste13.PreviewMouseLeftButtonDown += FunktionsTastenTextÜbergeben_MouseLeftButtonDown;
 
             FunktionsTaste1.Click += FunktionsTaste_Click;
             FunktionsTaste2.Click += FunktionsTaste_Click;
