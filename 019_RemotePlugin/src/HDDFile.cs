@@ -130,7 +130,7 @@ namespace Remote_Plugin
                 ok.IsEnabled = false;
             }
             // Enter acts like clicking OK. ok_Click does not use its arguments.
-            if (e.Key == Key.Return)
+            if (e.Key == Key.Return && ok.IsEnabled)
             {
                 ok_Click(null, null);
             }
@@ -386,6 +386,12 @@ namespace Remote_Plugin
         {
             //Usb Disk beim Erinschieben und rausziehen erkennnen
             var query = new WqlEventQuery("__InstanceOperationEvent", new TimeSpan(0, 0, 1), "TargetInstance ISA 'Win32_DiskDrive'");
+            if (m_rootWatcher != null)
+            {
+                m_rootWatcher.Stop();
+                m_rootWatcher.EventArrived -= OnDriveChanged;
+                m_rootWatcher.Dispose();
+            }
             m_rootWatcher = new ManagementEventWatcher(query);
             m_rootWatcher.EventArrived += OnDriveChanged;
             m_rootWatcher.Start();
@@ -597,11 +603,12 @@ namespace Remote_Plugin
             // to the UI thread. The tree is then rooted at the selected path.
             Dispatcher.Invoke(() =>
             {
-                m_rootFolder = m_ausgewählterPfad;
+                m_rootFolder = (m_ausgewählterPfad == "" || Directory.Exists(m_ausgewählterPfad)) ? m_ausgewählterPfad : Path.GetDirectoryName(m_ausgewählterPfad);
 
-                textBox.Text = m_ausgewählterPfad;
+                textBox.Text = m_rootFolder;
                 ZurückEnabeln();
                 InitTree();
+                OKknopfPrüfen();
                 });
             return;
         }
@@ -653,8 +660,8 @@ namespace Remote_Plugin
             string name = Path.GetFileNameWithoutExtension(m_ausgewählterPfad);
 
             // A selected file copies its name, without extension, into the name field. Any path
-            // with an extension counts as a file.
-            if (Path.GetExtension(m_ausgewählterPfad) != "")
+            // with an extension that is no folder counts as a file.
+            if (Path.GetExtension(m_ausgewählterPfad) != "" && !Directory.Exists(m_ausgewählterPfad))
             {
                 dateiName.Text = name;
                 ok.IsEnabled = true;
@@ -687,25 +694,27 @@ namespace Remote_Plugin
             // closing while a drive is selected.
             if (Path.GetFileNameWithoutExtension(m_ausgewählterPfad) == "" || m_ausgewählterPfad == "") return;
 
-            if (System.IO.Path.GetExtension(m_ausgewählterPfad) == "")
+            string zielPfad;
+            if (Directory.Exists(m_ausgewählterPfad) || (!File.Exists(m_ausgewählterPfad) && System.IO.Path.GetExtension(m_ausgewählterPfad) == ""))
             {
-                // The folder branch treats a path without an extension as a folder. Substring(1)
+                // The folder branch treats an existing folder, or a path without an extension that
+                // is no file, as a folder. Substring(1)
                 // drops the leading '*' of the filter, so "C:\Daten" with name "Messung1" and
                 // filter "*.cal" gives "C:\Daten\Messung1.cal". With the default filter "*", no
                 // extension is added.
-                m_ausgewählterPfad = m_ausgewählterPfad + Path.DirectorySeparatorChar + dateiName.Text + kürzel.Text.Substring(1);
+                zielPfad = m_ausgewählterPfad + Path.DirectorySeparatorChar + dateiName.Text + kürzel.Text.Substring(1);
             }
             else
             {
                 // A selected file is replaced by a new name in the same folder: "C:\Daten\alt.cal"
                 // with "Messung1" gives "C:\Daten\Messung1.cal".
                 var strings = System.IO.Path.GetDirectoryName(m_ausgewählterPfad);
-                m_ausgewählterPfad = strings + Path.DirectorySeparatorChar + dateiName.Text + kürzel.Text.Substring(1);
+                zielPfad = strings + Path.DirectorySeparatorChar + dateiName.Text + kürzel.Text.Substring(1);
             }
 
             // wenn die Datei vorhanden ist kan sie nicht überschribe werden
             //wenn Load gedrückt ist, darf die Datei vorhanden sein, also nicht abfragen!
-            if ((!m_loadJaNein) && (File.Exists(m_ausgewählterPfad)))
+            if ((!m_loadJaNein) && (File.Exists(zielPfad)))
             {
                 ÜberspeichernJaNein calsave_nachfragen = new ÜberspeichernJaNein();
                 calsave_nachfragen.FarbeFestlegen = m_systemFarben;
@@ -717,6 +726,7 @@ namespace Remote_Plugin
                 }
                
             }
+            m_ausgewählterPfad = zielPfad;
             // Both watchers are disposed before closing, so no event can call InitTree on the
             // closed window.
             m_rootWatcher.Dispose();
@@ -730,6 +740,20 @@ namespace Remote_Plugin
         {
             DialogResult = false;
             Close();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            // Dispose alone does not end the WMI subscription, so the drive watcher is stopped
+            // first.
+            if (m_rootWatcher != null)
+            {
+                m_rootWatcher.Stop();
+                m_rootWatcher.EventArrived -= OnDriveChanged;
+                m_rootWatcher.Dispose();
+            }
+            m_watcher.Dispose();
+            base.OnClosed(e);
         }
         // Checks if Data is Entered and updates TreeView, Backbutton
         private void textBox_KeyDown(object sender, KeyEventArgs e)
