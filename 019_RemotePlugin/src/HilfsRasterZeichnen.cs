@@ -70,10 +70,12 @@ namespace Remote_Plugin
         /// </summary>
         static int AnzahlKommastellen(double zahl)
         {
-            // Counts the characters the number gains over its rounded form, decimal separator
-            // included, so 2.5 gives 2 and 2.25 gives 3; any result above 1 means more than one
-            // decimal.
-            return zahl.ToString().Length - Math.Round(zahl, 0).ToString().Length;
+            // Counts the digits after the decimal separator, so 2.5 gives 1 and 2.25 gives 2; any
+            // result above 1 means more than one decimal.
+            string text = zahl.ToString();
+            string trenner = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            int position = text.IndexOf(trenner);
+            return position < 0 ? 0 : text.Length - position - trenner.Length;
         }
 
         /// <summary>
@@ -158,7 +160,7 @@ namespace Remote_Plugin
                     /*Draw Y-Axis Scales*/
                     float y = kurvenRechteck.Bottom - ((float)i / (float)height) * kurvenRechteck.Height;
 
-                    GraphicsHelper.DrawLine(graphics, pen, kurvenRechteck.Left + 5 + offsetX, y, kurvenRechteck.Left + offsetX - 5, y);
+                    GraphicsHelper.DrawLine(graphics, pen, kurvenRechteck.Left + 5 + offsetX, y + offsetY, kurvenRechteck.Left + offsetX - 5, y + offsetY);
                 }
             }
             else
@@ -210,7 +212,7 @@ namespace Remote_Plugin
                     /*Draw Y-Axis Scales*/
                     float y = kurvenRechteck.Bottom - ((float)i / (float)height) * kurvenRechteck.Height;
                     // The line runs 50 pixels past the panel width.
-                    GraphicsHelper.DrawLine(graphics, pen, kurvenRechteck.Left + offsetX - 5, y, panelGröße.Width + 50, y);
+                    GraphicsHelper.DrawLine(graphics, pen, kurvenRechteck.Left + offsetX - 5, y + offsetY, panelGröße.Width + 50, y + offsetY);
 
                     double temp = Math.Round(data.Bottom + (1.00f - ((y - kurvenRechteck.Top) / kurvenRechteck.Height)) * (data.Top - data.Bottom), 2);
                     float textHalbeHöhe = Stringlänge.Höhe(temp.ToString(), schrift) / 2;
@@ -310,9 +312,8 @@ namespace Remote_Plugin
 
                 GraphicsHelper.DrawString(graphics, currentWert.ToString(), zeichenSchrift, brush, pixelPosX - textHalbeLänge, panelGröße.Height - 28 + offsetY);
             }
-            // Returns the first kept step value, which equals the step width when the first step
-            // passes the filter; it sets the spacing of the small X ticks.
-            return einschub;
+            // Returns the step width; it sets the spacing of the small X ticks.
+            return abschnittBreiteX;
         }
     }
 }
