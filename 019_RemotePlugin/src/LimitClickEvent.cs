@@ -55,9 +55,9 @@ namespace Remote_Plugin
 
         private void StartwerteSetzen()
         {
-            // In CL mode limits cover a distance from 0 to D2; in all other modes they cover the
+            // In DTF mode limits cover a distance from 0 to D2; in all other modes they cover the
             // frequency range F1 to F2.
-            if (m_data.Enums.MessModus == MessmodusEnums.Modus.CL)
+            if (m_data.Enums.MessModus == MessmodusEnums.Modus.DTF)
             {
                 m_window.limitStartTextBox.Text = "0";
                 m_window.limitStopTextBox.Text = m_data.D2.ToString();
