@@ -182,9 +182,8 @@ namespace Remote_Plugin
             int actNumberOfPoints = 0;
             float[] reflectionCoefficient = null;
 
-            // The result array is sized by the requested count but filled up to the actual count,
-            // so the two must match.
-            float[] frequencyMessung = new float[m_anzahlMesspunkteSollWert];
+            // The result array is sized by the actual count the instrument reports.
+            float[] frequencyMessung;
 
             // Sends the requested count to the instrument again before reading back the value it
             // actually uses.
@@ -192,6 +191,7 @@ namespace Remote_Plugin
             m_anzahlMesspunkteIstWert = (uint)MesspunkteAnzahlAuslesen();
 
             reflectionCoefficient = new float[(int)m_anzahlMesspunkteIstWert];
+            frequencyMessung = new float[m_anzahlMesspunkteIstWert];
 
             ANVNA.ChannelTriggerSweep(m_sessionId, "CH1:", 8000);
 
@@ -259,11 +259,11 @@ namespace Remote_Plugin
 
             m_anzahlMesspunkteIstWert = (uint)MesspunkteAnzahlAuslesen();
 
-            // The second pass reads the live point count, which must not exceed the length of
-            // messung.
-            for (int i = 0; i < m_anzahlMesspunkteIstWert; i++)
+            // The second pass covers every element of messung.
+            for (int i = 0; i < messung.Length; i++)
             {
                 if (m_geräteTyp == "MS46121A")
+                {
                     if (messung[i] > -60d)
                     {
                        
@@ -276,9 +276,11 @@ namespace Remote_Plugin
                     }
                     else
                         ausgabeWert = KurvenGlättung(ausgabeWert, messung, i, 0);
+                }
+                else
+                    ausgabeWert = messung[i];
 
-                // ausgabeWert still carries the last first-pass value, so if the device type does
-                // not match, that single value is converted for every point.
+                // If the device type does not match, each point is converted unsmoothed.
                 double gammaDatenPunkt = Umrechnungen.DBnachGamma(ausgabeWert);
                 messung[i] = (float)gammaDatenPunkt;
             }
