@@ -6,10 +6,9 @@ namespace Remote_Plugin
     {
         public static void KalSpeichern(string name, Data data, MarkerLimit markerLimit, uint sessionId)
         {
-            // A name ending in "cha" marks a transmission setup, so the name needs at least three
-            // characters. Any other name is saved as a reflection setup, but only while the
-            // current mode is not transmission.
-            if (name.Substring(name.Length - 3, 3) == "cha")
+            // A name ending in "cha" marks a transmission setup. Any other name is saved as a
+            // reflection setup, but only while the current mode is not transmission.
+            if (name.EndsWith("cha", StringComparison.Ordinal))
             {
                 TransmissionKalSpeichern(name, data, markerLimit, sessionId);
             }
@@ -28,7 +27,7 @@ namespace Remote_Plugin
             MS46121AReset.Reset(sessionId,messparameter);
             // An empty name skips the transmission branch. The driver then receives it as the
             // state name.
-            if (name != "" && name.Substring(name.Length - 3, 3) == "cha")
+            if (name != "" && name.EndsWith("cha", StringComparison.Ordinal))
             {
                 TransmissionKalibrierungLaden(name, data, markerLimit, sessionId, ref messparameter);
             }
