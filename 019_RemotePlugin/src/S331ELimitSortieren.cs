@@ -40,7 +40,15 @@ internal static class S331ELimitSortieren
                             {
                                 if (limitListe[i].Bewertung < limitListe[j].Bewertung)
                                 {
-                                    limitListe[j].Start = limitListe[i].Stop;
+                                    if (limitListe[i].Stop >= limitListe[j].Stop)
+                                    {
+                                        limitListe[j].Start = 0;
+                                        limitListe[j].Stop = 0;
+                                    }
+                                    else
+                                    {
+                                        limitListe[j].Start = limitListe[i].Stop;
+                                    }
                                 }
                             }
 
