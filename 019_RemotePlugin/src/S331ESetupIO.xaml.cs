@@ -101,7 +101,8 @@ namespace Remote_Plugin
 
         private void TastaturTasteLinks(bool obj)
         {
-            m_index--;
+            if (m_index > 0)
+                m_index--;
             dateiName.SelectionStart = m_index;
             dateiName.Focus();
         }
