@@ -340,7 +340,15 @@ namespace Remote_Plugin
                         if (m_kalSpeichernAusführen)
                         {
                             m_bitteWartenAktiv = true;
-                            m_gerät.KalSpeichern(m_kalSpeichernNameÜbermitteln, m_kalSpeichernDataÜbermitteln, m_kalSpeichernMarkerLimitÜbermitteln);
+                            // A failed save is shown on the GUI thread instead of ending the worker.
+                            try
+                            {
+                                m_gerät.KalSpeichern(m_kalSpeichernNameÜbermitteln, m_kalSpeichernDataÜbermitteln, m_kalSpeichernMarkerLimitÜbermitteln);
+                            }
+                            catch (Exception ex)
+                            {
+                                m_asyncOperation.Post(fehler => new ZendazaControls.MyMessageBox(((Exception)fehler).Message).ShowDialog(), ex);
+                            }
                             m_bitteWartenAktiv = false;
                             m_kalSpeichernAusführen = false;
                         }

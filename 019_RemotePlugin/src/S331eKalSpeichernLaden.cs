@@ -78,7 +78,8 @@ namespace Remote_Plugin;
 					if (markerLimit.LimitDaten.LimitIsOn[i])
 					{
 						SetLimitPointAdd(basisSession);
-						if (data.Enums.MessModus == MessmodusEnums.Modus.CL)
+						if (data.Enums.MessModus == MessmodusEnums.Modus.CL ||
+						    data.Enums.MessModus == MessmodusEnums.Modus.Time)
 						{
 							SetLimitPointDistance(start, basisSession);
 						}
@@ -88,7 +89,8 @@ namespace Remote_Plugin;
 						}
 						SetLimitPointValue(höhe, basisSession);
 						SetLimitPointAdd(basisSession);
-						if (data.Enums.MessModus == MessmodusEnums.Modus.CL)
+						if (data.Enums.MessModus == MessmodusEnums.Modus.CL ||
+						    data.Enums.MessModus == MessmodusEnums.Modus.Time)
 						{
 							SetLimitPointDistance(stop, basisSession);
 						}
@@ -118,6 +120,7 @@ namespace Remote_Plugin;
 				}
 				catch (Exception e)
 				{
+					throw;
 				}
 			}
 		}
