@@ -179,6 +179,9 @@ namespace Remote_Plugin
             int i = m_markerLimit.MarkerDaten.AktiverMarker;
             int posPoint = 0;
             double entfKap;
+            double markerWert;
+            if (!double.TryParse(m_window.markerPosTextBox.Text, out markerWert))
+                return;
             switch (m_data.Enums.MessModus)
             {
                 case MessmodusEnums.Modus.Time:
@@ -186,8 +189,8 @@ namespace Remote_Plugin
                     // light, in nanoseconds. Example: D2 = 100, Verk = 0.66 gives 100 / (0.66 *
                     // 2.99792458E8) * 1E9 ≈ 505.4.
                     entfKap = m_data.D2 / (m_data.Verk * 2.99792458E8) * 1000000000;
-                    // double.Parse uses the current culture and throws on an empty or non-numeric
-                    // field, e.g. when the keypad was closed without input.
+                    // double.Parse uses the current culture; an empty or non-numeric field, e.g.
+                    // when the keypad was closed without input, is rejected before the switch.
                     posPoint = RemoteUmrechner.WertNachPoint(0, entfKap, double.Parse(m_window.markerPosTextBox.Text), (int)m_data.Messgerät.Messpunkte);
                     break;
                 case MessmodusEnums.Modus.Dist:
