@@ -120,6 +120,8 @@ namespace Calvitro.Updater
           using(var reader = new StreamReader(File.OpenRead(this.m_killFileName), Encoding.Default)) {
             while(!reader.EndOfStream) {
               var file = reader.ReadLine().Trim();
+              if(string.IsNullOrEmpty(file))
+                continue;
               var fileName = System.IO.Path.Combine(App.StartupPath, file);
               if(!IsInsideStartupPath(fileName))
                 continue;
