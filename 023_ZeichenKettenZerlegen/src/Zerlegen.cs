@@ -26,7 +26,7 @@ namespace ZeichenKettenZerlegen
 
             foreach (Char zeichen in zeichenkette)
             {
-                Byte b = (Byte)zeichen;
+                int b = zeichen;
                 if (b == newline || b == cr || b == slash || b == Hochkomma || b == Komma)
                 {
                     if (zerlegtesWort.Length != 0)
