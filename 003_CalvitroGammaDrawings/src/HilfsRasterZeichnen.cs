@@ -55,15 +55,15 @@ namespace Calvitro.Gamma.Drawings
         #region Private Methods
 
         /// <summary>
-        /// This is a difference in string length under the current culture, including the
-        /// separator. A rounding that gains a digit shifts the result: 9.5 gives 3 minus 2, which
-        /// is 1.
+        /// Counts the digits after the decimal separator of the current culture, so 13.5 gives 1
+        /// and 2.25 gives 2.
         /// </summary>
         private static int AnzahlKommastellen(double zahl)
         {
-            // Mit Kommastelle, für 13.5 also 2
-            int kommastelle = zahl.ToString().Length - Math.Round(zahl, 0).ToString().Length;
-            return kommastelle;
+            string text = zahl.ToString();
+            string trenner = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            int position = text.IndexOf(trenner);
+            return position < 0 ? 0 : text.Length - position - trenner.Length;
         }
 
         private static void Rahmen(ThemeDark systemFarben, Drawing.IGraphics graphics, int offsetY, int offsetX, Size panelGröße)
