@@ -355,31 +355,31 @@ namespace Calvitro.Parser3
                         switch (suf)
                         {
                             case NumberType.Byte:
-                                m_cachedValue = Byte.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = Byte.Parse(val, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
                                 return true;
                             case NumberType.SByte:
-                                m_cachedValue = SByte.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = SByte.Parse(val, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
                                 return true;
 
                             case NumberType.Short:
-                                m_cachedValue = Int16.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = Int16.Parse(val, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
                                 return true;
                             case NumberType.UShort:
-                                m_cachedValue = UInt16.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = UInt16.Parse(val, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
                                 return true;
 
                             case NumberType.Int:
-                                m_cachedValue = Int32.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = Int32.Parse(val, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
                                 return true;
                             case NumberType.UInt:
-                                m_cachedValue = UInt32.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = UInt32.Parse(val, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
                                 return true;
 
                             case NumberType.Long:
-                                m_cachedValue = Int64.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = Int64.Parse(val, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
                                 return true;
                             case NumberType.ULong:
-                                m_cachedValue = UInt64.Parse(val, m_parser.Setting.FormatProvider);
+                                m_cachedValue = UInt64.Parse(val, NumberStyles.Integer | NumberStyles.AllowThousands, m_parser.Setting.FormatProvider);
                                 return true;
 
                             case NumberType.Float:
