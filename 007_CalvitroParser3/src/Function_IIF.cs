@@ -54,13 +54,15 @@ namespace Calvitro.Parser3
                 if (parameter[0].ValueType != null)
                 {
                     // Only the condition's own type is searched for an op_Implicit returning bool;
-                    // bool itself declares no such operator.
-                    var explicitConvertMethodInfo = parameter[0].ValueType.GetMethod("op_Implicit",
-                        System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
-                        null,
-                        new Type[] { parameter[0].ValueType },
-                        null);
-                    hasExplicitConveter = explicitConvertMethodInfo != null && explicitConvertMethodInfo.ReturnType == typeof(bool);
+                    // bool itself declares no such operator. The type may declare conversions to
+                    // several targets, so each one is checked.
+                    foreach (var explicitConvertMethodInfo in parameter[0].ValueType.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                    {
+                        var convertParameters = explicitConvertMethodInfo.GetParameters();
+                        if (explicitConvertMethodInfo.Name == "op_Implicit" && explicitConvertMethodInfo.ReturnType == typeof(bool)
+                            && convertParameters.Length == 1 && convertParameters[0].ParameterType == parameter[0].ValueType)
+                            hasExplicitConveter = true;
+                    }
                 }
                 if (!hasExplicitConveter)
                 {
