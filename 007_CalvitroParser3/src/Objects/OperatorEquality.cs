@@ -43,9 +43,9 @@ namespace Calvitro.Parser3.Objects {
 					return i == 0;
 			}
 
-			// Otherwise this is reference equality on the boxed objects, so two boxes of equal
-			// value compare false.
-			return v1 == v2;
+			// Otherwise this is value equality via object.Equals, so two boxes of equal value
+			// compare true.
+			return object.Equals(v1, v2);
 		}
 
 		public System.Type GetValueType(IExpression left, IExpression right) {
