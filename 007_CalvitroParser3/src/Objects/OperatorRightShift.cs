@@ -76,12 +76,20 @@ namespace Calvitro.Parser3.Objects
         }
 
         /// <summary>
-        /// Reports the left ValueType even when Execute returns an int for byte, sbyte, short,
-        /// ushort or char operands, or the return type of an overload.
+        /// Reports the type Execute returns: an overload's return type, int for narrow types, else
+        /// the left ValueType.
         /// </summary>
         public Type GetValueType(IExpression left, IExpression right)
         {
-            return left.ValueType;
+            System.Reflection.MethodInfo m = left.ValueType.GetMethod(m_methodName, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new Type[] { left.ValueType, right.ValueType }, null);
+            if (m == null)
+                m = right.ValueType.GetMethod(m_methodName, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new Type[] { left.ValueType, right.ValueType }, null);
+            if (m != null)
+                return m.ReturnType;
+            Type t = left.ValueType;
+            if (t == typeof(byte) || t == typeof(sbyte) || t == typeof(ushort) || t == typeof(short) || t == typeof(char))
+                return typeof(int);
+            return t;
         }
 
     #endregion
