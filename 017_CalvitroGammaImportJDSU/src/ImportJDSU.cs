@@ -437,9 +437,7 @@ namespace Calvitro.Gamma.ImportJDSU
                 char[] newChar = line.ToCharArray();
                 foreach (char ch in newChar)
                 {
-                    // The cast to byte keeps only the low 8 bits, so characters beyond 0xFF whose
-                    // low byte equals one of these codes are removed too.
-                    if ((byte)ch != 0x22 && ((byte)ch != 0x27 && (byte)ch != 0x2C))
+                    if (ch != 0x22 && (ch != 0x27 && ch != 0x2C))
                         stringBuilder.Append(ch.ToString());
                 }
                 neueStringArray[index] = stringBuilder.ToString().TrimStart();
