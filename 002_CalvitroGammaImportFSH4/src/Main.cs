@@ -41,11 +41,12 @@ namespace Calvitro.Gamma.ImportFSH4
         }
 
         /// <summary>
-        /// Assumes Load registered the importer; otherwise m_application is null here.
+        /// Unregisters the importer if Load registered it.
         /// </summary>
         public bool UnLoad()
         {
-            m_application.UnregisterImport(m_importSWP);
+            if (m_importSWP != null)
+                m_application.UnregisterImport(m_importSWP);
             return true;
         }
 
