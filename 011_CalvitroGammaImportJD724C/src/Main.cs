@@ -43,7 +43,8 @@ namespace Calvitro.Gamma.ImportJD724C
 		public bool UnLoad()
 		{
 			// m_import is null when Load returned early for a readout licence.
-			m_application.UnregisterImport(m_import);
+			if (m_import != null)
+				m_application.UnregisterImport(m_import);
 			
 			return true;
 
