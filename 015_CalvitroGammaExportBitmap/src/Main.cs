@@ -31,7 +31,8 @@ namespace Calvitro.Gamma.ExportBitmap
         /// </summary>
         public bool UnLoad()
         {
-            m_application.UnregisterExport(m_exportBitmap);
+            if (m_exportBitmap != null)
+                m_application.UnregisterExport(m_exportBitmap);
             return true;
         }
 
