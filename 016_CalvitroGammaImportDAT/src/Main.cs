@@ -40,11 +40,12 @@ namespace Calvitro.Gamma.Import_DAT
         }
 
         /// <summary>
-        /// Called without a prior registration, m_application is null and this throws.
+        /// Unregisters the import if Load registered it.
         /// </summary>
         public bool UnLoad()
         {
-            m_application.UnregisterImport(m_import);
+            if (m_import != null)
+                m_application.UnregisterImport(m_import);
             return true;
         }
 
