@@ -44,11 +44,12 @@ namespace Calvitro.Gamma.ImportJDSU
     }
 
     /// <summary>
-    /// Assumes Load registered the import; otherwise m_import is null.
+    /// Unregisters the import if Load registered it.
     /// </summary>
     public bool UnLoad()
     {
-      m_application.UnregisterImport(m_import);
+      if (m_import != null)
+        m_application.UnregisterImport(m_import);
       return true;
     }
 
