@@ -233,6 +233,8 @@ namespace Calvitro.Updater
               using(var reader = new StreamReader(mm)) {
                 while(!reader.EndOfStream) {
                   var file = reader.ReadLine();
+                  if(string.IsNullOrWhiteSpace(file))
+                    continue;
                   var fileName = System.IO.Path.Combine(App.StartupPath, this.UpdatePathToFilePath(file));
                   if(!IsInsideStartupPath(fileName))
                     continue;
