@@ -113,6 +113,19 @@ namespace Calvitro.Tests.Auswertung
         }
 
         [Fact]
+        public void NurKabelmarkerAnLässtDenHöchstwertLeer()
+        {
+            Einstellen(false, false, false);
+            Trace trace = TraceErzeugen("Kabel5", MeasurementModes.DTF, s_werte);
+            trace.Markers.Add(new Marker("( MAX Kabel )", trace, 7));
+
+            MessungAuswerten messung = MessungAuswerten.ErzeugeAuswertung(new List<Trace> { trace })[0];
+
+            Assert.Equal(string.Empty, messung.HöchsterWert);
+            Assert.Equal(" -8.00 dB   7.00m", messung.HöchsterWertKabel);
+        }
+
+        [Fact]
         public void RtlMessungHatIhreBezeichnungUndMarkerzeilen()
         {
             Einstellen(false, false, false);

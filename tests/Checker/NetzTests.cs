@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using NeuronalesNetzwerk;
 using Xunit;
 
@@ -45,6 +46,19 @@ namespace Calvitro.Tests.Checker
             Assert.True(bewertung == DtfKiEnum.NichtsGefunden || bewertung == DtfKiEnum.Peak);
             Assert.Equal(-5, trace.ScaleTop);
             Assert.Equal(-55, trace.ScaleBottom);
+        }
+
+        [Fact]
+        public void KurzerBereichGibtJedenPunktAlsEigenenEingang()
+        {
+            var trace = Prüflauf.Rtl();
+
+            // 32 points between gamma points 20 and 52 into 64 inputs: each point fills two inputs
+            double[] eingang = AuflösungÄndern.Scalierer(trace.GammaPoints.ToList(), 64, trace, false, 20, 52);
+
+            Assert.Equal(trace.GammaPoints[20], eingang[0]);
+            Assert.Equal(trace.GammaPoints[20], eingang[1]);
+            Assert.Equal(trace.GammaPoints[51], eingang[63]);
         }
 
         [Fact]

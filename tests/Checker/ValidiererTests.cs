@@ -118,6 +118,32 @@ namespace Calvitro.Tests.Checker
         }
 
         [Fact]
+        public void ClDieBisZumEndeUeber0dBLiegtWirdGemeldet()
+        {
+            var trace = Prüflauf.Cl();
+            for (int i = 190; i < trace.GammaPoints.Count; i++)
+            {
+                trace.GammaPoints[i] = Umrechnungen.CLnachGamma(0.5);
+            }
+
+            Assert.Contains(Prüflauf.Meldungen(Prüflauf.Prüfen(ClProjekt, trace), trace), m => m.EndsWith("Kurve im positiven Bereich."));
+        }
+
+        [Fact]
+        public void ZweiNaheEinstreuungenWerdenBeideGeortet()
+        {
+            var trace = Prüflauf.Rtl();
+            for (int i = 0; i < trace.GammaPoints.Count; i++)
+            {
+                trace.GammaPoints[i] = Umrechnungen.DBnachGamma(i == 100 || i == 105 ? -15 : -25);
+            }
+
+            List<int> orte = Checker_Plugin.EinstreuungOrten.Orten(trace, RtlProjekt, new LoggerCollector(false));
+
+            Assert.Equal(new[] { 99, 100, 104, 105 }, orte.OrderBy(i => i).ToArray());
+        }
+
+        [Fact]
         public void TransmissionBekommtDieBemerkungUndKeinenBefund()
         {
             var projekt = ProjektMit(c => c.CheckerTransmissionTesten = true);

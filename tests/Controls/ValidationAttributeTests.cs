@@ -65,6 +65,23 @@ namespace Calvitro.Tests.Controls
         }
 
         [Fact]
+        public void AssertTrueNamesTrueAsTheRequiredValue()
+        {
+            var assertTrue = new UIValidationAssertTrueAttribute(ValidationState.Error);
+            Assert.Empty(Validate(assertTrue, true));
+            Assert.Equal("Wert False muss True sein", Assert.Single(Validate(assertTrue, false)).Message);
+        }
+
+        [Fact]
+        public void StringMaxLengthPassesEmptyText()
+        {
+            var maxLength = new UIValidationStringMaxLength(3);
+            Assert.Empty(Validate(maxLength, ""));
+            Assert.Empty(Validate(maxLength, "abc"));
+            Assert.Single(Validate(maxLength, "abcd"));
+        }
+
+        [Fact]
         public void FileAndDirectoryMustExist()
         {
             string directory = Path.Combine(Path.GetTempPath(), "calvitro-controls-" + Guid.NewGuid().ToString("N"));

@@ -117,6 +117,8 @@ namespace Calvitro.Tests.Device
                 }
                 Assert.True(traces[0].Cal);
                 Assert.False(traces[1].Cal);
+                // the stand-in sweeps from start to stop; its CW flag (byte 196, bit 1) is clear
+                Assert.False(traces[0].CWmode);
             }
             finally
             {

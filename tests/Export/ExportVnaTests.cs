@@ -180,6 +180,20 @@ namespace Calvitro.Tests.Exporter
         }
 
         [Fact]
+        public void ClMarkerNachAusgeschaltetemMarkerStehtInSeinemSlot()
+        {
+            Trace trace = Messung("Dämpfung", MeasurementModes.CL);
+            trace.Markers[0].IsOn = false;
+            trace.Markers.Add(new Marker("M2", trace, 7));
+
+            ExportDatei export = Exportieren(trace, "Dämpfung.vna");
+
+            Assert.Equal("0", export.Werte["MKR_REF_FLAGS0"]);
+            Assert.Equal("65545", export.Werte["MKR_REF_FLAGS2"]);
+            Assert.Equal(1.7e9, Zahl(export.Werte["MKR_REF_FREQM2"]), 1);
+        }
+
+        [Fact]
         public void TransmissionWirdAlsTmDateiGeschrieben()
         {
             Trace trace = Messung(new Trace(NeuerDatensatz()), "Strecke", MeasurementModes.TM_3, i => -20 - i);

@@ -20,5 +20,16 @@ namespace Calvitro.Tests.Helpers
             Assert.False(Checksumme.ChecksummeÜberprüfen(datei));
             File.Delete(datei);
         }
+
+        [Fact]
+        public void TextMitUmlautenWirdBestätigt()
+        {
+            string datei = Path.GetTempFileName();
+            File.WriteAllText(datei, "N\r\nCHECKSUM=0000000000\r\nÄÖÜÄÖÜÄÖÜÄÖÜ\r\n", Encoding.GetEncoding(1252));
+
+            Checksumme.ChecksummeInDateiErstellen(datei);
+            Assert.True(Checksumme.ChecksummeÜberprüfen(datei));
+            File.Delete(datei);
+        }
     }
 }

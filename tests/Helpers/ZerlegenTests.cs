@@ -13,6 +13,12 @@ namespace Calvitro.Tests.Helpers
         }
 
         [Fact]
+        public void BuchstabeAußerhalbAsciiTrenntNicht()
+        {
+            Assert.Equal(new[] { "Kočka", "1.5" }, Zerlegen.ZeichenketteInListeZerlegen("Kočka,1.5"));
+        }
+
+        [Fact]
         public void ZahlenMitKommaUndVorzeichen()
         {
             Assert.Equal(-12.5, Zerlegen.NurZahlenMitKommaUndVorzeichen("U=-12,5 V"));

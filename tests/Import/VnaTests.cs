@@ -54,6 +54,17 @@ namespace Calvitro.Tests.Import
         }
 
         [Fact]
+        public void VnaMasterMitKurzerKonfigurationszeileWirdEingelesen()
+        {
+            var dokument = new Dokument();
+            Assert.True(Importieren(Import(), Gestempelt("vnamaster_dtf.vna", "<APP_CONFIG>\r\n", "<APP_CONFIG>\r\nLIMIT_FLAG=4\r\n"), dokument));
+
+            var trace = Assert.Single(Assert.Single(dokument.Datensätze).Traces);
+            Assert.Equal(3, trace.AnzahlPoints);
+            Assert.Equal(40, Assert.Single(trace.Limits).EndOhneCheck);
+        }
+
+        [Fact]
         public void DtfPlusRlGibtZweiDatensätzeMitMarkerUndLimit()
         {
             var dokument = new Dokument();

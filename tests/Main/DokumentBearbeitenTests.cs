@@ -115,5 +115,22 @@ namespace Calvitro.Tests.MainProgram
             Assert.Equal(marker, ziel.Markers.ToList());
             Assert.Equal(0, ziel.ScaleTop);
         }
+
+        [Fact]
+        public void UmbenennenAufEinenVorhandenenNamenVerschiebtNurDenUmbenanntenMarker()
+        {
+            var dokument = ControllerTests.DokumentMitDtf("D", "Mast A");
+            var trace = dokument.Datensätze[0].Traces[0];
+            var m1 = trace.Markers[0];
+            var m2 = trace.Markers[1];
+
+            m1.Name = "M2";
+            ChangeHelper.MarkerUndLimitNamenÄndern(m1);
+
+            Assert.Equal(2, trace.Markers.Count);
+            Assert.Same(m2, trace.Markers[0]);
+            Assert.DoesNotContain(m1, trace.Markers);
+            Assert.Equal("M2", trace.Markers[1].Name);
+        }
     }
 }

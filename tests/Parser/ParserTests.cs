@@ -44,6 +44,22 @@ namespace Calvitro.Tests.Parser
         }
 
         [Fact]
+        public void IntParserReadsThousandsGroupedLiteral()
+        {
+            var parser = new ParserInt();
+            parser.Setting.FormatProvider = System.Globalization.CultureInfo.InvariantCulture;
+            Assert.Equal(1001, Solve(parser, "1,000+1"));
+        }
+
+        [Fact]
+        public void DoubleParserReadsLiteralsWithItsFormatProvider()
+        {
+            var parser = new ParserDouble();
+            parser.Setting.FormatProvider = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+            Assert.Equal(3d, Solve(parser, "1,5*2"));
+        }
+
+        [Fact]
         public void FunctionsAndConstantsWithNestedArguments()
         {
             Assert.Equal(5d, Solve(new ParserDouble(), "sin(0) + Max(2; abs(-5))"));
@@ -70,6 +86,19 @@ namespace Calvitro.Tests.Parser
             Assert.Equal(true, Solve(new ParserObjects(), "1 + 2 == 3"));
             Assert.Equal(true, Solve(new ParserObjects(), "1 > 2 && 1 == 1 || 2 < 3"));
             Assert.Equal("ja", Solve(new ParserObjects(), "IIF(2 > 1; \"ja\"; \"nein\")"));
+        }
+
+        [Fact]
+        public void ObjectsParserCastsDecimal()
+        {
+            Assert.Equal(2, Solve(new ParserObjects(), "(Int32)2.5m"));
+        }
+
+        [Fact]
+        public void ObjectsParserComparesEqualBooleansByValue()
+        {
+            Assert.Equal(false, Solve(new ParserObjects(), "(1 > 0) != (2 > 1)"));
+            Assert.Equal(true, Solve(new ParserObjects(), "(1 > 0) == (2 > 1)"));
         }
 
         [Fact]

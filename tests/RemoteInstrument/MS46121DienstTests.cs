@@ -154,6 +154,31 @@ namespace Calvitro.Tests.RemoteInstrument
         }
 
         [Fact]
+        public void TransmissionEinesMS46121BFolgtDerKurve()
+        {
+            SimulierterIviServer.Modell = "MS46121B";
+            SimulierterIviServer.AnzahlEinheiten = 2;
+            m_beobachter = new DienstBeobachter(MessgeräteTyp.BenutztesGerät.MS46121);
+            string antwort = m_beobachter.Verbinden();
+            Assert.StartsWith("MS46121B", antwort);
+            Data data = m_beobachter.Data;
+            MessgeräteParameterZuweisen.MS46121AB(data, antwort);
+            data.Enums.MessModus = MessmodusEnums.Modus.Transmission;
+            data.F1 = 100;
+            data.F2 = 3000;
+            m_beobachter.Dienst.MessDatenSetzen_Async(data);
+            m_beobachter.Dienst.SetParameterAsync(data);
+            m_beobachter.Dienst.KalTransmissionAsync(data);
+            DienstBeobachter.Warten(m_beobachter.KalFertig, b => true, 60, "thru");
+
+            float[] kurve = m_beobachter.Messkurve(MessmodusEnums.Modus.Transmission, 30);
+
+            // Without the smoothing of the A model every point keeps its own value.
+            Assert.Equal(1001, kurve.Length);
+            Assert.True(kurve.Distinct().Count() > 100);
+        }
+
+        [Fact]
         public void ServerDerNichtAntwortetWirdGemeldetStattZuHängen()
         {
             SimulierterIviServer.Antwortet = false;

@@ -160,6 +160,60 @@ namespace Calvitro.Tests.RemoteInstrument
         }
 
         [Fact]
+        public void ZeitbereichsLimitKommtAlsEntfernungZurück()
+        {
+            Data data = Verbinden();
+            data.Enums.MessModus = MessmodusEnums.Modus.Time;
+            data.F1 = 100;
+            data.F2 = 1600;
+            data.D2 = 20;
+            data.Verk = 0.8;
+            m_beobachter.Dienst.MessDatenSetzen_Async(data);
+            m_beobachter.Dienst.SetParameterAsync(data);
+            MarkerLimit markerLimit = new MarkerLimit();
+            markerLimit.LimitDaten.LimitIsOn[0] = true;
+            markerLimit.LimitDaten.LimitStart[0] = 2;
+            markerLimit.LimitDaten.LimitStop[0] = 8;
+            markerLimit.LimitDaten.LimitHöhe[0] = -15;
+
+            m_beobachter.Dienst.KalSpeichernAsync("Zeit3", data, markerLimit);
+            DateTime ende = DateTime.Now.AddSeconds(60);
+            while (!m_gerät.Setups.Contains("Zeit3") && DateTime.Now < ende)
+            {
+                System.Threading.Thread.Sleep(200);
+            }
+            Data andere = new Data();
+            MessgeräteParameterZuweisen.S331E(andere);
+            m_beobachter.Dienst.KalLadenAsync(andere, "Zeit3");
+            KalibrierErgebnis ergebnis = DienstBeobachter.Warten(m_beobachter.KalGelesen, k => true, 120, "CalKomplettGelesen");
+
+            Assert.Equal(MessmodusEnums.Modus.Time, ergebnis.data.Enums.MessModus);
+            Assert.Equal(2, ergebnis.markerLimit.LimitDaten.LimitStart[0]);
+            Assert.Equal(8, ergebnis.markerLimit.LimitDaten.LimitStop[0]);
+        }
+
+        [Fact]
+        public void LimitInnerhalbEinesAnderenWirdNichtUmgedreht()
+        {
+            MarkerLimit markerLimit = new MarkerLimit();
+            markerLimit.LimitDaten.LimitIsOn[0] = true;
+            markerLimit.LimitDaten.LimitStart[0] = 100;
+            markerLimit.LimitDaten.LimitStop[0] = 900;
+            markerLimit.LimitDaten.LimitHöhe[0] = -10;
+            markerLimit.LimitDaten.LimitIsOn[1] = true;
+            markerLimit.LimitDaten.LimitStart[1] = 400;
+            markerLimit.LimitDaten.LimitStop[1] = 700;
+            markerLimit.LimitDaten.LimitHöhe[1] = -20;
+
+            LimitDaten limits = S331ELimitSortieren.Sortieren(markerLimit).LimitDaten;
+
+            // 400..700 lies inside 100..900, which comes first; nothing of it is left.
+            Assert.Equal(new[] { true, false, false, false, false, false }, limits.LimitIsOn);
+            Assert.Equal(100, limits.LimitStart[0]);
+            Assert.Equal(900, limits.LimitStop[0]);
+        }
+
+        [Fact]
         public void GerätDasNichtAntwortetWirdGemeldetStattZuHängen()
         {
             // The instrument is found on the bus and opens, but no transfer gets through.

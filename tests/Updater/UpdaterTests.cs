@@ -116,6 +116,37 @@ namespace Calvitro.Tests.Updater
         }
 
         [Fact]
+        public void UpdaterByFile_EmptyLineInDeleteList_DeletesOnlyListedFiles()
+        {
+            Schreibe(m_quelle, "DeleteFileList.txt", "weg.txt\r\n\r\n", m_zeitNeu);
+            Schreibe(m_programm, "einstellungen.xml", "eigene", m_zeitAlt);
+            var updater = new UpdaterByFile(m_quelle, "DeleteFileList.txt");
+
+            updater.SeekUpdates(new BackgroundWorker());
+
+            var weg = Assert.Single(updater.Infos, i => i.Type == UpdateType.RemoveFile);
+            Assert.Equal(Path.Combine(m_programm, "weg.txt"), weg.Filename);
+        }
+
+        [Fact]
+        public void UpdaterByHttps_EmptyLineInDeleteList_DeletesOnlyListedFiles()
+        {
+            Schreibe(m_quelle, "DeleteFileList.txt", "weg.txt\r\n\r\n", m_zeitNeu);
+            Schreibe(m_programm, "einstellungen.xml", "eigene", m_zeitAlt);
+            SchreibeFileInfoList("unveraendert.txt", "geaendert.txt");
+            using (var server = new LoopbackServer(m_quelle))
+            {
+                var updater = new UpdaterByHttps(server.Url, "DeleteFileList.txt");
+                Assert.True(updater.IsAvailable(out var message), message);
+
+                updater.SeekUpdates(new BackgroundWorker());
+
+                var weg = Assert.Single(updater.Infos, i => i.Type == UpdateType.RemoveFile);
+                Assert.Equal(Path.Combine(m_programm, "weg.txt"), weg.Filename);
+            }
+        }
+
+        [Fact]
         public void UnreachableServer_IsNotAvailable_WithMessage()
         {
             var url = "http://127.0.0.1:" + FreierPort();
