@@ -11,8 +11,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Windows;
-using EngruusspWhfl = System.ValueTuple<Calvitro.Gamma.DataSerialization.SaveMapper, Calvitro.Gamma.DataSerialization.LoadMapper>;
-using SerializeListGr2d = System.Collections.Generic.List<byte[]>;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Drawing;

@@ -6,7 +6,7 @@ using ZendazaControls;
 using System;
 using System.IO;
 using System.IO.Compression;
-using AbstractThemeDark = Calvitro.Gamma.ThemeDark;
+using ThemeDark = Calvitro.Gamma.ThemeDark;
 using LoadMapper = Calvitro.Gamma.DataSerialization.LoadMapper;
 using SaveMapper = Calvitro.Gamma.DataSerialization.SaveMapper;
 
@@ -19,7 +19,7 @@ namespace Remote_Plugin
         /// Returns the backup path in every case, so the caller keeps the one chosen in the dialog.
         /// Nothing is exported while the background service is busy or calibration is off.
         /// </summary>
-        public static string MessungExport(BackgroundService backgroundService, AnzeigeStatus anzeigeBoolwerte, Data data, ExportMessungenZähler exportDatenZähler, ExportDaten exportDaten, MarkerLimit markerLimit, Messkurven messkurven, AbstractThemeDark systemFarben, string backuppfad)
+        public static string MessungExport(BackgroundService backgroundService, AnzeigeStatus anzeigeBoolwerte, Data data, ExportMessungenZähler exportDatenZähler, ExportDaten exportDaten, MarkerLimit markerLimit, Messkurven messkurven, ThemeDark systemFarben, string backuppfad)
         {
             if (backgroundService.BitteWarten)
                 return backuppfad;
