@@ -29,7 +29,7 @@ namespace Calvitro.Gamma.Drawings
 
             int offsetX = 40;
             // Pixels per point. For example, 450 px over 900 points gives 0.5 px.
-            float teilerX = (float)ausgabeBreite / trace.GammaPoints.Count;
+            float teilerX = ausgabeBreite / trace.GammaPoints.Count;
             float alterWertX = 0, alterWertY = 0;
             // Pixels per dB. For example, 405 px over a scale from 0 to -45 gives 9 px/dB. Equal
             // bounds would divide by zero, so the factor falls back to 1.

@@ -138,7 +138,7 @@ namespace NeuronalesNetzwerk
             graphics.DrawLine(pen, xDiff - schriftGroeße, yDiff + lenght, xDiff + widht, yDiff + lenght);
 
             float yp = yDiff;
-            graphics.DrawLine(pen, xDiff, (float)yp, xDiff - schriftGroeße, (float)yp);            
+            graphics.DrawLine(pen, xDiff, yp, xDiff - schriftGroeße, yp);            
         }
 
 

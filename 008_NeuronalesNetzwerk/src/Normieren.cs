@@ -66,8 +66,7 @@ namespace NeuronalesNetzwerk
             double multi = 2 / differenz;
 
 
-            double normedWert = multi * (eingangsWert - scaleBottom) - 1.0;
-            return normedWert;
+            return multi * (eingangsWert - scaleBottom) - 1.0;
         }
     }
 }

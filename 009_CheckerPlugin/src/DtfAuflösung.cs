@@ -12,8 +12,7 @@ namespace Checker_Plugin
         public static double Berechnen(Trace trace, Kundendaten kundenDaten)
         {
             double dtfAuflosung = 150 * (trace.GammaPoints.Count - 1) * trace.RelativePropagationVelocy / (trace.StopFrequency - trace.StartFrequency);
-            double dtfAuflosungBerechnet = dtfAuflosung / trace.GammaPoints.Count;
-            return dtfAuflosungBerechnet;
+            return dtfAuflosung / trace.GammaPoints.Count;
         }
     }
 }

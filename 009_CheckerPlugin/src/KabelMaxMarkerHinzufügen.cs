@@ -75,8 +75,7 @@ namespace Checker_Plugin
                 // gets a remark.
                 positionMaxMarker = ZufälligeMarkerZuweisung(positionLetzterMarker, positionErsterMarker, trace);
             }
-            Marker m = new Marker(GlobalTranslatorService.Translate("( MAX Kabel )"), trace, positionMaxMarker);
-            return m;
+            return new Marker(GlobalTranslatorService.Translate("( MAX Kabel )"), trace, positionMaxMarker);
         }
 
         static int ZufälligeMarkerZuweisung(int positionLetzterMarker, int positionErsterMarker, Trace trace)

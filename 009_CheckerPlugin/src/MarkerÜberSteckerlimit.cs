@@ -54,8 +54,7 @@ namespace Checker_Plugin
         }
         private static double MarkerWertausPoint(Marker marker, Trace trace)
         {
-            double wertInDB = Umrechnungen.GammaNachDBalleMessmodi(trace.GammaPoints[marker.Position], trace);
-            return wertInDB;
+            return Umrechnungen.GammaNachDBalleMessmodi(trace.GammaPoints[marker.Position], trace);
         }
         /// <summary>
         /// Clamps both indices to 0 .. Count-1. For example, with 100 points, -5 becomes 0 and 105

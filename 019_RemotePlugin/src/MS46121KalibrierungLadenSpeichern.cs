@@ -157,7 +157,7 @@ namespace Remote_Plugin
                 markerLimit.LimitDaten.LimitStop[i - 1] = f2Wert / 1e+06;
                 // Only Top is read back as the limit height. The Bottom/mask field is unused for
                 // registers 1-6 here.
-                markerLimit.LimitDaten.LimitHöhe[i - 1] = (float)topWert;
+                markerLimit.LimitDaten.LimitHöhe[i - 1] = topWert;
             }
 
             float limitnr = 7f; // limit in register 7

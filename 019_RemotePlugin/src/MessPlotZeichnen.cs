@@ -78,7 +78,7 @@ namespace Remote_Plugin
                         {
                             math = data.Bottom;
                         }
-                        messPunkte[i] = (double)math;
+                        messPunkte[i] = math;
                         m_holdMesspunkte.Add(math);
                     }
                 }

@@ -92,7 +92,7 @@ namespace Remote_Plugin
             DSolidBrush drawBrush = new DSolidBrush(systemFarben.WarnEinblendungen);
             // yPos is 0, so this text sits at the centre line, just below the calibration note
             // drawn above it.
-            int yMittlePosition = bildschirmMitte.Y + (int)yPos / 2;
+            int yMittlePosition = bildschirmMitte.Y + yPos / 2;
             GraphicsHelper.DrawString(graphics,
                 text,
                 drawFont, drawBrush, bildschirmMitte.X - laenge / 2, yMittlePosition,

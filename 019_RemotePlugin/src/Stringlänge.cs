@@ -12,7 +12,7 @@ namespace Remote_Plugin
             System.Windows.Media.FontFamily fontFamililyHolder = new System.Windows.Media.FontFamily("Arial");
             double fontSize = stringFont.Size;
             System.Drawing.SizeF sz = new System.Drawing.SizeF();
-            sz = (System.Drawing.SizeF)GetTextSize(zeichenKette, fontFamililyHolder, (double)fontSize);
+            sz = (System.Drawing.SizeF)GetTextSize(zeichenKette, fontFamililyHolder, fontSize);
             return (int)sz.Width;
         }
 
@@ -21,7 +21,7 @@ namespace Remote_Plugin
             System.Windows.Media.FontFamily fontFamililyHolder = new System.Windows.Media.FontFamily("Arial");
             double fontSize = stringFont.Size;
             System.Drawing.SizeF sz = new System.Drawing.SizeF();
-            sz = (System.Drawing.SizeF)GetTextSize(zeichenKette, fontFamililyHolder, (double)fontSize);
+            sz = (System.Drawing.SizeF)GetTextSize(zeichenKette, fontFamililyHolder, fontSize);
             return (int)sz.Height;
         }
 
@@ -30,10 +30,9 @@ namespace Remote_Plugin
             System.Windows.Media.FontFamily fontFamilyHolder = new System.Windows.Media.FontFamily("Arial");
             double fontSize;
             fontSize = stringFont.Size;
-            System.Drawing.SizeF sz = (System.Drawing.SizeF)GetTextSize(text, fontFamilyHolder, (double)fontSize);
+            System.Drawing.SizeF sz = (System.Drawing.SizeF)GetTextSize(text, fontFamilyHolder, fontSize);
 
-            int  position = positionX - (int)sz.Width;
-            return position;
+            return positionX - (int)sz.Width;
         }
 
         public static System.Drawing.Size GetTextSize(string text, System.Windows.Media.FontFamily fontFamily, double fontSize)

@@ -90,8 +90,7 @@ namespace ZendazaControls
             }
             panel.Children.Add(textBlock);
 
-            TreeViewItem item = new TreeViewItem() { Header = panel, Tag = tag };
-            return item;
+            return new TreeViewItem() { Header = panel, Tag = tag };
         }
 
         private static Image IconSuchen(TreeViewItem item)
