@@ -102,7 +102,7 @@ namespace Remote_Plugin
             // height, with Bottom at the lower edge.
             float limitHöheY = kurvenRechteck.Bottom - (float)(((markerLimit.LimitDaten.LimitHöhe[limitIndex] - unten) / (oben - unten)) * kurvenRechteck.Height);
 
-            GraphicsHelper.DrawLine(graphics, penRot, limitStartX + 50, limitHöheY, limitStopX + +50, limitHöheY);
+            GraphicsHelper.DrawLine(graphics, penRot, limitStartX + KurvenZeichenOffsets.ZeichenOffsetXAchse, limitHöheY, limitStopX + KurvenZeichenOffsets.ZeichenOffsetXAchse, limitHöheY);
 
             string aktivText = "";
 

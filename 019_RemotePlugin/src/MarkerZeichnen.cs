@@ -168,7 +168,7 @@ namespace Remote_Plugin
 				int markerXposition = (int)(teilerX * markerPointPosition[i]) + 50;
 
 				// The upper limit is the panel width plus 70, because of the double minus.
-				if (markerXposition < 0 || markerXposition > panelGröße.Width - -70)
+				if (markerXposition < 0 || markerXposition > panelGröße.Width - KurvenZeichenOffsets.PanelWidthOffset)
 				{
 					continue;
 				}

@@ -34,13 +34,13 @@ namespace Remote_Plugin
 
             Size originalPanelGröße = new Size( panelGröße.Width, panelGröße.Height);
             // Left margin for the Y axis labels; the plot area starts at x = 50.
-            int offsetX = 50;
+            int offsetX = KurvenZeichenOffsets.ZeichenOffsetXAchse;
            
 
             // Leaves 40 px at the bottom and 70 px at the side for labels. For example, an 800 x
             // 600 panel gives a plot area of 730 x 560.
-            panelGröße.Height += -40;
-            panelGröße.Width += -70;
+            panelGröße.Height += KurvenZeichenOffsets.PanelHeightOffset;
+            panelGröße.Width += KurvenZeichenOffsets.PanelWidthOffset;
 
             Rectangle standardPanel = new Rectangle(50, 0, panelGröße.Width, panelGröße.Height);
             GraphicsHelper.FillRectangle(graphics, new DSolidBrush(systemFarben.FensterHintergrundFarbe), standardPanel);
