@@ -54,8 +54,8 @@ namespace Calvitro.Gamma
             yield return MenuItemSelfHandled.Create(Calvitro.GlobalTranslatorService.Translate("Baum Zuklappen"), Zendaza.Icons.ResourcesCached.TreeZuklappen.ToFrameworkElement(17, 17), () => { ZuKlappen.BaumZuklappen(m_chapterNodeDict); });
             yield return MenuItemSelfHandled.Create(Calvitro.GlobalTranslatorService.Translate("Datensätze Zuklappen"), Zendaza.Icons.ResourcesCached.TreeZuklappen.ToFrameworkElement(17, 17), () => { ZuKlappen.DatensatzZuklappen(m_chapterNodeDict); });
             yield return MenuItemSelfHandled.Create(Calvitro.GlobalTranslatorService.Translate("Dokument schließen"), ResourcesCached.Delete.ToFrameworkElement(17, 17), () => {
-                                                                                                                                                                    // If the controller reports the document as already
-                                                                                                                                                                    // saved, the close action returns at once and
+                                                                                                                                                                    // If the controller reports that the document must
+                                                                                                                                                                    // stay open, the close action returns at once and
                                                                                                                                                                     // nothing is removed.
                                                                                                                                                                     if(Controller.Instance.DokumentBereitsgespeichert(dokument))
                                                                                                                                                                     {

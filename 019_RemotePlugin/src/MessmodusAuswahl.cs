@@ -140,8 +140,8 @@ namespace Remote_Plugin
                 return;
             }
 
-            // SettingsEinlesen stays true here, so the later MessparameterSetzen call does not
-            // start MessDatenSetzen_Async for VSWR.
+            // SettingsEinlesen is set while the mode changes; MessparameterSetzen clears it again
+            // for VSWR, so MessDatenSetzen_Async then switches the instrument.
             data.SettingsEinlesen = true;
             data.Enums.MessModus = MessmodusEnums.Modus.VSWR;
 

@@ -19,7 +19,7 @@ namespace Remote_Plugin
                 data.SettingsEinlesen = false;
             }
             // MessDatenSetzen_Async is skipped while a caller still has SettingsEinlesen set,
-            // which happens after the VSWR switch.
+            // which can only be in CL mode: every other mode clears the flag above.
             if (data.SettingsEinlesen == false)
             {
                 if (backgroundService != null) backgroundService.MessDatenSetzen_Async(data);
