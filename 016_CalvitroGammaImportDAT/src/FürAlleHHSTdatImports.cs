@@ -6,8 +6,8 @@ using ZeichenKettenZerlegen;
 namespace Calvitro.Gamma.Import_DAT
 {
     /// <summary>
-    /// What the GRAPH 3.x and 4.1 readers read alike. Written for the build from the readers: the
-    /// lines they name (0 version, 6 date, 8 mode, 9 point count, 12 distance, 20.. settings, 51.. points)
+    /// What the GRAPH 3.x and 4.1 readers read alike. The
+    /// lines the readers name (0 version, 6 date, 8 mode, 9 point count, 12 distance, 20.. settings, 51.. points)
     /// are kept; for the other values this layout is assumed: 1 plot name, 2 model, 3 serial number,
     /// 4 software version, 10 start and stop frequency in MHz, 11 scale top and bottom, 13 to 18 the
     /// markers "x,on" (x on the x axis), and at the reader's limit line "on,height".
