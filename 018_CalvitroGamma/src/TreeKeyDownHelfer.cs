@@ -228,7 +228,7 @@ namespace Calvitro.Gamma
 			{
 				Dokument dokument = itemSelected.Tag as Dokument;
 
-				// Saved documents are never removed by the Delete key.
+				// A document that must stay open (the save question was cancelled) is not removed.
 				if (Controller.Instance.DokumentBereitsgespeichert(dokument)) { return; }
 
 				DokumentAusZeichenPanelLöschen.Do(dokument, meinPanel);
