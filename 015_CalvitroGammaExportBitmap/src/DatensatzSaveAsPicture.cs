@@ -1,8 +1,5 @@
-using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.IO;
-using System.Runtime.InteropServices;
 using Calvitro.Gamma.Math2D;
 using ZendazaControls;
 using ThemeDark = Calvitro.Gamma.ThemeDark;
@@ -78,7 +75,7 @@ namespace Calvitro.Gamma.ExportBitmap
                                 bmp.Save(fileName + MessModusÜbersetzer.Übersetzen(trace) + ".gif", System.Drawing.Imaging.ImageFormat.Gif);
                                 break;
                             case BitmapExportTyp.EMF:
-                                SpeichernAlsMetafile(bmp, fileName + MessModusÜbersetzer.Übersetzen(trace) + ".emf", false);
+                                Drawings.MetafileSpeichern.Speichern(bmp, fileName + MessModusÜbersetzer.Übersetzen(trace) + ".emf", false);
                                 break;
                             case BitmapExportTyp.PNG:
                                 bmp.Save(fileName + MessModusÜbersetzer.Übersetzen(trace) + ".png", System.Drawing.Imaging.ImageFormat.Png);
@@ -87,7 +84,7 @@ namespace Calvitro.Gamma.ExportBitmap
                                 bmp.Save(fileName + MessModusÜbersetzer.Übersetzen(trace) + ".tiff", System.Drawing.Imaging.ImageFormat.Tiff);
                                 break;
                             case BitmapExportTyp.WMF:
-                                SpeichernAlsMetafile(bmp, fileName + MessModusÜbersetzer.Übersetzen(trace) + ".wmf", true);
+                                Drawings.MetafileSpeichern.Speichern(bmp, fileName + MessModusÜbersetzer.Übersetzen(trace) + ".wmf", true);
                                 break;
                             case BitmapExportTyp.BMP:
                                 bmp.Save(fileName + MessModusÜbersetzer.Übersetzen(trace) + ".bmp", System.Drawing.Imaging.ImageFormat.Bmp);
@@ -102,54 +99,6 @@ namespace Calvitro.Gamma.ExportBitmap
                         MyMessageBox meldung = new MyMessageBox(GlobalTranslatorService.Translate("Fehler beim Schreiben der Datei", "", "de"));
                         meldung.ShowDialog();
                     }
-                }
-            }
-        }
-
-        [DllImport("gdiplus.dll")]
-        private static extern uint GdipEmfToWmfBits(IntPtr hEmf, uint cbData16, byte[] pData16, int iMapMode, int eFlags);
-
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteEnhMetaFile(IntPtr hemf);
-
-        // Writes the bitmap into a real EMF file, or converts that EMF into a placeable WMF.
-        private static void SpeichernAlsMetafile(Bitmap bmp, string pfad, bool alsWmf)
-        {
-            using (Graphics refG = Graphics.FromHwnd(IntPtr.Zero))
-            {
-                IntPtr hdc = refG.GetHdc();
-                try
-                {
-                    var rect = new Rectangle(0, 0, bmp.Width, bmp.Height);
-                    using (var ms = new MemoryStream())
-                    {
-                        using (var mf = new Metafile(ms, hdc, rect, MetafileFrameUnit.Pixel, EmfType.EmfOnly))
-                        {
-                            using (Graphics mg = Graphics.FromImage(mf)) mg.DrawImage(bmp, rect);
-                            if (alsWmf)
-                            {
-                                IntPtr hEmf = mf.GetHenhmetafile();
-                                try
-                                {
-                                    uint groesse = GdipEmfToWmfBits(hEmf, 0, null, 8, 2);
-                                    if (groesse == 0) throw new ExternalException();
-                                    byte[] daten = new byte[groesse];
-                                    GdipEmfToWmfBits(hEmf, groesse, daten, 8, 2);
-                                    File.WriteAllBytes(pfad, daten);
-                                }
-                                finally
-                                {
-                                    DeleteEnhMetaFile(hEmf);
-                                }
-                                return;
-                            }
-                        }
-                        File.WriteAllBytes(pfad, ms.ToArray());
-                    }
-                }
-                finally
-                {
-                    refG.ReleaseHdc(hdc);
                 }
             }
         }

@@ -12,39 +12,9 @@ namespace Calvitro.Gamma
 	using System.Drawing.Imaging;
 	using System.Drawing.Text;
 	using System.IO;
-	using System.Runtime.InteropServices;
 
 	static class TraceAlsBitmapExportieren
 	{
-		[DllImport("gdiplus.dll")]
-		private static extern uint GdipEmfToWmfBits(IntPtr hEmf, uint bufferSize, byte[] buffer, int mappingMode, int flags);
-
-		[DllImport("gdi32.dll")]
-		private static extern bool DeleteEnhMetaFile(IntPtr hEmf);
-
-		private static void AlsWmfSpeichern(Bitmap bitmap, string pfad)
-		{
-			IntPtr hEmf;
-			using (Graphics refGraph = Graphics.FromHwnd(IntPtr.Zero))
-			{
-				IntPtr hdc = refGraph.GetHdc();
-				using (var metafile = new Metafile(hdc, new Rectangle(0, 0, bitmap.Width, bitmap.Height), MetafileFrameUnit.Pixel, EmfType.EmfOnly))
-				{
-					refGraph.ReleaseHdc(hdc);
-					using (Graphics mfGraph = Graphics.FromImage(metafile))
-					{
-						mfGraph.DrawImage(bitmap, 0, 0, bitmap.Width, bitmap.Height);
-					}
-					hEmf = metafile.GetHenhmetafile();
-				}
-			}
-			// 8 = MM_ANISOTROPIC, 2 = with the placeable header that .wmf files carry
-			uint size = GdipEmfToWmfBits(hEmf, 0, null, 8, 2);
-			byte[] buffer = new byte[size];
-			GdipEmfToWmfBits(hEmf, size, buffer, 8, 2);
-			DeleteEnhMetaFile(hEmf);
-			File.WriteAllBytes(pfad, buffer);
-		}
 		public static void Do(Datensatz datensatz, ThemeDark systemFarben)
 		{
 			if (Controller.Instance.IsDemoMode)
@@ -135,7 +105,7 @@ namespace Calvitro.Gamma
 							bitmap.Save(sfd.Pfad, ImageFormat.Tiff);
 							break;
 						case ".WMF":
-							AlsWmfSpeichern(bitmap, sfd.Pfad);
+							Drawings.MetafileSpeichern.Speichern(bitmap, sfd.Pfad, true);
 							break;
 						default:
 							bitmap.Save(sfd.Pfad, ImageFormat.Bmp);
