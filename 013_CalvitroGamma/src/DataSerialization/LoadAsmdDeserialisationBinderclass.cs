@@ -563,9 +563,26 @@ namespace Calvitro.Gamma.DataSerialization
                     return typeof(MemberInfoSerializationHolder);
                 else
                 {
-                    return Type.GetType($"{typeName}, {assemblyName}");
+                    Type l_type = Type.GetType($"{typeName}, {assemblyName}");
+                    if (l_type == null || !IstDatentyp(l_type))
+                        throw new SerializationException("Type " + typeName + " does not belong in an AEsmd file");
+                    return l_type;
                 }
             }
+        }
+
+        /// <summary>
+        /// The types from outside the old program that its files hold: numbers, texts, time, colour,
+        /// images and the EventHandler of its events.
+        /// </summary>
+        static bool IstDatentyp(Type type)
+        {
+            if (type.IsArray)
+                return IstDatentyp(type.GetElementType());
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
+                return IstDatentyp(type.GetGenericArguments()[0]);
+            return type.IsPrimitive || type == typeof(string) || type == typeof(DateTime) || type == typeof(System.Drawing.Color)
+                || typeof(System.Drawing.Image).IsAssignableFrom(type) || type == typeof(EventHandler);
         }
         #endregion
 
