@@ -4,6 +4,7 @@ using Calvitro.Logging;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.IO.Compression;
 
 namespace Calvitro.Gamma
@@ -55,7 +56,7 @@ namespace Calvitro.Gamma
                 using (FileStream fileStream = File.OpenRead(storageInfo))
                 using (DeflateStream decompressStream = new DeflateStream(fileStream, CompressionMode.Decompress))
                 {
-                    var serialDokument = (SerialDokument)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(decompressStream);
+                    var serialDokument = (SerialDokument)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new DokumentBinder() }.Deserialize(decompressStream);
                     dokument = new LoadMapper().Transform(serialDokument, storageInfo);
                     return true;
                 }
@@ -113,6 +114,36 @@ namespace Calvitro.Gamma
             using (DeflateStream compressStream = new DeflateStream(fileStream, CompressionMode.Compress))
             {
                 Calvitro.Serializer.BinaryFormatter.Serialize(compressStream, serialerDokument);
+            }
+        }
+
+        /// <summary>
+        /// Admits on opening only the types that Schreiben puts into a file: the serial classes, their
+        /// lists and text tables, numbers, texts, time, colour and images.
+        /// </summary>
+        private class DokumentBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IstDatentyp(type))
+                    throw new System.Runtime.Serialization.SerializationException("Type " + typeName + " does not belong in a GammaD file");
+                return type;
+            }
+
+            private static bool IstDatentyp(Type type)
+            {
+                if (type.IsArray)
+                    return IstDatentyp(type.GetElementType());
+                if (type.IsGenericType)
+                {
+                    Type definition = type.GetGenericTypeDefinition();
+                    return (definition == typeof(Nullable<>) || definition == typeof(List<>) || definition == typeof(Dictionary<,>) || definition == typeof(KeyValuePair<,>)
+                        || definition == EqualityComparer<string>.Default.GetType().GetGenericTypeDefinition())
+                        && type.GetGenericArguments().All(IstDatentyp);
+                }
+                return type.Assembly == typeof(SerialDokument).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime)
+                    || type == typeof(System.Drawing.Color) || typeof(System.Drawing.Image).IsAssignableFrom(type);
             }
         }
     }
