@@ -330,15 +330,11 @@ namespace Calvitro.Gamma.DataSerialization
             }
             else
             {
-                // Only plain markers get IsOn, Farbe and ZeigeWert from the file. The OTDR marker
-                // types above keep whatever their constructors set.
-                marker = new Marker(loaded.Name, trace, loaded.Position)
-                {
-                    IsOn = loaded.IsOn,
-                    Farbe = loaded.Farbe,
-                    ZeigeWert = TransformZeigeWert(loaded),
-                };
+                marker = new Marker(loaded.Name, trace, loaded.Position);
             }
+            marker.IsOn = loaded.IsOn;
+            marker.Farbe = loaded.Farbe;
+            marker.ZeigeWert = TransformZeigeWert(loaded);
             return marker;
         }
 

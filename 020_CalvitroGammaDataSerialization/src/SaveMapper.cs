@@ -260,9 +260,8 @@ namespace Calvitro.Gamma.DataSerialization
         {
             if (loaded == null) return null;
             Serialization.Data.SerialMarker sMarker;
-            // As with traces, the first matching marker type wins. Name and Position are set after
-            // the switch for every marker type. IsOn, Farbe and ZeigeWert are set only in the
-            // default branch.
+            // As with traces, the first matching marker type wins. IsOn, Farbe, ZeigeWert, Name and
+            // Position are set after the switch for every marker type.
             switch (loaded)
             {
                 case MarkerOTDRDelta marker1:
@@ -297,12 +296,12 @@ namespace Calvitro.Gamma.DataSerialization
                     break;
                 default:
                     sMarker = new Serialization.Data.SerialMarker();
-                    sMarker.IsOn = loaded.IsOn;
-                    sMarker.Farbe = loaded.Farbe;
-                    sMarker.ZeigeWert = TransformZeigeWert(loaded.ZeigeWert);
                     break;
             }
 
+            sMarker.IsOn = loaded.IsOn;
+            sMarker.Farbe = loaded.Farbe;
+            sMarker.ZeigeWert = TransformZeigeWert(loaded.ZeigeWert);
             sMarker.Name = loaded.Name;
 
 
