@@ -21,8 +21,8 @@ namespace Checker_Plugin
 
             for (int i = 0; i < traces.Count; i++)
             {
-                // Both 2D cable-loss modes count as DTF.
-                if (traces[i].MeasurementMode.Mode == MeasurementModes.CableLoss2D || traces[i].MeasurementMode.Mode == MeasurementModes.Distance2DCableLoss)
+                // DTF and both 2D cable-loss modes count as DTF.
+                if (traces[i].MeasurementMode.Mode == MeasurementModes.Distance2D || traces[i].MeasurementMode.Mode == MeasurementModes.CableLoss2D || traces[i].MeasurementMode.Mode == MeasurementModes.Distance2DCableLoss)
                 {
                     dtf = true;
                 }
