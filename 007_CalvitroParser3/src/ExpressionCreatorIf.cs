@@ -145,9 +145,9 @@ namespace Calvitro.Parser3
             {
                if (this.m_parser.Setting.WhiteChars.Contains(c))
                   return true;
-            }
 
-            m_posElseStart = enumerator.Position;
+               m_posElseStart = enumerator.Position;
+            }
 
             if (this.m_wordElseTranslated[this.m_zählerElse] == c || (this.m_wordElseTranslated[this.m_zählerElse].ToString().Equals(c.ToString(), this.m_parser.Setting.StringComparison)))
             {
