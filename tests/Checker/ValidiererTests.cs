@@ -37,6 +37,14 @@ namespace Calvitro.Tests.Checker
         }
 
         [Fact]
+        public void DtfMessungSetztDtfInDerParametereingabe()
+        {
+            var boxen = Checker_Plugin.MessungenAnalysieren.Analyse(new[] { Prüflauf.Dtf() }, Prüflauf.Projekt());
+
+            Assert.True(boxen.GetDTFvorhanden());
+        }
+
+        [Fact]
         public void DtfMessungNachVorgabeErgibtKeinenBefund()
         {
             var trace = Prüflauf.Dtf();

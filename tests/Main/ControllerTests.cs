@@ -144,6 +144,21 @@ namespace Calvitro.Tests.MainProgram
         }
 
         [Fact]
+        public void GammaDDateiMitFremdemTypWirdNichtGelesen()
+        {
+            string datei = Path.Combine(m_ordner, "fremd.GammaD");
+            using (var stream = new System.IO.Compression.DeflateStream(File.Create(datei), System.IO.Compression.CompressionMode.Compress))
+            {
+                FremderTyp.Schreiben(stream);
+            }
+            var logger = new LoggerCollector(false);
+
+            Assert.Null(Controller.Instance.OpenDokument(datei, false, logger));
+            Assert.False(FremderTyp.Erzeugt);
+            Assert.Single(logger.PlayItems());
+        }
+
+        [Fact]
         public void ÄnderungMarkiertDasDokumentAlsUngespeichert()
         {
             var dokument = DokumentMitDtf("D", "A");

@@ -110,6 +110,13 @@ namespace Calvitro.Tests.Parser
             Assert.Equal(0, Solve(new ParserObjects(), "h = 0\nif (1 > 2) h = 10\nh"));
         }
 
+        [Fact]
+        public void ElseWithoutStatementIsReportedFromItsFirstLetter()
+        {
+            var exc = Assert.Throws<FormulaException>(() => new ParserObjects().Solve("if (2 > 1) 1 else", ExpressionExecuter.Create()));
+            Assert.Equal(13, exc.StartPos);
+        }
+
         [Theory]
         [InlineData("2*", 1)]
         [InlineData("foo", 0)]

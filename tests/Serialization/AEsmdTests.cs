@@ -221,6 +221,29 @@ namespace Calvitro.Tests.Serialization
         }
 
         [Fact]
+        public void FileWithATypeOutsideTheOldDocumentIsNotRead()
+        {
+            string datei = Path.Combine(Path.GetTempPath(), "fremd_" + Guid.NewGuid().ToString("N") + ".AEsmd");
+            try
+            {
+                using (var stream = File.Create(datei))
+                {
+                    FremderTyp.Schreiben(stream);
+                }
+                var logger = new LoggerCollector(false);
+
+                Assert.False(LadePlugin().TryOpen(datei, false, logger, out Dokument dokument));
+
+                Assert.False(FremderTyp.Erzeugt);
+                Assert.Single(logger.PlayItems());
+            }
+            finally
+            {
+                File.Delete(datei);
+            }
+        }
+
+        [Fact]
         public void FileThatIsNoDocumentIsRefusedAndLogged()
         {
             string datei = Path.Combine(Path.GetTempPath(), "kein_" + Guid.NewGuid().ToString("N") + ".AEsmd");

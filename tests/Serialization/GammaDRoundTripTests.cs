@@ -157,5 +157,29 @@ namespace Calvitro.Tests.Serialization
                 File.Delete(datei);
             }
         }
+
+        [Fact]
+        public void OtdrMarkerKeepsItsSwitchColourAndValueDisplay()
+        {
+            string datei = Path.Combine(Path.GetTempPath(), "roundtrip_" + Guid.NewGuid().ToString("N") + ".GammaD");
+            try
+            {
+                Dokument dokument = CreateDokument();
+                Marker reflexion = dokument.Datensätze[0].Traces[1].Markers[1];
+                reflexion.IsOn = false;
+                reflexion.Farbe = Color.Green;
+                reflexion.ZeigeWert = WertReferenzMarker.Durchschnitt;
+
+                Marker geladen = SaveAndLoad(dokument, datei).Datensätze[0].Traces[1].Markers[1];
+
+                Assert.False(geladen.IsOn);
+                Assert.Equal(Color.Green.ToArgb(), geladen.Farbe.ToArgb());
+                Assert.Equal(WertReferenzMarker.Durchschnitt, geladen.ZeigeWert);
+            }
+            finally
+            {
+                File.Delete(datei);
+            }
+        }
     }
 }
