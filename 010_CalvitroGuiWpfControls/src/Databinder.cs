@@ -2360,8 +2360,8 @@ namespace Calvitro.Gui.Wpf.Controls
 
             /// <summary>
             /// Null messages and duplicates, matched by state and text, are dropped. Several
-            /// messages are joined line by line, skipping blank ones, and the state is taken from
-            /// the first message in the list. Returns null when nothing remains.
+            /// messages are joined line by line, worst state first, skipping blank ones, and the
+            /// state is taken from the worst message. Returns null when nothing remains.
             /// </summary>
             public static IValidationMessage CombineMessages(IEnumerable<IValidationMessage> messages)
             {
@@ -2381,7 +2381,7 @@ namespace Calvitro.Gui.Wpf.Controls
                     string text;
                     if (list.Count > 1)
                     {
-                        list.Sort((x, y) => { return ((int)x.State) - ((int)x.State); });
+                        list.Sort((x, y) => { return ((int)y.State) - ((int)x.State); });
 
                         StringBuilder toolTipsb = new StringBuilder();
                         foreach (IValidationMessage message in list)
