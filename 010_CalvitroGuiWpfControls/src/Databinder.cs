@@ -2207,7 +2207,10 @@ namespace Calvitro.Gui.Wpf.Controls
             
             public void SetFromString(string text)
             {
-                m_innerBinder.SetFromString(text);
+                if (!IsReadOnly)
+                {
+                    m_innerBinder.SetFromString(text);
+                }
             }
 
             public string ConvertToString(object value)
@@ -2240,7 +2243,10 @@ namespace Calvitro.Gui.Wpf.Controls
 
             public void SetValue(object value)
             {
-                m_innerBinder.SetValue(value);
+                if (!IsReadOnly)
+                {
+                    m_innerBinder.SetValue(value);
+                }
             }
 
             public T GetBindingService<T>() where T : class
@@ -2260,7 +2266,10 @@ namespace Calvitro.Gui.Wpf.Controls
 
             public void SetDefaultValue()
             {
-                m_innerBinder.SetDefaultValue();
+                if (!IsReadOnly)
+                {
+                    m_innerBinder.SetDefaultValue();
+                }
             }
         }
 
