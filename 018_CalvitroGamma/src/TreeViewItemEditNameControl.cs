@@ -23,9 +23,8 @@ namespace Calvitro.Gamma
         private readonly IDatabinder m_dataBinder;
 
         /// <summary>
-        /// Icon is supplied ready-made here; when nichtGespeichert is set, " *" is appended to both
-        /// label and textbox text, so committing an edit without removing it writes the asterisk
-        /// into the name.
+        /// Icon is supplied ready-made here; when nichtGespeichert is set, " *" is appended to the
+        /// label text, while the textbox holds the name itself.
         /// </summary>
         public TreeViewItemEditNameControl(IDatabinder dataBinder, System.Windows.Media.Drawing icon,  Trace trace, int iconGröße, bool nichtGespeichert)
         {
@@ -58,7 +57,7 @@ namespace Calvitro.Gamma
             m_textbox = new TextBox()
             {
                 BorderThickness = new Thickness(0),
-                Text = text,
+                Text = dataBinder.GetValue() as string,
             };
 
             EinstellungenUndEventHändler(trace);
@@ -94,8 +93,8 @@ namespace Calvitro.Gamma
 
             m_dataBinder = dataBinder;
             String text = dataBinder.GetValue() as string;
-            // With name shortening on, the shown text gets a "..." prefix, and that shortened text
-            // also seeds the textbox, so committing an unchanged edit stores the shortened form.
+            // With name shortening on, the shown text gets a "..." prefix; the textbox holds the
+            // full name.
             if (Properties.Settings.Default.PlotnamenKürzen) text = "..." + ZendazaControls.KleinsteGemeinsameZeichenLängeInNamenFinden.PlotnamenKürzen(text, Properties.Settings.Default.MinPlotNamenLänge);
             m_label = new TextBlock()
             {
@@ -105,7 +104,7 @@ namespace Calvitro.Gamma
             m_textbox = new TextBox()
             {
                 BorderThickness = new Thickness(0),
-                Text = text,
+                Text = dataBinder.GetValue() as string,
             };
 
             EinstellungenUndEventHändler(trace);
@@ -149,7 +148,7 @@ namespace Calvitro.Gamma
             {
 
                 BorderThickness = new Thickness(0),
-                Text = text,
+                Text = dataBinder.GetValue() as string,
             };
 
             if (datensatz.Traces.Count > 0)
