@@ -171,8 +171,8 @@ namespace Calvitro.Gamma
             }
             m_controlsPanel.Children.Add(m_iconControl);
             m_controlsPanel.Children.Add(m_label);
-            // Both focus events commit the edit, so losing focus may trigger EndEditMode twice; a
-            // second commit writes the same text again.
+            // Both focus events commit the edit; EndEditMode acts only while the textbox is shown,
+            // so the second one, or the one raised by Escape collapsing it, does nothing.
             m_textbox.LostFocus += Textbox_LostFocus;
             m_textbox.LostKeyboardFocus += Textbox_LostFocus;
             m_textbox.PreviewKeyDown += Textbox_PreviewKeyDown;
@@ -234,11 +234,19 @@ namespace Calvitro.Gamma
         /// </summary>
         private void EndEditMode(bool editName)
         {
+            if (m_textbox.Visibility != Visibility.Visible)
+            {
+                return;
+            }
             m_textbox.Visibility = Visibility.Collapsed;
             m_label.Visibility = Visibility.Visible;
             if(editName)
             {
                 m_dataBinder.SetFromString(m_textbox.Text);
+            }
+            else
+            {
+                m_textbox.Text = m_dataBinder.GetValue() as string;
             }
         }
 
