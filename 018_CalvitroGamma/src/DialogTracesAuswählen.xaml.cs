@@ -82,6 +82,7 @@ namespace Calvitro.Gamma
 
 
             (new CalvitroDataGrid2CollectionBinder<TraceAuswählenContainer>(traces)).Excecute(dataGrid);
+            dataGrid.Rows.Add(4);
             SpaltenBreiteAnpassen();
         }
 
@@ -104,7 +105,6 @@ namespace Calvitro.Gamma
         private void SpaltenBreiteAnpassen()
         {
             int weite = (int)(this.Width - 222);
-            dataGrid.Rows.Add(4);
 
             dataGrid.Width = weite;
 
