@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
@@ -105,6 +107,42 @@ namespace Calvitro.Tests.Controls
         public class NullableHolder
         {
             public bool? Aktiv { get; set; }
+        }
+
+        private class WertBinder : IDatabinder
+        {
+            public object Wert = "alt";
+
+            public event Action<RefreshProperties> ValueUpdated { add { } remove { } }
+            public IEnumerable<IDatabindingEditor> Editors => null;
+            public bool IsReadOnly => false;
+            public bool StandardValuesExclusive => false;
+            public bool StandardValuesSupported => false;
+            public IServiceRegistry ServiceRegistry => null;
+            public void SetFromString(string text) { Wert = text; }
+            public string ConvertToString(object value) => value as string;
+            public string GetEmptyValueText() => "";
+            public IEnumerable GetStandardValues() => null;
+            public object GetValue() => Wert;
+            public void SetValue(object value) { Wert = value; }
+            public Type GetValueType() => typeof(string);
+            public void Refresh() { }
+            public void SetDefaultValue() { Wert = null; }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void ReadOnlyBinderDoesNotWrite()
+        {
+            var inner = new WertBinder();
+            IDatabinder binder = inner.WithReadOnly();
+
+            binder.SetValue("neu");
+            binder.SetFromString("neu");
+            binder.SetDefaultValue();
+
+            Assert.True(binder.IsReadOnly);
+            Assert.Equal("alt", binder.GetValue());
         }
     }
 }

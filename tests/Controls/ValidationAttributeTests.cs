@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Calvitro.Gui.Wpf.Controls;
 using Calvitro.Validation;
 using Xunit;
@@ -117,6 +118,20 @@ namespace Calvitro.Tests.Controls
             Assert.Empty(Validate(future, (DateTime?)tomorrow));
             Assert.Single(Validate(future, yesterday));
             Assert.Throws<ArgumentException>(() => Validate(past, "gestern"));
+        }
+
+        [Fact]
+        public void CombinedMessagesTakeTheWorstState()
+        {
+            // The combining service is private to the Databinder, whose property binder cannot
+            // run under Mono, so it is reached by reflection.
+            MethodInfo combine = typeof(Databinder).GetNestedType("DatabindingServiceValidation", BindingFlags.NonPublic).GetMethod("CombineMessages");
+            var messages = new IValidationMessage[] { new ValidationMessage(ValidationState.Info, "Hinweis"), new ValidationMessage(ValidationState.Error, "Fehler") };
+
+            var combined = (IValidationMessage)combine.Invoke(null, new object[] { messages });
+
+            Assert.Equal(ValidationState.Error, combined.State);
+            Assert.Equal("Fehler" + Environment.NewLine + "Hinweis", combined.Message);
         }
     }
 }
