@@ -1,6 +1,8 @@
 using System;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using NationalInstruments.VisaNS;
 
@@ -345,7 +347,7 @@ namespace Remote_Plugin;
 				{
 					return;
 				}
-				var formatter = new BinaryFormatter();
+				var formatter = new BinaryFormatter { Binder = new KalibrierBinder() };
 				var stream = new FileStream(dateiName, FileMode.Open);
 				var daten = (TransmissionKalibrierContainer?) formatter.Deserialize(stream);
 				stream.Close();
@@ -463,5 +465,30 @@ namespace Remote_Plugin;
 			
 			CultureInfo entwicklungskultur = CultureInfo.InvariantCulture ;
 			S331eSCPIreadWrite.SCPIWrite(":CALCulate:LIMit:POINt:VALue " + dB.ToString(entwicklungskultur) + " dB", basisSession);
+		}
+
+		/// <summary>
+		/// Lets through only the types that KalibrierungSpeichern writes into a .ctm file.
+		/// </summary>
+		private sealed class KalibrierBinder : SerializationBinder
+		{
+			private static readonly Type[] m_typen =
+			{
+				typeof(TransmissionKalibrierContainer), typeof(Data), typeof(PropertyChangedEventHandler), typeof(Enumsammlung),
+				typeof(MessmodusEnums.Modus), typeof(MessmodusEnums.EinheitY), typeof(MessmodusEnums.EinheitX), typeof(MessmodusEnums.BergTal),
+				typeof(Messgerät), typeof(MarkerLimit), typeof(LimitDaten), typeof(MarkerDaten)
+			};
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				foreach (Type typ in m_typen)
+				{
+					if (typ.FullName == typeName)
+					{
+						return typ;
+					}
+				}
+				throw new SerializationException("Unerwarteter Typ in der Kalibrierdatei: " + typeName);
+			}
 		}
 	}
