@@ -68,23 +68,23 @@ namespace Remote_Plugin
         #region Async
         public void KalOpenAsync(Data data)
         {
-            m_oslKalOpenAusführen = true;
             m_kalDataÜbermitteln = data.Clone();
+            m_oslKalOpenAusführen = true;
         }
         public void KalShortAsync(Data data)
         {
-            m_oslKalShortAusführen = true;
             m_kalDataÜbermitteln = data.Clone();
+            m_oslKalShortAusführen = true;
         }
         public void KalLoadAsync(Data data)
         {
-            m_oslKalLoadAusführen = true;
             m_kalDataÜbermitteln = data.Clone();
+            m_oslKalLoadAusführen = true;
         }
         public void KalTransmissionAsync(Data data)
         {
-            m_kalTransmissionAusführen = true;
             m_kalDataÜbermitteln = data.Clone();
+            m_kalTransmissionAusführen = true;
         }
         /// <summary>
         /// An empty string means no delete is pending, so calling this with an empty name does
@@ -186,8 +186,8 @@ namespace Remote_Plugin
         {
             m_kalSpeichernDataÜbermitteln = daten.Clone();
             m_kalSpeichernNameÜbermitteln = name;
-            m_kalSpeichernAusführen = true;
             m_kalSpeichernMarkerLimitÜbermitteln = markerLimit;
+            m_kalSpeichernAusführen = true;
         }
         /// <summary>
         /// One-shot: cleared once the worker has set the start and stop frequency.

@@ -214,6 +214,72 @@ namespace Calvitro.Tests.RemoteInstrument
         }
 
         [Fact]
+        public void TransmissionsKalibrierungKommtAusDerDateiZurück()
+        {
+            string datei = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ctm");
+            try
+            {
+                Data data = new Data();
+                MessgeräteParameterZuweisen.S331E(data);
+                data.Enums.MessModus = MessmodusEnums.Modus.Transmission;
+                data.F1 = 100;
+                data.F2 = 1500;
+                MarkerLimit markerLimit = new MarkerLimit();
+                markerLimit.LimitDaten.LimitIsOn[0] = true;
+                markerLimit.LimitDaten.LimitStart[0] = 200;
+                markerLimit.LimitDaten.LimitStop[0] = 900;
+                markerLimit.LimitDaten.LimitHöhe[0] = -30;
+                markerLimit.MarkerDaten.MarkerIsOn[1] = true;
+                markerLimit.MarkerDaten.MarkerPointPosition[1] = 40;
+                S331eKalSpeichernLaden.KalibrierungSpeichern(datei, markerLimit, data, null, S331EEnum.VnaModus.TM, new[] { -1.5f, -2.5f, -3.5f });
+
+                Data andere = new Data();
+                MarkerLimit geladen = new MarkerLimit();
+                float[] kalDaten = null;
+                bool kalibriert = false;
+                S331eKalSpeichernLaden.KalLaden(andere, ref geladen, datei, null, S331EEnum.VnaModus.TM, ref kalDaten, ref kalibriert);
+
+                Assert.True(kalibriert);
+                Assert.Equal(new[] { -1.5f, -2.5f, -3.5f }, kalDaten);
+                Assert.Equal(MessmodusEnums.Modus.Transmission, andere.Enums.MessModus);
+                Assert.Equal(1500, andere.F2);
+                Assert.Equal(200, andere.LimitStart);
+                Assert.Equal(900, andere.LimitStop);
+                Assert.Equal(-30, andere.LimitHöhe);
+                Assert.True(geladen.MarkerDaten.MarkerIsOn[1]);
+                Assert.Equal(40, geladen.MarkerDaten.MarkerPointPosition[1]);
+            }
+            finally
+            {
+                System.IO.File.Delete(datei);
+            }
+        }
+
+        [Fact]
+        public void KalibrierdateiMitAnderemInhaltWirdAbgewiesen()
+        {
+            string datei = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ctm");
+            try
+            {
+                using (var stream = System.IO.File.Create(datei))
+                {
+                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new System.Collections.Generic.List<string> { "Kabel" });
+                }
+                MarkerLimit markerLimit = new MarkerLimit();
+                float[] kalDaten = null;
+                bool kalibriert = false;
+
+                Assert.Throws<System.Runtime.Serialization.SerializationException>(() =>
+                    S331eKalSpeichernLaden.KalLaden(new Data(), ref markerLimit, datei, null, S331EEnum.VnaModus.TM, ref kalDaten, ref kalibriert));
+                Assert.False(kalibriert);
+            }
+            finally
+            {
+                System.IO.File.Delete(datei);
+            }
+        }
+
+        [Fact]
         public void GerätDasNichtAntwortetWirdGemeldetStattZuHängen()
         {
             // The instrument is found on the bus and opens, but no transfer gets through.
