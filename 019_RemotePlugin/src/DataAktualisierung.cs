@@ -26,8 +26,8 @@ namespace Remote_Plugin
             if (F1alt != data.F1 || F2alt != data.F2)
             {
                 data.KalOn = false;
-                F1alt = data.F1;
-                F2alt = data.F2;
+                data.F1alt = data.F1;
+                data.F2alt = data.F2;
             }
             MarkerLimitAktualisieren.MarkerPointPositionAktualisieren(markerLimit, data);
             // Markers are redrawn only when the marker position moved since the last call. The old
