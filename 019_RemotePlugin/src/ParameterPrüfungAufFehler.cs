@@ -357,36 +357,10 @@ namespace Remote_Plugin
                 }
                 
                 // Only applies when a stop limit is set: a LimitStop of 0 counts as "not set", so
-                // any start value passes this check then. The condition compares the entered
-                // limitStart, but the inner branch reads data.LimitStart, the value stored before
-                // this entry.
+                // any start value passes this check then.
                 if (limitStart > data.LimitStop && data.LimitStop != 0)
                 {
                     fehler = Calvitro.GlobalTranslatorService.Translate("Lim start > Lim Stop","","de");
-                    // In Time and Cable modes with a stored start beyond D2, no dialog is shown
-                    // here and abbruch is set directly; the dialog then comes from
-                    // FehlerFensterAbbruch below, since fehler is still set.
-                    if (data.LimitStart > data.D2)
-                    {
-                        if (data.Enums.MessModus == MessmodusEnums.Modus.Time || data.Enums.MessModus == MessmodusEnums.Modus.Cable)
-                            abbruch = true; 
-                        else
-                        {
-                            // Moves the stop limit onto the stored start so that start is no
-                            // longer greater than stop. This mutates data before returning, and
-                            // the dialog is shown here and a second time by FehlerFensterAbbruch
-                            // below, so the user sees the same message twice.
-                            data.LimitStop = data.LimitStart;
-                            FehlerFenster(fehler, systemFarben); 
-                        }
-                    }
-                    else
-                    {
-                        // Same adjustment as above for the case where the stored start lies within
-                        // D2; again the message appears twice and abbruch ends up true.
-                        data.LimitStop = data.LimitStart;
-                        FehlerFenster(fehler, systemFarben);             
-                    }
                 }
                  
             FehlerFensterAbbruch(ref abbruch, fehler, systemFarben);
