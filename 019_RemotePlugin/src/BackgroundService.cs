@@ -303,6 +303,7 @@ namespace Remote_Plugin
                         m_bitteWartenAktiv = false;
                         m_asyncOperation.Post(ProgressReporter, new KalFertig(true));
                         m_moduswechselInArbeit = false;
+                        m_kalStatusAbfragen = true;
                     }
                     #endregion
                     // Closing skips reset, calibration load and save, and measuring for this pass.
