@@ -170,33 +170,14 @@ namespace Calvitro.Tests.RemoteInstrument
             m_beobachter.Dienst.SetParameterAsync(data);
             m_beobachter.Dienst.KalTransmissionAsync(data);
             DienstBeobachter.Warten(m_beobachter.KalFertig, b => true, 60, "thru");
+            Assert.True(DienstBeobachter.Warten(m_beobachter.KalStatus, b => true, 30, "KalStatusKomplett"));
+            Assert.True(SimulierterIviServer.Kanal1.Kalibriert);
 
             float[] kurve = m_beobachter.Messkurve(MessmodusEnums.Modus.Transmission, 30);
 
             // Without the smoothing of the A model every point keeps its own value.
             Assert.Equal(1001, kurve.Length);
             Assert.True(kurve.Distinct().Count() > 100);
-        }
-
-        [Fact]
-        public void TransmissionsKalibrierungMeldetDenKalibrierstatus()
-        {
-            SimulierterIviServer.Modell = "MS46121B";
-            SimulierterIviServer.AnzahlEinheiten = 2;
-            m_beobachter = new DienstBeobachter(MessgeräteTyp.BenutztesGerät.MS46121);
-            string antwort = m_beobachter.Verbinden();
-            Data data = m_beobachter.Data;
-            MessgeräteParameterZuweisen.MS46121AB(data, antwort);
-            data.Enums.MessModus = MessmodusEnums.Modus.Transmission;
-            data.F1 = 100;
-            data.F2 = 3000;
-            m_beobachter.Dienst.MessDatenSetzen_Async(data);
-            m_beobachter.Dienst.SetParameterAsync(data);
-            m_beobachter.Dienst.KalTransmissionAsync(data);
-            DienstBeobachter.Warten(m_beobachter.KalFertig, b => true, 60, "thru");
-
-            Assert.True(DienstBeobachter.Warten(m_beobachter.KalStatus, b => true, 30, "KalStatusKomplett"));
-            Assert.True(SimulierterIviServer.Kanal1.Kalibriert);
         }
 
         [Fact]
