@@ -141,8 +141,12 @@ namespace Calvitro.Gamma.ExportVNA
                         double HF = HilfsMethoden.Markerposition_RTL(o, trace);
                         Aus.WriteLine("MKR_REF_FREQM" + Zähler + "=" + HF.ToString(cultureInfo));
                         Aus.WriteLine("MKR_REF_POINT" + Zähler + "=" + trace.Markers[o].PositionUnChecked);
-                        // PositionUnChecked is used directly as an index into GammaPoints, so it
-                        // must be below GammaPoints.Count.
+                        // A position equal to Count is one past the last point and is pulled back
+                        // to index the data.
+                        if (trace.Markers[o].PositionUnChecked == trace.GammaPoints.Count)
+                        {
+                            trace.Markers[o].PositionUnChecked = trace.Markers[o].PositionUnChecked - 1;
+                        }
                         Aus.WriteLine("MKR_REF_MAGNT" + Zähler + "=" + HilfsMethoden.Markerhöhe(trace.GammaPoints[trace.Markers[o].PositionUnChecked], false));
                         Aus.WriteLine("MKR_REF_FLAGS" + Zähler + "=65545");
                         o++;

@@ -126,8 +126,14 @@ namespace Calvitro.Gamma.ExportVNA
                     sw.WriteLine("MKR_SPA_FREQN" + id + "=" + tesdt.ToString("0.000000", Locale));
                     sw.WriteLine("MKR_SPA_FREQM" + id + "=" + markerPosition.ToString(Locale) + ".000000");
                     sw.WriteLine("MKR_SPA_POINT" + id + "=" + trace.Markers[i].PositionUnChecked);
+                    // A position equal to Count is one past the last point and is pulled back
+                    // to index the data, as in the other writers.
+                    if (trace.Markers[i].PositionUnChecked == trace.GammaPoints.Count)
+                    {
+                        trace.Markers[i].PositionUnChecked = trace.Markers[i].PositionUnChecked - 1;
+                    }
                     // On this branch MAGNT is height - 80, so 25 gives -55. Otherwise the raw
-                    // value at PositionUnChecked is written, without the end-of-trace guard.
+                    // value at PositionUnChecked is written.
                     if (trace.GammaPoints.Count == 130
                         || trace.GammaPoints.Count == 259
                         || trace.GammaPoints.Count == 517

@@ -60,9 +60,9 @@ namespace Calvitro.Gui.Wpf.Controls
 
         /// <summary>
         /// Attaches the collection buttons, selection handling, Enter-key row creation and the
-        /// append-row service for one BindTo call. Dispose detaches the grid callbacks and the
-        /// SelectionChanged handler. The buttons stay in the panel until the next binding clears
-        /// them.
+        /// append-row service for one BindTo call. Dispose detaches the grid callbacks, the
+        /// SelectionChanged handler and the append-row service. The buttons stay in the panel until
+        /// the next binding clears them.
         /// </summary>
         private class BindingBehavior<T> : IDisposable where T : class
         {
@@ -75,6 +75,7 @@ namespace Calvitro.Gui.Wpf.Controls
             private readonly Button btn_delete;
             private readonly Button btn_insertAbove;
             private readonly Button btn_insertBelow;
+            private readonly AppendGridRowColumnService m_appendRowService;
             public BindingBehavior(
                 PanelCollectionGrid panel,
                 CalvitroDataGrid2CollectionBinder<T> dataBinder,
@@ -207,8 +208,8 @@ namespace Calvitro.Gui.Wpf.Controls
 
                         // Rows that the grid appends on its own also go through the factory and an
                         // undoable add command.
-                        m_panel.m_grid.ServiceRegistry.Register<CalvitroDataGrid2.IAppendRowColumnService>(
-                            new AppendGridRowColumnService(m_collection, factory, m_commandStack, m_newItemCommandName));
+                        m_appendRowService = new AppendGridRowColumnService(m_collection, factory, m_commandStack, m_newItemCommandName);
+                        m_panel.m_grid.ServiceRegistry.Register<CalvitroDataGrid2.IAppendRowColumnService>(m_appendRowService);
                     }
 
                     // The delete button exists only when a callback is given.
@@ -411,6 +412,10 @@ namespace Calvitro.Gui.Wpf.Controls
                 m_panel.m_grid.GetNextCellCallback = null;
                 m_panel.m_grid.MarkerSelectedRowCallback = null;
                 m_panel.m_grid.SelectionChanged -= Grid_SelectionChanged;
+                if (m_appendRowService != null)
+                {
+                    m_panel.m_grid.ServiceRegistry.Unregister<CalvitroDataGrid2.IAppendRowColumnService>(m_appendRowService);
+                }
             }
         }
     }

@@ -30,12 +30,12 @@ namespace Calvitro.Gamma
             m_multiSelectTree = multiSelectTree;
         }
         /// <summary>
-        /// For dragging, put the start point as when we know the left mouse button has been released
+        /// For dragging, put the start point when the left mouse button is pressed on a node
         /// </summary>
         public void Node_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Set on button-up of a node, so a later press-and-move drags the node last clicked; a
-            // press on the bare tree clears it and stops the drag.
+            // TreeViewHandler wires this to the node's PreviewMouseLeftButtonDown, so a press and move
+            // drags the pressed node; a press on the bare tree clears it and stops the drag.
             m_letztesAngelicktesItem = sender as TreeViewItem;
 
             // Store the mouse position

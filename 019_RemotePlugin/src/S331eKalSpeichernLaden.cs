@@ -174,35 +174,40 @@ namespace Remote_Plugin;
 			int actualLine = 0;
 			int paraLineCount = 2;
 			String test = messdaten[433 + actualLine];
-			var limitData = S331EParameterExtrahieren.LimitParameterExtrahieren(messdaten[433 + actualLine]);
-			var limitData2 = S331EParameterExtrahieren.LimitParameterExtrahieren(messdaten[433 + actualLine + 1]);
-			double start = limitData[0];
-			double stop = limitData2[0];
-			double höhe = limitData2[1] / 1000;
-			if (data.Enums.MessModus == MessmodusEnums.Modus.CL ||
-			    data.Enums.MessModus == MessmodusEnums.Modus.Time)
+			// The save writes two points, start and stop, for each limit that is on; a pair at 0 is
+			// no limit.
+			while (limitNr < 4 && 433 + actualLine + 1 < messdaten.Length)
 			{
-				start = start / 1000.0;
-				stop = stop / 1000.0;
-			}
-			else
-			{
-				start = start / 1000000000.0;
-				stop = stop / 1000000000.0;
-			}
+				var limitData = S331EParameterExtrahieren.LimitParameterExtrahieren(messdaten[433 + actualLine]);
+				var limitData2 = S331EParameterExtrahieren.LimitParameterExtrahieren(messdaten[433 + actualLine + 1]);
+				double start = limitData[0];
+				double stop = limitData2[0];
+				double höhe = limitData2[1] / 1000;
+				if (data.Enums.MessModus == MessmodusEnums.Modus.CL ||
+				    data.Enums.MessModus == MessmodusEnums.Modus.Time)
+				{
+					start = start / 1000.0;
+					stop = stop / 1000.0;
+				}
+				else
+				{
+					start = start / 1000000000.0;
+					stop = stop / 1000000000.0;
+				}
 
-			markerLimit.LimitDaten.LimitIsOn[limitNr] = true;
-			markerLimit.LimitDaten.LimitStart[limitNr] = Math.Round(start, 2);
-			markerLimit.LimitDaten.LimitStop[limitNr] = Math.Round(stop, 2);
-			markerLimit.LimitDaten.LimitHöhe[limitNr] = Math.Round(höhe, 2);
-			if (limitNr == 0)
-			{
-				data.LimitHöhe = höhe;
-				data.LimitStart = start;
-				data.LimitStop = stop;
+				markerLimit.LimitDaten.LimitIsOn[limitNr] = limitData[0] + limitData2[0] != 0;
+				markerLimit.LimitDaten.LimitStart[limitNr] = Math.Round(start, 2);
+				markerLimit.LimitDaten.LimitStop[limitNr] = Math.Round(stop, 2);
+				markerLimit.LimitDaten.LimitHöhe[limitNr] = Math.Round(höhe, 2);
+				if (limitNr == 0)
+				{
+					data.LimitHöhe = höhe;
+					data.LimitStart = start;
+					data.LimitStop = stop;
+				}
+				limitNr++;
+				actualLine += paraLineCount;
 			}
-			limitNr++;
-			actualLine += paraLineCount;
 			if (markerModus == 1)
 			{
 				S331eSCPIreadWrite.SCPIreadstring(":CALCulate:MARKer2:DELTa:X?",basisSession);
