@@ -227,6 +227,22 @@ namespace Calvitro.Tests.Exporter
         }
 
         [Fact]
+        public void MarkerAufDerStoppfrequenzZeigtDenLetztenPunkt()
+        {
+            // The VNA Master import puts a marker on the stop frequency at index Count, one past
+            // the last point.
+            Trace tm = Messung(new Trace(NeuerDatensatz()), "Strecke", MeasurementModes.TM_3, i => -20 - i);
+            tm.Markers[0].PositionUnChecked = 11;
+            Assert.Equal(-30, Zahl(Exportieren(tm, "Strecke.tm").Werte["MKR_SPA_MAGNT0"]), 9);
+
+            Trace cl = Messung("Dämpfung", MeasurementModes.CL);
+            cl.Markers[0].PositionUnChecked = 11;
+            cl.Markers.Add(new Marker("M2", cl, 10));
+            ExportDatei export = Exportieren(cl, "Dämpfung.vna");
+            Assert.Equal(export.Werte["MKR_REF_MAGNT2"], export.Werte["MKR_REF_MAGNT0"]);
+        }
+
+        [Fact]
         public void UnterDeutscherKulturWerdenZahlenMitPunktGeschrieben()
         {
             Trace trace = Messung("RL", MeasurementModes.RTL);

@@ -146,12 +146,17 @@ namespace Calvitro.Tests.RemoteInstrument
             Assert.Equal(-5, ergebnis.data.Top);
             Assert.Equal(-50, ergebnis.data.Bottom);
             Assert.True(ergebnis.data.KalOn);
-            // The lower limit was saved first (S331ELimitSortieren), and the setup gives back the first.
+            // The lower limit was saved first (S331ELimitSortieren), and the setup gives back both.
             LimitDaten limits = ergebnis.markerLimit.LimitDaten;
             Assert.True(limits.LimitIsOn[0]);
             Assert.Equal(150, limits.LimitStart[0]);
             Assert.Equal(300, limits.LimitStop[0]);
             Assert.Equal(20, limits.LimitHöhe[0]);
+            Assert.True(limits.LimitIsOn[1]);
+            Assert.Equal(400, limits.LimitStart[1]);
+            Assert.Equal(600, limits.LimitStop[1]);
+            Assert.Equal(15, limits.LimitHöhe[1]);
+            Assert.False(limits.LimitIsOn[2]);
             Assert.Equal(new[] { true, false, true, false, false, false }, ergebnis.markerLimit.MarkerDaten.MarkerIsOn);
             Assert.Equal(200, ergebnis.markerLimit.MarkerDaten.MarkerPointPosition[0]);
             Assert.Equal(500, ergebnis.markerLimit.MarkerDaten.MarkerPointPosition[2]);
@@ -190,6 +195,26 @@ namespace Calvitro.Tests.RemoteInstrument
             Assert.Equal(MessmodusEnums.Modus.Time, ergebnis.data.Enums.MessModus);
             Assert.Equal(2, ergebnis.markerLimit.LimitDaten.LimitStart[0]);
             Assert.Equal(8, ergebnis.markerLimit.LimitDaten.LimitStop[0]);
+        }
+
+        [Fact]
+        public void SetupOhneLimitGibtKeinLimitZurück()
+        {
+            Data data = Verbinden();
+            m_beobachter.Dienst.MessDatenSetzen_Async(data);
+            m_beobachter.Dienst.SetParameterAsync(data);
+            m_beobachter.Dienst.KalSpeichernAsync("Leer1", data, new MarkerLimit());
+            DateTime ende = DateTime.Now.AddSeconds(60);
+            while (!m_gerät.Setups.Contains("Leer1") && DateTime.Now < ende)
+            {
+                System.Threading.Thread.Sleep(200);
+            }
+            Data andere = new Data();
+            MessgeräteParameterZuweisen.S331E(andere);
+            m_beobachter.Dienst.KalLadenAsync(andere, "Leer1");
+            KalibrierErgebnis ergebnis = DienstBeobachter.Warten(m_beobachter.KalGelesen, k => true, 120, "CalKomplettGelesen");
+
+            Assert.Equal(new bool[6], ergebnis.markerLimit.LimitDaten.LimitIsOn);
         }
 
         [Fact]
