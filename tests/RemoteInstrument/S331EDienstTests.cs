@@ -39,6 +39,25 @@ namespace Calvitro.Tests.RemoteInstrument
             return m_beobachter.Data;
         }
 
+        /// <summary>
+        /// Stores the setup on the instrument and waits until it stands there.
+        /// </summary>
+        private void SetupSpeichern(string name, Data data, MarkerLimit markerLimit)
+        {
+            m_beobachter.Dienst.KalSpeichernAsync(name, data, markerLimit);
+            DateTime ende = DateTime.Now.AddSeconds(60);
+            while (!m_gerät.Setups.Contains(name) && DateTime.Now < ende)
+            {
+                System.Threading.Thread.Sleep(200);
+            }
+        }
+
+        private KalibrierErgebnis SetupLaden(string name, Data andere)
+        {
+            m_beobachter.Dienst.KalLadenAsync(andere, name);
+            return DienstBeobachter.Warten(m_beobachter.KalGelesen, k => true, 120, "CalKomplettGelesen");
+        }
+
         [Fact]
         public void VerbindenGibtTypUndSeriennummer()
         {
@@ -125,20 +144,14 @@ namespace Calvitro.Tests.RemoteInstrument
             markerLimit.MarkerDaten.MarkerIsOn[2] = true;
             markerLimit.MarkerDaten.MarkerPointPosition[2] = 500;
 
-            m_beobachter.Dienst.KalSpeichernAsync("Kabel7", data, markerLimit);
-            DateTime ende = DateTime.Now.AddSeconds(60);
-            while (!m_gerät.Setups.Contains("Kabel7") && DateTime.Now < ende)
-            {
-                System.Threading.Thread.Sleep(200);
-            }
+            SetupSpeichern("Kabel7", data, markerLimit);
             Data andere = new Data();
             MessgeräteParameterZuweisen.S331E(andere);
             andere.Enums.MessModus = MessmodusEnums.Modus.DTF;
             andere.F1 = 50;
             andere.F2 = 3000;
             m_beobachter.Dienst.SetF1F2(andere);
-            m_beobachter.Dienst.KalLadenAsync(andere, "Kabel7");
-            KalibrierErgebnis ergebnis = DienstBeobachter.Warten(m_beobachter.KalGelesen, k => true, 120, "CalKomplettGelesen");
+            KalibrierErgebnis ergebnis = SetupLaden("Kabel7", andere);
 
             Assert.Equal(MessmodusEnums.Modus.RTL, ergebnis.data.Enums.MessModus);
             Assert.Equal(100, ergebnis.data.F1);
@@ -181,16 +194,10 @@ namespace Calvitro.Tests.RemoteInstrument
             markerLimit.LimitDaten.LimitStop[0] = 8;
             markerLimit.LimitDaten.LimitHöhe[0] = -15;
 
-            m_beobachter.Dienst.KalSpeichernAsync("Zeit3", data, markerLimit);
-            DateTime ende = DateTime.Now.AddSeconds(60);
-            while (!m_gerät.Setups.Contains("Zeit3") && DateTime.Now < ende)
-            {
-                System.Threading.Thread.Sleep(200);
-            }
+            SetupSpeichern("Zeit3", data, markerLimit);
             Data andere = new Data();
             MessgeräteParameterZuweisen.S331E(andere);
-            m_beobachter.Dienst.KalLadenAsync(andere, "Zeit3");
-            KalibrierErgebnis ergebnis = DienstBeobachter.Warten(m_beobachter.KalGelesen, k => true, 120, "CalKomplettGelesen");
+            KalibrierErgebnis ergebnis = SetupLaden("Zeit3", andere);
 
             Assert.Equal(MessmodusEnums.Modus.Time, ergebnis.data.Enums.MessModus);
             Assert.Equal(2, ergebnis.markerLimit.LimitDaten.LimitStart[0]);
@@ -203,16 +210,10 @@ namespace Calvitro.Tests.RemoteInstrument
             Data data = Verbinden();
             m_beobachter.Dienst.MessDatenSetzen_Async(data);
             m_beobachter.Dienst.SetParameterAsync(data);
-            m_beobachter.Dienst.KalSpeichernAsync("Leer1", data, new MarkerLimit());
-            DateTime ende = DateTime.Now.AddSeconds(60);
-            while (!m_gerät.Setups.Contains("Leer1") && DateTime.Now < ende)
-            {
-                System.Threading.Thread.Sleep(200);
-            }
+            SetupSpeichern("Leer1", data, new MarkerLimit());
             Data andere = new Data();
             MessgeräteParameterZuweisen.S331E(andere);
-            m_beobachter.Dienst.KalLadenAsync(andere, "Leer1");
-            KalibrierErgebnis ergebnis = DienstBeobachter.Warten(m_beobachter.KalGelesen, k => true, 120, "CalKomplettGelesen");
+            KalibrierErgebnis ergebnis = SetupLaden("Leer1", andere);
 
             Assert.Equal(new bool[6], ergebnis.markerLimit.LimitDaten.LimitIsOn);
         }
